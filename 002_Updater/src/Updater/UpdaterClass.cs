@@ -1,0 +1,174 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Net;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Xml;
+using Ionic.Zip;
+
+namespace UpdaterClass
+{
+    class Updater
+    {
+        private readonly string _versionXmlAddress = "http://updates.example/userid/SampleUser/version.xml";
+
+        private ListBox _logListBox;
+        private ProgressBar _progressBar;
+        private Button _button2;
+        private Button _button1;
+
+        private int _perSent;
+
+        public string UpdateLoadFilePath = "";
+
+        /// <summary>
+        /// Начало работы обновления
+        /// </summary>
+        public void Run()
+        {
+            GetVersion();
+        }
+
+        /// <summary>
+        /// Получаем версию из Xml по указанному адресу
+        /// </summary>
+        private void GetVersion()
+        {
+            var doc = new XmlDocument();
+
+            var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit };
+            using (var reader = XmlReader.Create(_versionXmlAddress, settings))
+            {
+                doc.Load(reader);
+            }
+
+
+            XmlNodeList xnList = doc.GetElementsByTagName("version");//Тег с версией
+            XmlNodeList xnList2 = doc.GetElementsByTagName("path");//Тег с путем
+
+            if (xnList.Count == 1 && xnList2.Count == 1)
+            {
+                VersionNew = new Version(xnList.Item(0).InnerText);
+
+                Path = xnList2.Item(0).InnerText;
+            }
+            else
+            {
+                VersionNew = null;
+
+                Path = null;
+            }
+        }
+
+        /// <summary>
+        /// Загрузка файла из сети
+        /// </summary>
+        /// <param name="RichTextBox_Log">Управление выводом сообщений</param>
+        /// <param name="progressBar1">Прогрессбар</param>
+        /// <param name="button2">Кнопка "Загрузить"</param>
+        /// <param name="button1">Кнопка "Установить"</param>
+        public void LoadZipFile(ListBox RichTextBox_Log, ProgressBar progressBar1, Button button2, Button button1)
+        {
+            try
+            {
+                _logListBox = RichTextBox_Log;
+                _progressBar = progressBar1;
+                _button2 = button2;
+                _button1 = button1;
+
+                var client = new WebClient();
+                client.DownloadFileCompleted += client_DownloadFileCompleted;
+                client.DownloadProgressChanged += client_DownloadProgressChanged;
+
+                //Создаем локальный путь для загрузки
+
+                UpdateLoadFilePath =
+                    System.Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) +
+                    "\\RiskMan\\" +
+                    string.Format("v{0}_{1}_{2}_{3}.zip",
+                        VersionNew.Major, VersionNew.Minor, VersionNew.Build, VersionNew.Revision
+                    );
+
+                client.DownloadFileAsync(new Uri(Path), UpdateLoadFilePath);
+
+            }
+            catch (Exception exception)
+            {
+                _logListBox.Items.Add(exception.ToString());
+            }
+        }
+
+        /// <summary>
+        /// Вызывается по окончанию загрузки. Пишем в журнал результат, разблокируем кнопку установки, заблокиурем кнопку загрузки
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs args)
+        {
+            if (args.Error != null)
+            {
+                _logListBox.Items.Add("Ошибка: " + args.Error);
+            }
+            else
+            {
+                _button1.Visibility = Visibility.Visible;
+                _button2.IsEnabled = false;
+
+                _logListBox.Items.Add("Загрузка обновления завершена");
+            }
+        }
+
+        /// <summary>
+        /// Событие с информацией о ходе загрузки, заполняем полоску прогресса
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="args"></param>
+        private void client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs args)
+        {
+            _progressBar.Value = args.ProgressPercentage;
+        }
+
+        /// <summary>
+        /// Начало установки
+        /// </summary>
+        public void InstallLoadedFile()
+        {
+            if (ExtractZipFile(System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location) + "\\"))
+            {
+                _logListBox.Items.Add("Установка обновления завершена");
+                _button1.IsEnabled = false;
+            }
+        }
+
+        /// <summary>
+        /// Распаковка архива с заменой существующих файлов
+        /// </summary>
+        /// <param name="path"></param>
+        /// <returns></returns>
+        bool ExtractZipFile(string path)
+        {
+            try
+            {
+                using (var zip = ZipFile.Read(UpdateLoadFilePath))
+                {
+                    foreach (ZipEntry e in zip)
+                    {
+                        e.Extract(path, ExtractExistingFileAction.OverwriteSilently);
+                    }
+                }
+                return true;
+            }
+            catch (Exception e)
+            {
+                _logListBox.Items.Add(e.ToString());
+                return false;
+            }
+        }
+
+        public Version VersionNew; //Новая версия
+
+        public string Path; //Путь к файлу установки
+    }
+}

@@ -1,0 +1,9 @@
+namespace LevelTwo.ViewModels
+{
+    public enum WorkStatus
+    {
+        WAIT,
+        WORK,
+        START
+    }
+}

@@ -1,0 +1,8 @@
+namespace RiskMan.DataClass.Models
+{
+    public enum StatusEnum
+    {
+        WAIT,
+        WORK
+    }
+}

@@ -1,0 +1,420 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using RiskMan.DataClass;
+using Trans2QuikAPI_7;
+
+namespace RiskMan.Providers.QuikIO
+{
+    public class QuikTerminal_7 : AbstractEventHandlers
+    {
+        public bool IsConnected;
+
+        public string Key = "";
+
+        private int error;
+
+        private StringBuilder msg = new StringBuilder(256);
+
+        public string Path = "";
+
+        private string acc;
+
+        private int len;
+
+        private Data data;
+
+        public QuikTerminal_7(string key, Data data)
+        {
+            Key = key;
+            IsConnected = false;
+            this.data = data;
+        }
+
+        public void MMMarket(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string transaction = "TRANS_ID=" + 90009 +
+                                        "; ACCOUNT=" + account +
+                                        "; CLIENT_CODE=" + clientcode +
+                                        "; SECCODE=" + seccode +
+                                        "; CLASSCODE=" + classcode +
+                                        "; ACTION=NEW_ORDER; OPERATION=" + type +
+                                        "; PRICE=" + 0 +
+                                        "; QUANTITY=" + lot +
+                                        ";TYPE=M";
+
+                Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+            }
+        }
+        public int MMMarketID(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len= len + 1;
+                string transaction = "TRANS_ID=" + len +
+                                        "; ACCOUNT=" + account +
+                                        "; CLIENT_CODE=" + clientcode +
+                                        "; SECCODE=" + seccode +
+                                        "; CLASSCODE=" + classcode+
+                                        "; ACTION=NEW_ORDER; OPERATION=" + type +
+                                        "; PRICE=" + 0 +
+                                        "; QUANTITY=" + lot +
+                                        ";TYPE=M";
+
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public void Connect(string path)
+        {
+            Path = path;
+            var rnd = new Random();
+            len = rnd.Next(10000, 999999);
+            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) !=
+                Trans2Quik.Result.SUCCESS ||
+                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) !=
+                Trans2Quik.Result.SUCCESS)
+                IsConnected = false;
+            else
+            {
+                var err = false;
+                var result = Trans2Quik.Result.SUCCESS;
+                try
+                {
+                    result = Trans2Quik.CONNECT(path, out error, msg, msg.Capacity);
+                    OnChangedStatus(msg.ToString(), Key, true, result);
+                }
+                catch (Exception)
+                {
+                    err = true;
+                }
+                if (err) return;
+                switch (result)
+                {
+                    case Trans2Quik.Result.SUCCESS:
+                    case Trans2Quik.Result.ALREADY_CONNECTED_TO_QUIK:
+                        IsConnected = true;
+                        break;
+                    default:
+                        IsConnected = false;
+                        break;
+                }
+            }
+        }
+
+        private void StatusCallback(Trans2Quik.Result evnt, int err, string m)
+        {
+            try
+            {
+                OnChangedStatus(m, Key, true, evnt);
+                switch (evnt)
+                {
+                    case Trans2Quik.Result.QUIK_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.DLL_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.QUIK_CONNECTED:
+                        IsConnected = true;
+                        break;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
+        {
+            if ((order_id <= 0) && (tid != 500))
+            {
+                var li = new List<DataClass.Models.Quik.StopOrderModel>();
+                for (int i = 0; i < data.StopLossOrderList.Count; i++)
+                {
+                    if (data.StopLossOrderList[i].TID != tid)
+                        li.Add(data.StopLossOrderList[i]);
+                }
+                data.StopLossOrderList = li;
+            }
+            foreach (var t in data.StopLossOrderList)
+            {
+                if (t.TID == tid)
+                {
+                    acc = t.ClientCode.ToString();
+                }
+            }
+            OnTransStatus(r, tid, order_id, msg);
+            OnTransStatusAcc(r, tid, order_id, msg, acc);
+            Config.cfg.SetLog(msg, GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+            switch (r)
+            {
+                case Trans2Quik.Result.SUCCESS:
+                    {
+                        IsConnected = true;
+                        break;
+                    }
+
+                case Trans2Quik.Result.DLL_NOT_CONNECTED:
+                    {
+                        IsConnected = false;
+                        break;
+                    }
+
+                case Trans2Quik.Result.QUIK_NOT_CONNECTED:
+                    {
+                        IsConnected = false;
+                        break;
+                    }
+            }
+        }
+
+        public void Disconnect()
+        {
+            try
+            {
+                Trans2Quik.DISCONNECT(out error, msg, msg.Capacity);
+                IsConnected = false;
+            }
+            catch (Exception)
+            { }
+        }
+
+        public int SendStopOrder(char operation, double stopprice, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION={0}; " +
+                                                                                         "ACCOUNT={1}; " +
+                                                                                         "TRANS_ID={2}; " +
+                                                                                         "CLASSCODE={3}; " +
+                                                                                         "SECCODE={4}; " +
+                                                                                         "OPERATION={5}; " +
+                                                                                         "QUANTITY={6}; " +
+                                                                                         "CLIENT_CODE={7}; " +
+                                                                                         "STOPPRICE={8}; " +
+                                                                                         "PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public int SendTakeProfit(char op, double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                                                                                         "TRANS_ID               ={0};" +
+                                                                                         "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
+                                                                                         "STOPPRICE              ={1};" +
+                                                                                         "CLIENT_CODE            ={2};" +
+                                                                                         "OPERATION              ={3};" +
+                                                                                         "SECCODE                ={4};" +
+                                                                                         "CLASSCODE              ={5};" +
+                                                                                         "ACCOUNT                ={6};" +
+                                                                                         "QUANTITY               ={7};" +
+                                                                                         "OFFSET                 ={8};" +
+                                                                                         "OFFSET_UNITS={9};" +
+                                                                                         "SPREAD={10};" +
+                                                                                         "SPREAD_UNITS={11};",
+                                                                                                 len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                                                                                         "TRANS_ID          ={0};" +
+                                                                                         "CLASSCODE         ={1};" +
+                                                                                         "SECCODE           ={2};" +
+                                                                                         "ACCOUNT           ={3};" +
+                                                                                         "CLIENT_CODE       ={4};" +
+                                                                                         "OPERATION         ={5};" +
+                                                                                         "QUANTITY          ={6};" +
+                                                                                         "PRICE             ={7};" +
+                                                                                         "STOPPRICE         ={8};" +
+                                                                                         "STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;" +
+                                                                                         "OFFSET            ={9};" +
+                                                                                         "OFFSET_UNITS      ={10};" +
+                                                                                         "SPREAD            ={11};" +
+                                                                                         "SPREAD_UNITS      ={12};" +
+                                                                                         "MARKET_TAKE_PROFIT={13};" +
+                                                                                         "STOPPRICE2        ={14};" +
+                                                                                         "MARKET_STOP_LIMIT ={15};",
+                                                                                                        len, classcode, seccode, account, clientcode, op, lot, price, stopprice, offset, units, spread, units, byMarket, stopprice2, byMarket), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACCOUNT={0}; " +
+                                                                            "CLIENT_CODE={1}; " +
+                                                                            "TYPE=L; " +
+                                                                            "TRANS_ID={2}; " +
+                                                                            "CLASSCODE={3}; " +
+                                                                            "SECCODE={4}; " +
+                                                                            "ACTION=NEW_ORDER; " +
+                                                                            "OPERATION={5}; " +
+                                                                            "PRICE={6}; " +
+                                                                            "QUANTITY={7};",
+                                                                             account, clientcode, len, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string strCancel = "ACTION=KILL_STOP_ORDER; " +
+                                    "CLASSCODE={0}; " +
+                                    "SECCODE={1}; " +
+                                    "STOP_ORDER_KEY={2}; " +
+                                    "TRANS_ID=500; " +
+                                    "ACCOUNT={3}; " +
+                                    "CLIENT_CODE={4};";
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(String.Format(strCancel, classCode, secCode, number, account, clientcode), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return null;
+                if (msg.Length != 0)
+                    return msg.ToString();
+                else
+                    return result + ", " + error;
+            }
+            else
+                return "No Connection";
+        }
+
+        public string CancelOrder(long number, string secCode, string classCode)
+        {
+            if (IsConnected)
+            {
+                string strCancel = "CLASSCODE={0}; " +
+                                    "SECCODE={1}; " +
+                                    "TRANS_ID=5; " +
+                                    "ACTION=KILL_ORDER; " +
+                                    "ORDER_KEY={2};";
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(String.Format(strCancel,classCode,secCode, number), out error, msg, msg.Capacity);
+               if (result == Trans2Quik.Result.SUCCESS)
+                    return null;
+                if (msg.Length != 0)
+                    return msg.ToString();
+                else
+                    return result + ", " + error;
+            }
+            else
+                return "No Connection";
+        }
+
+        public void Market(char type, double price, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string transaction = "TRANS_ID=" + 90009 +
+                                        "; ACCOUNT=" + account +
+                                        "; CLIENT_CODE=" + clientcode +
+                                        "; SECCODE=" + seccode +
+                                        "; CLASSCODE=" + classcode +
+                                        "; ACTION=NEW_ORDER; OPERATION=" + type +
+                                        "; PRICE=" + price +
+                                        "; QUANTITY=" + lot +
+                                        ";TYPE=L";
+
+                Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+            }
+        }
+
+        public int SendLinkedOrder(string account, string classcode, string seccode, char op, int lot, string clientcode, double stop_price, double price, double linked_price)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    "ACTION=NEW_STOP_ORDER; " +
+                    "STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
+                    "ACCOUNT= " + account + "; " +
+                    "TRANS_ID=" + len + "; " +
+                    "CLASSCODE=" + classcode + "; " +
+                    "SECCODE=" + seccode + "; " +
+                    "OPERATION=" + op + "; " +
+                    "QUANTITY=" + lot + "; " +
+                    "CLIENT_CODE=" + clientcode + "; " +
+                    "STOPPRICE=" + stop_price + "; " +
+                    "PRICE=" + price + "; " +
+                    "LINKED_ORDER_PRICE=" + linked_price + "; " +
+                    "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", out error, msg, msg.Capacity
+                                                                                             );
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len +
+                                                              ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
+                                                              "; MODE=0; FIRST_ORDER_NUMBER=" + number +
+                                                              "; FIRST_ORDER_NEW_PRICE=" + price +
+                                                              "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";"
+                                                                                             , out error, msg, msg.Capacity
+                                                             );
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+
+        public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode,
+                                   double stopprice, double price, double lot)
+        {
+            if (IsConnected)
+            {
+                len = len + 1;
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
+                    "ACCOUNT= " + account + ";" +
+                    "QUANTITY=" + lot + ";" +
+                    "TRANS_ID=" + len + ";" +
+                    "CLASSCODE=" + classcode + ";" +
+                    "SECCODE=" + seccode + ";" +
+                    "STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";" +
+                    "STOPPRICE_SECCODE=" + stoppriceseccode + ";" +
+                    "STOPPRICE_CONDITION=<=;OPERATION=B;" +
+                    "CLIENT_CODE=" + clientcode + ";" +
+                    "STOPPRICE=" + stopprice + ";" +
+                    "PRICE=" + price + ";" +
+                    "", out error, msg, msg.Capacity
+                );
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+    }
+}

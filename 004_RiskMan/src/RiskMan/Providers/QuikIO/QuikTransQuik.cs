@@ -1,0 +1,394 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using Trans2QuikAPI_0;
+
+namespace RiskMan.Providers.QuikIO
+{
+    public class QuikTerminal_0 : AbstractEventHandlers
+    {
+        StringBuilder msg = new StringBuilder(256);
+        string acc;
+        public bool IsConnected;
+        public string Key = "";
+        public string Path = ""; 
+        int error;
+        int len;
+        RiskMan.DataClass.Data data;
+
+        public QuikTerminal_0(string key, RiskMan.DataClass.Data data)
+        {
+            Key = key;
+            IsConnected = false;
+            this.data = data;
+        }
+
+        public void Connect(string path)
+        {
+            Path = path;
+            Random rnd = new Random();
+            len = rnd.Next(10000, 999999);
+			Trans2QuikAPI_0.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback = this.StatusCallback;
+			Trans2QuikAPI_0.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback = this.TransactionReplyCallback;
+			
+            if (Trans2QuikAPI_0.Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback, out error, msg, msg.Capacity) != Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS ||
+                Trans2QuikAPI_0.Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback, out error, msg, msg.Capacity) != Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+            {
+                IsConnected = false;
+                return;
+            }
+
+            bool fail = false;
+            Trans2QuikAPI_0.Trans2Quik.Result result = Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS;
+            try
+            {
+                result = Trans2QuikAPI_0.Trans2Quik.CONNECT(path, out error, msg, msg.Capacity);
+                OnChangedStatus(msg.ToString(), Key, true, result);
+            }
+            catch (Exception)
+            {
+                fail = true;
+            }
+
+            if (fail)
+            {
+                return; 
+            }
+
+            switch (result)
+            {
+                case Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS:
+                case Trans2QuikAPI_0.Trans2Quik.Result.ALREADY_CONNECTED_TO_QUIK:
+                    IsConnected = true;
+                    break;
+                default: IsConnected = false;
+                    break;
+            } 
+        }
+
+        private void StatusCallback(Trans2QuikAPI_0.Trans2Quik.Result evnt, int err, string msg)
+        {
+			try
+			{
+				OnChangedStatus(msg, Key, true, evnt);
+				switch (evnt)
+				{
+					case Trans2QuikAPI_0.Trans2Quik.Result.QUIK_DISCONNECTED: IsConnected = false;
+						break;
+					case Trans2QuikAPI_0.Trans2Quik.Result.DLL_DISCONNECTED: IsConnected = false;
+						break;
+					case Trans2QuikAPI_0.Trans2Quik.Result.QUIK_CONNECTED: IsConnected = true;
+						break;
+				}
+			}
+			catch (Exception ){}
+        }
+
+        private void TransactionReplyCallback(Trans2QuikAPI_0.Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
+        {
+            if(order_id <= 0 && tid!=500)
+            {
+                List<DataClass.Models.Quik.StopOrderModel> newlist = new List<DataClass.Models.Quik.StopOrderModel>();
+                for (int j = 0; j < data.StopLossOrderList.Count; j++)
+			    {
+                    if (data.StopLossOrderList[j].TID != tid)
+                    {
+                        newlist.Add(data.StopLossOrderList[j]);
+                    }
+			    }
+                data.StopLossOrderList =newlist;
+            }
+            foreach (var item in data.StopLossOrderList)
+            {
+                if (item.TID == tid)
+                {
+                    acc = item.ClientCode.ToString();
+                }
+            }
+            foreach (var item in data.RMItems)
+            {
+                if(item.ID==tid)
+                {
+                    acc = item.ClientCode.ToString();
+                }
+            }
+			OnTransStatus(r, tid, order_id, msg);
+            OnTransStatusAcc(r, tid, order_id, msg, acc);
+			Config.cfg.SetLog(msg, this.GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+            switch (r)
+            {
+                case Trans2Quik.Result.SUCCESS: IsConnected = true;
+                    break;
+                case Trans2Quik.Result.QUIK_NOT_CONNECTED:
+                case Trans2Quik.Result.DLL_NOT_CONNECTED: IsConnected = false;
+                    break;
+                case Trans2Quik.Result.FAILED:
+                    break;
+                default:
+                    break;
+            }  
+        }
+ 
+        public void Disconnect()
+        {
+            try
+            {
+                Trans2QuikAPI_0.Trans2Quik.DISCONNECT(out error, this.msg, this.msg.Capacity);
+                IsConnected = false;
+            }
+            catch (Exception){}
+        }
+
+        public int SendStopOrder(char operation, double stopprice, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len ++;
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    String.Format(
+                    "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; " +
+                    "CLASSCODE={3}; SECCODE={4}; OPERATION={5}; " +
+                    "QUANTITY={6}; CLIENT_CODE={7}; " +
+                    "STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price),
+                    out this.error, this.msg, this.msg.Capacity);
+                
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return len;
+                
+                } 
+            return len;
+        }
+
+        public int SendTakeProfit(char op,double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    string.Format(
+                    "ACTION=NEW_STOP_ORDER;" + 
+                    "TRANS_ID               ={0};" +
+                    "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
+                    "STOPPRICE              ={1};" +
+                    "CLIENT_CODE            ={2};" +
+                    "OPERATION              ={3};" +
+                    "SECCODE                ={4};" +
+                    "CLASSCODE              ={5};" +
+                    "ACCOUNT                ={6};" +
+                    "QUANTITY               ={7};" +
+                    "OFFSET                 ={8};" +
+                    "OFFSET_UNITS={9};" +
+                    "SPREAD={10};" +
+                    "SPREAD_UNITS={11};", 
+                    len,stopprice, clientcode, op,seccode,classcode,account,lot,offset, units, spread, units),
+                    out this.error, this.msg, this.msg.Capacity);
+                
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return len;
+                
+                }
+            return len;
+        }
+
+        public int SendStopAndTake(char op, string classcode, string seccode,string account, string clientcode,int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                                            string.Format(
+"ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};" +
+"CLASSCODE         ={1};" +
+"SECCODE           ={2};" +
+"ACCOUNT           ={3};" +
+"CLIENT_CODE       ={4};" +
+"OPERATION         ={5};" +
+"QUANTITY          ={6};" +
+"PRICE             ={7};" +
+"STOPPRICE         ={8};" +
+"STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;" +
+"OFFSET            ={9};" +
+"OFFSET_UNITS      ={10};" +
+"SPREAD            ={11};" +
+"SPREAD_UNITS      ={12};" +
+"MARKET_TAKE_PROFIT={13};" +
+"STOPPRICE2        ={14};" +
+"MARKET_STOP_LIMIT ={15};", len,classcode,seccode,account,clientcode,op,lot,price,stopprice,offset,units,spread,units,byMarket,stopprice2,byMarket),
+                    out this.error, this.msg, this.msg.Capacity);
+
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return len;
+                
+                }
+            return len;
+        }
+
+        public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len ++;
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    String.Format(
+                    "ACCOUNT={0}; CLIENT_CODE={1}; " + 
+                    "TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; " +
+                    "ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",account, clientcode, len,classCode, secCode, operation, price,lot),
+                    out this.error, this.msg, this.msg.Capacity);
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return len;
+                
+                }
+            return len;
+        }
+
+
+        public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
+        {
+            if(IsConnected)
+            {
+                string format = "ACTION=KILL_STOP_ORDER; CLASSCODE={0}; " +
+                                "SECCODE={1}; STOP_ORDER_KEY={2}; TRANS_ID=500; ACCOUNT={3}; CLIENT_CODE={4};";
+
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    String.Format(format, classCode, secCode, number, account, clientcode),
+                    out this.error, this.msg, this.msg.Capacity);
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return null;
+                else
+                    if (msg.Length <= 0)
+                        return (r.ToString() + ", " + error.ToString());
+                    else
+                        return msg.ToString();
+            } else
+            return "No Connection";
+        }
+
+        public string CancelOrder(long number, string secCode, string classCode)
+        {
+            if (IsConnected)
+            {
+                string format = "CLASSCODE={0}; SECCODE={1}; TRANS_ID=5; ACTION=KILL_ORDER; ORDER_KEY={2};";
+
+                Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    String.Format(format, classCode, secCode, number),
+                    out this.error, this.msg, this.msg.Capacity);
+                if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+                    return null;
+                else
+                    if (msg.Length <= 0)
+                        return (r.ToString() + ", " + error.ToString());
+                    else
+                        return msg.ToString();
+            } else
+            return "No Connection";
+        }
+
+
+        public void Market(char type, double price, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string str = "TRANS_ID=90009; ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; SECCODE="+seccode+"; CLASSCODE="+classcode+"; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+
+                Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,
+                out this.error, this.msg, this.msg.Capacity);
+            }
+
+        }
+
+		public int MMMarketID(char type, string classcode, string seccode, int lot, string account, string clientcode)
+		{
+			if (IsConnected)
+			{
+				len++;
+				string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,
+					out this.error, this.msg, this.msg.Capacity);
+				if (r == Trans2Quik.Result.SUCCESS)
+					return len;
+			}
+			return len;
+		}
+
+		public void MMMarket(char type, string classcode, string seccode, int lot, string account, string clientcode)
+		{
+			if (IsConnected)
+			{
+				len++;
+				string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+				Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,out this.error, this.msg, this.msg.Capacity);
+			}
+		}
+
+		public int SendLinkedOrder(string account, string classcode, string seccode, char op, int lot, string clientcode, double stop_price, double price, double linked_price)
+		{
+			if (IsConnected)
+			{
+				len++;
+				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+					string.Format(
+"ACTION=NEW_STOP_ORDER; " +
+"STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
+"ACCOUNT= {0}; " +
+"TRANS_ID={1}; " +
+"CLASSCODE={2}; " +
+"SECCODE={3}; " +
+"OPERATION={4}; " +
+"QUANTITY={5}; " +
+"CLIENT_CODE={6}; " +
+"STOPPRICE={7}; " +
+"PRICE={8}; " +
+"LINKED_ORDER_PRICE={9}; " +
+"KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",
+	account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price), out error, msg, msg.Capacity);
+				if (r == Trans2Quik.Result.SUCCESS)
+					return len;
+			}
+			return len;
+		}
+
+		internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
+		{
+			if (IsConnected)
+			{
+				len++;
+
+				Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+					@"ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode
+					+ "; MODE=1; FIRST_ORDER_NUMBER=" + number
+					+ "; FIRST_ORDER_NEW_PRICE=" + price
+					+ "; FIRST_ORDER_NEW_QUANTITY=" + lot
+					+ ";",
+					out this.error, this.msg, this.msg.Capacity);
+
+				if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
+					return len;
+			}
+			return len;
+		}
+
+		public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
+		{
+			if (IsConnected)
+			{
+				len++;
+				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
+					"ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
+"ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + len +
+";CLASSCODE=" + classcode +
+";SECCODE=" + seccode +
+";STOPPRICE_CLASSCODE=" + stoppriceclasscode +
+";STOPPRICE_SECCODE=" + stoppriceseccode +
+";STOPPRICE_CONDITION=<=;" +
+"OPERATION=B;" +
+"CLIENT_CODE=" + clientcode +
+";STOPPRICE=" + stopprice +
+";PRICE=" + price
+ + ";", out error, msg, msg.Capacity);
+				if (r == Trans2Quik.Result.SUCCESS)
+					return len;
+			}
+			return len;
+		}
+    }
+}

@@ -1,0 +1,339 @@
+using System;
+using System.Text;
+using RiskMan.Config;
+using RiskMan.DataClass;
+using RiskMan.DataClass.Models.Quik;
+using RiskMan.Providers.QuikIO;
+
+using Trans2QuikAPI_9;
+
+namespace RiskMan.Providers.QuikIO
+{
+    using System.Collections.Generic;
+
+    public class QuikTerminal_9 : AbstractEventHandlers
+    {
+        public bool IsConnected;
+        private int error;
+        private string acc;
+        private StringBuilder msg = new StringBuilder(256);
+        public string Key = "";
+        public string Path = "";
+
+        private int len;
+
+        private Data data;
+
+        public QuikTerminal_9(string key, Data data)
+        {
+            this.Key = key;
+            IsConnected = false;
+
+            this.data = data;
+        }
+
+        public void MMMarket(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
+            }
+        }
+
+        public int MMMarketID(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                Trans2Quik.Result EIdentity = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
+                if (EIdentity == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+
+        public void Connect(string path)
+        {
+            Path = path;
+
+            this.len = new Random().Next(10000, 999999);
+
+            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
+                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+            {
+                IsConnected = false;
+                return;
+            }
+
+            bool flag1 = false;
+            Trans2Quik.Result result = Trans2Quik.Result.SUCCESS;
+            try
+            {
+                result = Trans2Quik.CONNECT(path, out error, msg, msg.Capacity);
+                OnChangedStatus(msg.ToString(), Key, true, result);
+            }
+            catch (Exception)
+            {
+                flag1 = true;
+            }
+            if (flag1) return;
+
+            switch (result)
+            {
+                case Trans2Quik.Result.SUCCESS:
+                case Trans2Quik.Result.ALREADY_CONNECTED_TO_QUIK:
+                    IsConnected = true;
+                    break;
+                default:
+                    IsConnected = false;
+                    break;
+            }
+        }
+
+        private void StatusCallback(Trans2Quik.Result nConnectionEvent, int nExtendedErrorCode, string lpstrInfoMessage)
+        {
+            try
+            {
+                OnChangedStatus(lpstrInfoMessage, Key, true, nConnectionEvent);
+                switch (nConnectionEvent)
+                {
+                    case Trans2Quik.Result.QUIK_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.DLL_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.QUIK_CONNECTED:
+                        IsConnected = true;
+                        break;
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private void TransactionReplyCallback(Trans2Quik.Result procedureResult, int extendedErrorCode, int replyCode, int transactionIdentifier, double orderNumber, string replyMessage)
+        {
+            if (orderNumber <= 0.0 && transactionIdentifier != 500)
+            {
+                List<StopOrderModel> neworder = new List<StopOrderModel>();
+                for (int g = 0; g < data.StopLossOrderList.Count; g++)
+                {
+                    if (data.StopLossOrderList[g].TID != transactionIdentifier)
+                    {
+                        neworder.Add(data.StopLossOrderList[g]);
+                    }
+                }
+                data.StopLossOrderList = neworder;
+            }
+            foreach (StopOrderModel SOfMd in data.StopLossOrderList)
+            {
+                if (SOfMd.TID == transactionIdentifier)
+                {
+                    acc = SOfMd.ClientCode.ToString();
+                }
+            }
+            OnTransStatus(procedureResult, transactionIdentifier, orderNumber, replyMessage);
+            OnTransStatusAcc(procedureResult, transactionIdentifier, orderNumber, replyMessage, acc);
+            cfg.SetLog(replyMessage, GetType(), System.Reflection.MethodInfo.GetCurrentMethod());
+            switch (procedureResult)
+            {
+                case Trans2Quik.Result.SUCCESS:
+                    IsConnected = true;
+                    break;
+                case Trans2Quik.Result.QUIK_NOT_CONNECTED:
+                case Trans2Quik.Result.DLL_NOT_CONNECTED:
+                    IsConnected = false;
+                    break;
+            }
+        }
+
+        public void Disconnect()
+        {
+            try
+            {
+                Trans2Quik.DISCONNECT(out error, msg, msg.Capacity);
+                IsConnected = false;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public int SendStopOrder(char operation, double stopprice, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = string.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, this.len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out this.error, this.msg, this.msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return this.len;
+                }
+            }
+            return this.len;
+        }
+
+        public int SendTakeProfit(char op,double stopprice,string clientcode,string seccode,string classcode,string account,int lot,double offset,double spread,string units)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = string.Format("ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+
+        public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
+        {
+
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = string.Format("ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};CLASSCODE         ={1};SECCODE           ={2};ACCOUNT           ={3};CLIENT_CODE       ={4};OPERATION         ={5};QUANTITY          ={6};PRICE             ={7};STOPPRICE         ={8};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={9};OFFSET_UNITS      ={10};SPREAD            ={11};SPREAD_UNITS      ={12};MARKET_TAKE_PROFIT={13};STOPPRICE2        ={14};MARKET_STOP_LIMIT ={15};", len, classcode, seccode, account, clientcode, op,lot,price,stopprice, offset, units, spread, units, byMarket,stopprice2,byMarket);
+                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+        
+        public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = string.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", new object[]
+		{
+			account,
+			clientcode,
+			this.len,
+			classCode,
+			secCode,
+			operation,
+			price,
+			lot
+		});
+          
+                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out this.error, this.msg, this.msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return this.len;
+                }
+            }
+            return this.len;
+        }
+
+        public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string command = "ACTION=KILL_STOP_ORDER; CLASSCODE={0}; SECCODE={1}; STOP_ORDER_KEY={2}; TRANS_ID=500; ACCOUNT={3}; CLIENT_CODE={4};";
+                Trans2Quik.Result ret = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(command, classCode, secCode, number, account, clientcode), out error, msg, msg.Capacity);
+                if (ret == Trans2Quik.Result.SUCCESS) return null;
+                if (msg.Length != 0)
+                    return msg.ToString();
+                return ret + ", " + error.ToString();
+            }
+            else
+                return "No Connection";
+        }
+
+        public string CancelOrder(long number, string secCode, string classCode)
+        {
+            if (IsConnected)
+            {
+                string command = "CLASSCODE={0}; SECCODE={1}; TRANS_ID=5; ACTION=KILL_ORDER; ORDER_KEY={2};";
+                Trans2Quik.Result procedureResult = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(command, classCode, secCode, number), out error, msg, msg.Capacity);
+                if (procedureResult == Trans2Quik.Result.SUCCESS) return null;
+                if (msg.Length != 0)
+                    return msg.ToString();
+                return procedureResult + ", " + error.ToString();
+            }
+            else
+                return "No Connection";
+        }
+
+        public void Market(char type, double price, string classcode,
+                     string seccode,
+                                           int lot, 
+                                            string account, 
+                                             string clientcode)
+        {
+            if (IsConnected)
+            {
+                string order =
+                    "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot +";TYPE=L";
+                Trans2Quik.SEND_ASYNC_TRANSACTION(order, out error, msg, msg.Capacity);
+            }
+        }
+
+        public int SendLinkedOrder(string account, string classcode, string seccode, char op,int lot, string clientcode, double stop_price,
+            double price, double linked_price)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode,stop_price,price,linked_price);
+                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+
+        internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                string struct1 = "ACTION=MOVE_ORDERS;TRANS_ID=" +  len +  ";CLASSCODE="  + classcode +  "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" +number + "; FIRST_ORDER_NEW_PRICE=" +price + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
+
+               Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+
+        public int SendSOWithOtherEmitent(string classcode,
+                                          string seccode,
+                                          string stoppriceclasscode,
+                                          string stoppriceseccode,
+                                          string account,
+                                          string clientcode,
+                                          double stopprice,
+                                          double price, double lot)
+        {
+            if (IsConnected)
+            {
+                this.len++;
+                 string struct1 = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "  +account +  ";QUANTITY=" + lot + ";TRANS_ID=" + len +  ";CLASSCODE=" + classcode +  ";SECCODE="+seccode  +  ";STOPPRICE_CLASSCODE="  +stoppriceclasscode +  ";STOPPRICE_SECCODE=" +stoppriceseccode +  ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" +clientcode +  ";STOPPRICE=" +stopprice +  ";PRICE=" +price +  ";";
+
+                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
+                if (struct2 == Trans2Quik.Result.SUCCESS)
+                {
+                    return len;
+                }
+            }
+            return len;
+        }
+    }
+}

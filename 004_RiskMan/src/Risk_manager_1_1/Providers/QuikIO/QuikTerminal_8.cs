@@ -1,0 +1,310 @@
+using System;
+using System.Collections.Generic;
+using System.Text;
+using System.IO;
+using Trans2QuikAPI_8;
+using NLog;
+using RiskMan.Config;
+using RiskMan.DataClass.Models.Quik;
+using RiskMan.DataClass;
+namespace RiskMan.Providers.QuikIO
+{
+    public class QuikTerminal_8:AbstractEventHandlers
+    {
+        public bool IsConnected;
+        StringBuilder msg = new StringBuilder(256);
+        int error;
+        public string Key="";
+        string acc;
+        Data data;
+        public string Path ="";
+        public QuikTerminal_8(string key, Data data)
+        {
+            Key = key;
+            IsConnected = false;
+            this.data = data;
+        }
+        public void MMMarket(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string transaction_str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
+            }
+        }
+        int len;
+        public int MMMarketID(char type, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len++;
+                string transaction_str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                Trans2Quik.Result res=Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
+                if(res==Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public void Connect(String path)
+        {
+            Path = path;
+            Random r = new Random();
+            len = r.Next(10000, 999999);
+            if ((Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+                || (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS))
+            {
+                IsConnected = false;
+                return;
+            }
+            bool isErr = false;
+            Trans2Quik.Result res = Trans2Quik.Result.SUCCESS;
+            try
+            {
+                res = Trans2Quik.CONNECT(path, out error, msg, msg.Capacity);
+                OnChangedStatus(msg.ToString(), Key, true, res);
+            }
+            catch (Exception ex)
+            {
+                isErr = true;
+            }
+            if (isErr)
+                return;
+            switch (res)
+            {
+                case Trans2Quik.Result.SUCCESS:
+                case Trans2Quik.Result.ALREADY_CONNECTED_TO_QUIK:
+                    IsConnected = true;
+                    break;
+                default:
+                    IsConnected = false;
+                    break;
+            }
+        }
+        void StatusCallback(Trans2Quik.Result evnt, int err, string m)
+        {
+            try
+            {
+                OnChangedStatus(m, Key, true,  evnt);
+                switch (evnt)
+                {
+                    case Trans2Quik.Result.QUIK_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.DLL_DISCONNECTED:
+                        IsConnected = false;
+                        break;
+                    case Trans2Quik.Result.QUIK_CONNECTED:
+                        IsConnected = true;
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
+        {
+            if (order_id <= 0 && tid != 500)
+            {
+                List<StopOrderModel> ndat = new List<StopOrderModel>();
+                for (int i = 0; i < data.StopLossOrderList.Count; i++)
+                    if (data.StopLossOrderList[i].TID != tid)
+                    {
+                        ndat.Add(data.StopLossOrderList[i]);
+                    }
+                data.StopLossOrderList = ndat;
+            }
+            foreach (StopOrderModel ord in data.StopLossOrderList) 
+            {
+                if (ord.TID == tid) 
+                {
+                    acc = ord.ClientCode.ToString(); 
+                }
+            }
+            OnTransStatus(r, tid, order_id, msg);
+            OnTransStatusAcc(r, tid, order_id, msg, acc);
+            Config.cfg.SetLog(msg, this.GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+            switch (r)
+            {
+                case Trans2Quik.Result.SUCCESS:
+                    IsConnected = true;
+                    break;
+                case Trans2Quik.Result.DLL_NOT_CONNECTED:
+                    IsConnected = false;
+                    break;
+                case Trans2Quik.Result.QUIK_NOT_CONNECTED:
+                    IsConnected = false;
+                    break;
+                case Trans2Quik.Result.FAILED:
+                    break;
+            }
+        }
+
+        public void Disconnect()
+        {
+            try
+            {
+                Trans2Quik.DISCONNECT(out error, msg, msg.Capacity);
+                IsConnected = false;
+            }
+            catch (Exception ex)
+            {
+            }
+        }
+        public int SendStopOrder(char operation, double stopprice, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            //Запрос отправляется "Асинхронно" - выход из функции будет произведен без ожидания ответного сообщения об успехе/неудаче транзакции. 
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=" + "NEW_STOP_ORDER" + "; ACCOUNT=" + account + "; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; OPERATION=" + operation + "; QUANTITY=" + lot + "; CLIENT_CODE=" + clientcode + "; STOPPRICE=" + stopprice + "; PRICE=" + price + ";", out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public int SendTakeProfit(char op, double stopprice, string clientcode,string seccode, string classcode,string account, int lot,double offset,double spread,string units)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
+                           "TRANS_ID               ="+len+";" +
+                            "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
+                           "STOPPRICE              ="+stopprice+";" +
+                           "CLIENT_CODE            ="+clientcode+";" +
+                           "OPERATION              ="+op+";" +
+                           "SECCODE                ="+seccode+";" +
+                           "CLASSCODE              ="+classcode+";" +
+                           "ACCOUNT                ="+account+";" +
+                           "QUANTITY               ="+lot+";" +
+                           "OFFSET                 ="+offset+";" +
+                           "OFFSET_UNITS="+units+";" +
+                           "SPREAD="+spread+";" +
+                           "SPREAD_UNITS="+units+";"
+                           , out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
+                           "TRANS_ID          =" + len + ";" +
+                           "CLASSCODE         =" + classcode + ";" +
+                           "SECCODE           =" + seccode + ";" +
+                           "ACCOUNT           =" + account + ";" +
+                           "CLIENT_CODE       =" + clientcode + ";" +
+                           "OPERATION         =" + op + ";" +
+                           "QUANTITY          =" + lot + ";" +
+                           "PRICE             =" + price + ";" +
+                           "STOPPRICE         =" + stopprice + ";" +
+                           "STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;" +
+                           "OFFSET            =" + offset + ";" +
+                           "OFFSET_UNITS      =" + units + ";" +
+                           "SPREAD            =" + spread + ";" +
+                           "SPREAD_UNITS      =" + units + ";" +
+                           "MARKET_TAKE_PROFIT=" + byMarket + ";" +
+                           "STOPPRICE2        =" + stopprice2 + ";" +
+                           "MARKET_STOP_LIMIT =" + byMarket + ";"
+                           , out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; TYPE=L; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; ACTION=NEW_ORDER; OPERATION=" + operation + "; PRICE=" + price + "; QUANTITY=" + lot + ";"
+                    , out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
+        {
+            if (IsConnected)
+            {
+                string transaction_str = "ACTION=KILL_STOP_ORDER; CLASSCODE={0}; SECCODE={1}; STOP_ORDER_KEY={2}; TRANS_ID=500; ACCOUNT={3}; CLIENT_CODE={4};";
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction_str, classCode, secCode, number, account, clientcode), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return null;
+                else if (msg.Length != 0)
+                    return msg.ToString();
+                else
+                    return result + ", " + error;
+            }
+            return "No Connection";
+        }
+        public string CancelOrder(long number, string secCode, string classCode)
+        {
+            if (IsConnected)
+            {
+                string transaction_str = "CLASSCODE={0}; SECCODE={1}; TRANS_ID=5; ACTION=KILL_ORDER; ORDER_KEY={2};";
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction_str, classCode, secCode, number), out error, msg, msg.Capacity);
+                if (result == Trans2Quik.Result.SUCCESS)
+                    return null;
+                else if (msg.Length != 0)
+                    return msg.ToString();
+                else
+                    return result + ", " + error;
+            }
+            return "No Connection";
+        }
+        public void Market(char type, double price, string classcode, string seccode, int lot, string account, string clientcode)
+        {
+            //classcode,seccode-код класса инструмента и код инструмента
+            //lot-кол-во лотов
+            //account-код счета
+            //clientcode-код клиента для срочного рынка
+            if (IsConnected)
+            {
+                string transaction_str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
+            }
+        }
+        public int SendLinkedOrder(string account, string classcode, string seccode, char op, int lot, string clientcode, double stop_price, double price, double linked_price)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
+                    string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price) ,out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
+                    "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+        public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode,string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
+        {
+            if (IsConnected)
+            {
+                len++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "+account+";QUANTITY="+lot+";TRANS_ID="+len+";CLASSCODE="+classcode+";SECCODE="+seccode+";STOPPRICE_CLASSCODE="+stoppriceclasscode+";STOPPRICE_SECCODE="+stoppriceseccode+";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE="+clientcode+";STOPPRICE="+stopprice+";PRICE="+price+";", out error, msg, msg.Capacity);
+                if (res == Trans2Quik.Result.SUCCESS)
+                    return len;
+            }
+            return len;
+        }
+    }
+}

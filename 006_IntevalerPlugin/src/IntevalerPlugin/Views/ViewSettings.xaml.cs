@@ -1,0 +1,149 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Collections.Generic;
+using System.Linq;
+
+using IntervalerPlugin.Model;
+
+using RiskMan.DataClass.Models;
+using RiskMan;
+using TheControllerRisk.Settings;
+
+namespace IntervalerPlugin
+{
+    public partial class ViewSettings : Window
+    {
+        public TableItem tableItem;
+        private MainWindow _main;
+        private RiskMan.DataClass.Data data;
+
+        public ViewSettings(Model.TableItem tableItem, MainWindow _main)
+        {
+            InitializeComponent();
+            this.tableItem = tableItem;
+            this._main = _main;
+            data = _main._dataProvider;
+            Update();
+        }
+
+        private void Update()
+        {
+            List<Trade> _tr = data.GetTradeList();
+            ComboBox_ClientCode.ItemsSource = _tr.Select(a => a.ClientCode);
+            List<string> _st = data.GetSeccodeList();
+            ComboBox_Seccode.ItemsSource = _st;
+
+            int i = 0;
+            foreach (Trade a in _tr)
+            {
+                if (a.ClientCode == tableItem.ClientCode) ComboBox_ClientCode.SelectedIndex = i;
+                i++;
+            }
+
+            i = 0;
+            foreach (string a in _st)
+            {
+                if (a == tableItem.Seccode) ComboBox_Seccode.SelectedIndex = i;
+                i++;
+            }
+
+
+            TextBox_sHH.Text = tableItem.StartTime.Hour.ToString();
+            TextBox_sMM.Text = tableItem.StartTime.Minute.ToString();
+
+            TextBox_eHH.Text = tableItem.EndTime.Hour.ToString();
+            TextBox_eMM.Text = tableItem.EndTime.Minute.ToString();
+
+ 
+            TextBox_Interval.Text = tableItem.Interval.ToString();
+
+            i = 0;
+            List<string> _st2 = new List<string>() { Config.MODE_0, Config.MODE_1, Config.MODE_2 };
+            ComboBox_Metod.ItemsSource = _st2;
+
+            foreach (var a in ComboBox_Metod.Items)
+            {
+                if (a.ToString() == tableItem.Mode) ComboBox_Metod.SelectedIndex = i;
+                i++;
+            }
+
+            TextBox_Volume.Text = tableItem.Volume.ToString();
+
+        }
+
+        private void Button_Cancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.tableItem = null;
+            this.Close();
+        }
+
+        private void Button_Accept_Click(object sender, RoutedEventArgs e)
+        {
+            // проверки выбран ли ComboBox
+            if (ComboBox_ClientCode.SelectedIndex >= 0)
+            {
+                tableItem.ClientCode = ComboBox_ClientCode.SelectedValue.ToString();
+                foreach (Trade a in data.GetTradeList())
+                {
+                    if (tableItem.ClientCode == a.ClientCode) tableItem.Account = a.Account;
+                }
+            }
+            else
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите корректный счет", "Ошибка ввода данных");
+                return;
+            }
+
+            if (ComboBox_Seccode.SelectedIndex >= 0)
+            {
+                tableItem.Seccode = ComboBox_Seccode.SelectedValue.ToString();
+            }
+            else
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите инструмент", "Ошибка ввода данных");
+                return;
+            }
+
+            if (TextBox_sHH.Text.Trim() != "" && TextBox_sMM.Text.Trim() != "")
+            {
+                tableItem.StartTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day,
+                    Convert.ToInt32(TextBox_sHH.Text), Convert.ToInt32(TextBox_sMM.Text), 0);
+            }
+            else
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите дату корректно", "Ошибка ввода данных");
+                return;
+            }
+
+            if (TextBox_eHH.Text.Trim() != "" && TextBox_eMM.Text.Trim() != "")
+            {
+                tableItem.EndTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day,
+                    Convert.ToInt32(TextBox_eHH.Text), Convert.ToInt32(TextBox_eMM.Text), 0);
+            }
+            else
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите дату корректно", "Ошибка ввода данных");
+                return;
+            }
+
+            tableItem.Interval = Convert.ToInt32(TextBox_Interval.Text);
+
+
+
+            if (ComboBox_Metod.SelectedIndex >= 0)
+            {
+                tableItem.Mode = ComboBox_Metod.SelectedValue.ToString();
+            }
+            else
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите режим выставления заявок", "Ошибка ввода данных");
+                return;
+            }
+
+            tableItem.Volume = Convert.ToInt32(TextBox_Volume.Text);
+
+            this.Close();
+        }
+    }
+}
