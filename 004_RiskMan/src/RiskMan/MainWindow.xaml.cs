@@ -43,6 +43,8 @@ public partial class MainWindow : Window
     public static Logger Log;
     public static TimeSpan dd;
     TimeSpan TimeW;
+    public DateTime startNight { get { return WorkingTimeClass.StartNight; } }
+    public DateTime endNight { get { return WorkingTimeClass.EndNight; } }
 
 
     public ObservableCollection<DocumentContent> MyDocuments { get; private set; }
@@ -167,6 +169,9 @@ public partial class MainWindow : Window
         
 
         dockManager.Loaded += dockManager_Loaded;
+
+        foreach (IPlugin plugin in PluginLoader.Load(System.IO.Path.Combine(AppContext.BaseDirectory, "Plugins")))
+            plugin.Initialize(this);
 
         
 
@@ -732,7 +737,7 @@ public partial class MainWindow : Window
 
     private void MenuItem_Click_3(object sender, RoutedEventArgs e)
     {
-        Process.Start("http://feedback.example");
+        Process.Start(new ProcessStartInfo("http://feedback.example") { UseShellExecute = true });
     }
 
     private void MenuItem_CheckUpdate_Click(object sender, RoutedEventArgs e)
@@ -753,7 +758,7 @@ public partial class MainWindow : Window
     {
         string dirPath = Settings.Default.PathSaveSetting;
         if (System.IO.Directory.Exists(dirPath))
-            Process.Start("explorer", dirPath);
+            Process.Start(new ProcessStartInfo(dirPath) { UseShellExecute = true });
     }
     
     private void MenuMainSettingClick_OnClick(object sender, RoutedEventArgs e)

@@ -3,6 +3,7 @@ using System.Text;
 using System.Windows;
 using System.Collections.Generic;
 using RiskMan.DataClass.Models.Quik;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Providers.QuikIO
 {

@@ -9,6 +9,7 @@ using RiskMan.DataClass.Models.Quik;
 using RiskMan.DataClass.Models.RM;
 using RiskMan.Models;
 using RiskMan.Providers;
+using TheDoubleStop.Models;
 
 namespace RiskMan.DataClass {
   public class Data {
@@ -27,6 +28,10 @@ namespace RiskMan.DataClass {
     public ObservableCollection<MmvbComisClass> MmvbComisList = new ObservableCollection<MmvbComisClass>();
     public QuikItems T2QItems = new QuikItems();
     public ObservableCollection<StopListModel> StopList = new ObservableCollection<StopListModel>();
+    public ObservableCollection<LimitStockModel> LimitStockList = new ObservableCollection<LimitStockModel>();
+    public ObservableCollection<LimitMoneyAndDealsModel> LimitMoneyAndDealsList = new ObservableCollection<LimitMoneyAndDealsModel>();
+    public ObservableCollection<SettingsInvestor> RMInvestorItems = new ObservableCollection<SettingsInvestor>();
+    public List<StopOrderModel> StopOrderBlockingItems = new List<StopOrderModel>();
 
 
     public List<OrderModel> TakeOrderList = new List<OrderModel>();
@@ -431,6 +436,14 @@ namespace RiskMan.DataClass {
         }
       }
       return MarketPlace.NONE;
+    }
+    public string GetMarketPlace(string account, string clientcode) {
+      for (int i = 0; i < LimitebyAccount.Count; i++) {
+        if (LimitebyAccount[i].Account == account && LimitebyAccount[i].Company != null && LimitebyAccount[i].Company.StartsWith("SPBFUT")) {
+          return MarketPlace.FORTS.ToString();
+        }
+      }
+      return MarketPlace.MMVB.ToString();
     }
     public List<PositionModel> GetCount(RmItem rm) {
       List<PositionModel> res = new List<PositionModel>();

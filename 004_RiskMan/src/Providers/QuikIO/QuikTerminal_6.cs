@@ -122,7 +122,7 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (order_id <= 0 && tid!=500)
 			{
-				List<RiskMan.DataClass.Models.Quik.StopOrderModel> list = new List<RiskMan.DataClass.Models.Quik.StopOrderModel>();
+				List<TheDoubleStop.Models.StopOrderModel> list = new List<TheDoubleStop.Models.StopOrderModel>();
 				for (int i = 0; i < data.StopLossOrderList.Count; i++)
 				{
 					if (data.StopLossOrderList[i].TID != tid)
@@ -130,7 +130,7 @@ namespace RiskMan.Providers.QuikIO
 				}
 				data.StopLossOrderList = list;
 			}
-			foreach (RiskMan.DataClass.Models.Quik.StopOrderModel m in data.StopLossOrderList)
+			foreach (TheDoubleStop.Models.StopOrderModel m in data.StopLossOrderList)
 			{
 				if (m.TID == tid)
 				{

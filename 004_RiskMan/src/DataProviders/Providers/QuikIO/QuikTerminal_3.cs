@@ -6,6 +6,7 @@ namespace RiskMan.Providers.QuikIO
     using DataClass.Models.Quik;
     using System.Text;
     using Trans2QuikAPI_3;
+    using TheDoubleStop.Models;
 
     public class QuikTerminal_3 : AbstractEventHandlers
     {

@@ -7,6 +7,7 @@ using AvalonDock;
 using RiskMan.DataClass.Models;
 using Microsoft.Win32;
 using System.Windows.Threading;
+using Settings = TheControllerRisk.Settings;
 
 namespace RiskMan.Views.LimitMoneyAndDeals
 {

@@ -295,15 +295,15 @@ namespace RiskMan.DataClass.Models
                     }
                 }
 
-                for (int i = 0; i < _data.MMVBComisList.Count; i++)
+                for (int i = 0; i < _data.MmvbComisList.Count; i++)
                 {
-                    if (Sum >= _data.MMVBComisList[i].FromComis && Sum < _data.MMVBComisList[i].ToComis)
+                    if (Sum >= _data.MmvbComisList[i].FromMonetaryTurn && Sum < _data.MmvbComisList[i].ToMonetaryTurn)
                     {
-                        commis = Sum * _data.MMVBComisList[i].Comis;
+                        commis = Sum * _data.MmvbComisList[i].Comission;
                         break;
                     }
-                    if (commis == 0 && i == _data.MMVBComisList.Count - 1)
-                        commis = Sum * _data.MMVBComisList[i].Comis;
+                    if (commis == 0 && i == _data.MmvbComisList.Count - 1)
+                        commis = Sum * _data.MmvbComisList[i].Comission;
                 }
                 return (commis / 100);
             }

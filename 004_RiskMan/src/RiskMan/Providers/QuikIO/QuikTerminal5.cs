@@ -9,6 +9,7 @@ using RiskMan.DataClass.Models.Quik;
 using Trans2QuikAPI_5;
 using RiskMan.DataClass;
 using RiskMan.Config;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Providers.QuikIO
 {

@@ -134,7 +134,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if ((order_id <= 0) && (tid != 500))
             {
-                var li = new List<DataClass.Models.Quik.StopOrderModel>();
+                var li = new List<TheDoubleStop.Models.StopOrderModel>();
                 for (int i = 0; i < data.StopLossOrderList.Count; i++)
                 {
                     if (data.StopLossOrderList[i].TID != tid)

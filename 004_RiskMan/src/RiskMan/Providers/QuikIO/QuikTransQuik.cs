@@ -88,7 +88,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if(order_id <= 0 && tid!=500)
             {
-                List<DataClass.Models.Quik.StopOrderModel> newlist = new List<DataClass.Models.Quik.StopOrderModel>();
+                List<TheDoubleStop.Models.StopOrderModel> newlist = new List<TheDoubleStop.Models.StopOrderModel>();
                 for (int j = 0; j < data.StopLossOrderList.Count; j++)
 			    {
                     if (data.StopLossOrderList[j].TID != tid)

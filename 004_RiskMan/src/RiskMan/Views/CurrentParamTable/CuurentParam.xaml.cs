@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using RiskMan.DataControl;
 using System.ComponentModel;
 using RiskMan.DataClass.Models;
 using AvalonDock;

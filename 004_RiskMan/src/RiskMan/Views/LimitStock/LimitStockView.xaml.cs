@@ -1,5 +1,6 @@
 using RiskMan.Config;
 using RiskMan.DataClass.Models;
+using RiskMan.DataClass.Models.Quik;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -204,7 +205,7 @@ namespace RiskMan.Views.LimitStock
         }
 
         
-        List<string> GetSeccodeList(List<RiskMan.Models.CurrentParamModel> list)
+        List<string> GetSeccodeList(List<RiskMan.DataClass.Models.Quik.CurrentParamModel> list)
         {
             List<string> l = new List<string>() { TheControllerRisk.Settings.cfg.UNKNOWN };
             for (int i = 0; i < list.Count; i++)

@@ -25,7 +25,7 @@ namespace RiskMan.Views.RMInvestor
 
         public void Timer_Tick(object sender, EventArgs args)
         {
-            if (stRMInvestor.CheckConnect())
+            if (RMInvestor.stRMInvestor.CheckConnect())
             {
                 _list = MainWindow.StaticRiskMan._dataProvider.RMInvestorItems;
 

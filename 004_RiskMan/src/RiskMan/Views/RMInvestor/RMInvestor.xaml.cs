@@ -15,10 +15,7 @@ using AvalonDock;
 using Microsoft.Win32;
 
 using System.Xml.Serialization;
-using RiskMan.Views.SettingsGUI;
-using RiskMan.Views.ParamControlPanels;
 using System.Windows.Media.Animation;
-using RiskMan.DataControl;
 
 namespace RiskMan.Views.RMInvestor
 {

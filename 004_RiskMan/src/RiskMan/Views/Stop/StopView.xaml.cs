@@ -2,15 +2,8 @@ using RiskMan.Config;
 using RiskMan.DataClass.Models;
 using RiskMan.DataClass.Models.RM;
 using RiskMan.DataClass.Models.Quik;
-using RiskMan.DataClass.Providers.Quik;
-using RiskMan.DataClass.Providers.RM.Algoritm;
-using RiskMan.DataClass.Providers.RM.Graph;
 using RiskMan.Views;
 using RiskMan.Views.Dialogs;
-using RiskMan.Views.Quik;
-using RiskMan.Views.RM;
-using RiskMan.Views.RM.DialogAlgorithm;
-using RiskMan.Views.RM.GraphView;
 using RiskMan.Views.Stop;
 using System;
 using System.Collections.Generic;
@@ -23,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Views.Stop
 {
@@ -61,7 +55,7 @@ namespace RiskMan.Views.Stop
 
             InitializeComponent ();
 
-            Title = Config.Config.cfg.MainfunctionStop;
+            Title = Config.cfg.MainfunctionStop;
 
         }
 
@@ -89,7 +83,7 @@ namespace RiskMan.Views.Stop
         /// </summary>       
         private List<string> GetSeccodeList (ObservableCollection<CurrentParamModel> list)
         {
-            List<string> list_seccode = new List<string> { Config.Config.cfg.Unknown };
+            List<string> list_seccode = new List<string> { Config.cfg.Unknown };
             for (var i = 0; i < list.Count; i++)
             {
                 list_seccode.Add (list[i].Seccode);
@@ -113,7 +107,7 @@ namespace RiskMan.Views.Stop
             }
 
             update ();
-            Config.Config.cfg.SetLog ("Добавлена строка в таблице стопов", this.mainWindow.ListBox_Logs, this.GetType (), MethodBase.GetCurrentMethod ());
+            Config.cfg.SetLog ("Добавлена строка в таблице стопов", this.mainWindow.ListBox_Logs, this.GetType (), MethodBase.GetCurrentMethod ());
         }
 
         /// <summary>
@@ -237,7 +231,7 @@ namespace RiskMan.Views.Stop
         /// </summary>
         private void TadeAccount_SelectionChanged (object sender, SelectionChangedEventArgs e)
         {
-            if (((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString () != Config.Config.cfg.Unknown)
+            if (((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString () != Config.cfg.Unknown)
             {
                 string selAccount = ((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString ();
                 List<string> tempAccount = new List<string> ();
@@ -253,7 +247,7 @@ namespace RiskMan.Views.Stop
                     }
                 }
                 mainWindow._dataProvider.StopList[DataGrid_SL.SelectedIndex].ClientCodeList = tempAccount;
-                mainWindow._dataProvider.StopList[DataGrid_SL.SelectedIndex].ClientCode = Config.Config.cfg.Unknown;
+                mainWindow._dataProvider.StopList[DataGrid_SL.SelectedIndex].ClientCode = Config.cfg.Unknown;
             }
 
         }
@@ -283,7 +277,7 @@ namespace RiskMan.Views.Stop
 
                 update ();
 
-                Config.Config.cfg.SetLog ("Отредактирована строка в таблице стопов", this.mainWindow.ListBox_Logs,
+                Config.cfg.SetLog ("Отредактирована строка в таблице стопов", this.mainWindow.ListBox_Logs,
                     this.GetType (),
                     MethodBase.GetCurrentMethod ());
             }
@@ -309,11 +303,11 @@ namespace RiskMan.Views.Stop
 
                     if (sourceIndex >= 0)
                     {
-                        alh = (StopListModel)Config.Config.cfg.DeepClone (mainWindow._dataProvider.StopList[sourceIndex]);
+                        alh = (StopListModel)Config.cfg.DeepClone (mainWindow._dataProvider.StopList[sourceIndex]);
                     }
                     else
                     {
-                        alh = (StopListModel)Config.Config.cfg.DeepClone (mainWindow._dataProvider.StopList[0]);
+                        alh = (StopListModel)Config.cfg.DeepClone (mainWindow._dataProvider.StopList[0]);
                     }
 
                     if (!alh.IsStart)
@@ -348,11 +342,11 @@ namespace RiskMan.Views.Stop
 
                     if (sourceIndex >= 0)
                     {
-                        alh = (StopListModel)Config.Config.cfg.DeepClone (mainWindow._dataProvider.StopList[sourceIndex]);
+                        alh = (StopListModel)Config.cfg.DeepClone (mainWindow._dataProvider.StopList[sourceIndex]);
                     }
                     else
                     {
-                        alh = (StopListModel)Config.Config.cfg.DeepClone (mainWindow._dataProvider.StopList[0]);
+                        alh = (StopListModel)Config.cfg.DeepClone (mainWindow._dataProvider.StopList[0]);
                     }
 
                     if (!alh.IsStart)
@@ -553,7 +547,7 @@ namespace RiskMan.Views.Stop
         {
             _dsUpdate = new DispatcherTimer ();
 
-            _dsUpdate.Interval = Config.Config.cfg.UpdateStoptableInterval;
+            _dsUpdate.Interval = Config.cfg.UpdateStoptableInterval;
 
             _dsUpdate.Start ();
 
@@ -626,7 +620,7 @@ namespace RiskMan.Views.Stop
                 {
                     //округления для формирования комментария убытка
 
-                    _formate = Config.Config.cfg.SetFormate (mainWindow._dataProvider.GetAccuraccy (pm[j].Seccode));
+                    _formate = Config.cfg.SetFormate (mainWindow._dataProvider.GetAccuraccy (pm[j].Seccode));
 
                    Clear(mainWindow._dataProvider.StopLossOrderList);
 
@@ -660,7 +654,7 @@ namespace RiskMan.Views.Stop
         /// </summary>
         private void Clear(List<StopOrderModel> list)
         {
-            mainWindow._dataProvider.StopLossOrderList = list.Where(a => a.Status != Config.Config.cfg.Cancel).ToList();
+            mainWindow._dataProvider.StopLossOrderList = list.Where(a => a.Status != Config.cfg.Cancel).ToList();
         }
 
         //добавление сделки в список для того , чтобы запомнить последнюю сделку по каждой бумаге. 

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using AvalonDock;
 using RiskMan.Models;
-using RiskMan.Models.Entities;
 
 namespace RiskMan.Views.Tables
 {

@@ -10,6 +10,7 @@ using Trans2QuikAPI_9;
 namespace RiskMan.Providers.QuikIO
 {
     using System.Collections.Generic;
+    using TheDoubleStop.Models;
 
     public class QuikTerminal_9 : AbstractEventHandlers
     {

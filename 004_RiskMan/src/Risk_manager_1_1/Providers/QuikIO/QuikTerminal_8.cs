@@ -7,6 +7,7 @@ using NLog;
 using RiskMan.Config;
 using RiskMan.DataClass.Models.Quik;
 using RiskMan.DataClass;
+using TheDoubleStop.Models;
 namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_8:AbstractEventHandlers

@@ -1,5 +1,6 @@
 using System;
 using RiskMan.DataClass.Models;
+using RiskMan.DataClass.Models.RM;
 
 namespace RiskMan.Views.RiskManager
 {

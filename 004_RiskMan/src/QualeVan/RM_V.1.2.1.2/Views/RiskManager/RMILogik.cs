@@ -9,6 +9,7 @@ using RiskMan.Models;
 using RiskMan.DataClass.Models;
 using RiskMan.DataClass.Models.RM;
 using RiskMan.Properties;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Views.RiskManager
 {
@@ -692,7 +693,7 @@ namespace RiskMan.Views.RiskManager
 
                     for (int j = data.OrderList.Count - 1; j >= 0; j--)
                     {
-                        if (rm.TradeList[i].CloseId == data.OrderList[j].Tid)
+                        if (rm.TradeList[i].CloseId == data.OrderList[j].TID)
                         {
                             rm.TradeList[i].CloseStatusOrder = data.OrderList[j].Status;
                         }
@@ -1052,7 +1053,7 @@ namespace RiskMan.Views.RiskManager
 
             foreach (OrderModel item in x)
             {
-                if (item.Tid == ID)
+                if (item.TID == ID)
                 {
                     status = item.Status;
                 }

@@ -4,6 +4,7 @@ using RiskMan.Config;
 using RiskMan.DataClass.Models.Quik;
 using RiskMan.Views.Dialogs;
 using XlDde;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Providers
 {

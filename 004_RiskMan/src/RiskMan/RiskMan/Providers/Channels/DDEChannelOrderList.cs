@@ -110,7 +110,7 @@ namespace RiskMan.Providers.Channels
                                     }
                                     if (base.Namespace[j] == "TRANSID") 
                                     {
-                                        orderModel.Tid = (int) xt.FloatValue;
+                                        orderModel.TID = (int) xt.FloatValue;
                                     }
                                 }
                                 catch (ArgumentOutOfRangeException) 

@@ -2,10 +2,6 @@ using RiskMan.Config;
 using RiskMan.DataClass.Models;
 using RiskMan.DataClass.Models.Quik;
 using RiskMan.DataClass.Models.RM;
-using RiskMan.DataClass.Providers.Quik;
-using RiskMan.Views.Quik;
-using RiskMan.Views.Quik.Orders;
-using RiskMan.Views.RM;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,10 +66,10 @@ namespace RiskMan.Views.Stop
             string status = "";
 
             if (pm.Count < 0)
-                status = Config.Config.cfg.Sell;
+                status = Config.cfg.Sell;
 
             if (pm.Count > 0)
-                status = Config.Config.cfg.Buy;
+                status = Config.cfg.Buy;
 
             for (var i = list.Count - 1; i >= 0; i--)
             {

@@ -6,6 +6,7 @@ using RiskMan.DataClass.Models.Quik;
 using RiskMan.Models;
 using RiskMan.DataClass.Models.RM;
 using RiskMan.Config;
+using TheDoubleStop.Models;
 
 
 namespace RiskMan.Views.Stop
@@ -179,7 +180,7 @@ namespace RiskMan.Views.Stop
                         {
                             p = SPrice.GetLinkedOrderPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
-                        if (IsSendLinked(stoplist[j], filteredlist.Where(a => a.TypeStop == cfg.LinkedOOrder).ToList(), ssp, p))
+                        if (IsSendLinked(stoplist[j], filteredlist.Where(a => a.TypeStop == cfg.LinkedOrder).ToList(), ssp, p))
                             SendLinkedStop(getOperation(deal), ssp, p, Math.Abs(positionModel.Count), deal);
                     }
 
@@ -255,7 +256,7 @@ namespace RiskMan.Views.Stop
 
             for (int j = 0; j < mainWindow._dataProvider.OrderList.Count; j++)
             {
-                if (mainWindow._dataProvider.OrderList[j].Tid!=0 && mainWindow._dataProvider.OrderList[j].Status == cfg.Active)
+                if (mainWindow._dataProvider.OrderList[j].TID!=0 && mainWindow._dataProvider.OrderList[j].Status == cfg.Active)
                 {
                     if (mainWindow._dataProvider.OrderList[j].Seccode==_pM.Seccode && mainWindow._dataProvider.OrderList[j].Account==_pM.Account && mainWindow._dataProvider.OrderList[j].ClientCode == _pM.ClientCode)
                     {
@@ -347,7 +348,7 @@ namespace RiskMan.Views.Stop
             {
                 for (int i = 0; i < mainWindow._dataProvider.OrderList.Count; i++)
                 {
-                    if (mainWindow._dataProvider.TakeOrderList[j].Tid == mainWindow._dataProvider.OrderList[i].Tid)
+                    if (mainWindow._dataProvider.TakeOrderList[j].TID == mainWindow._dataProvider.OrderList[i].TID)
                     {
                         c = true;
                         mainWindow._dataProvider.TakeOrderList[j] = mainWindow._dataProvider.OrderList[i];
@@ -805,7 +806,7 @@ namespace RiskMan.Views.Stop
                 }
             mainWindow._dataProvider.TakeOrderList.Add(new OrderModel()
             {
-                Tid = o,
+                TID = o,
                 Seccode = deal.Seccode,
                 Account = deal.Account,
                 ClientCode = deal.ClientCode,
@@ -882,7 +883,7 @@ namespace RiskMan.Views.Stop
                 Seccode = deal.Seccode,
                 TradeAccount = deal.Account,
                 ClientCode = deal.ClientCode,
-                TypeStop = cfg.LinkedOOrder,
+                TypeStop = cfg.LinkedOrder,
                 Count = lt
             });
         }

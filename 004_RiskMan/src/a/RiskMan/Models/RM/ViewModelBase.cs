@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace RiskMan.DataClass.Models.RM
+namespace RiskMan.DataClass.Models
 {
     public class ViewModelBase : INotifyPropertyChanged
     {
@@ -13,6 +13,11 @@ namespace RiskMan.DataClass.Models.RM
             {
                 handler(this, new PropertyChangedEventArgs(propertyName));
             }
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            RaisePropertyChanged(propertyName);
         }
     }
 }

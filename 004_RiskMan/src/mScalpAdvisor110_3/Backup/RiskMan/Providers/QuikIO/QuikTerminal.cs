@@ -6,11 +6,12 @@ using RiskMan.Config;
 using RiskMan.DataClass;
 using RiskMan.DataClass.Models.Quik;
 using System.Reflection;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Providers.QuikIO
 {
     //Класс для взаимодействия терминала QUIK и программы
-    public class QuikTerminal : AbstractEventHandlers
+    public class QuikTerminal_1 : AbstractEventHandlers
     {
         private StringBuilder msg = new StringBuilder(256);//Используемое сообщение
         public bool IsConnected;//Признак того, что соединение установлено
@@ -23,7 +24,7 @@ namespace RiskMan.Providers.QuikIO
         private Data data;
 
         //Конструктор,задающий свойства
-        public QuikTerminal(string key, Data data)
+        public QuikTerminal_1(string key, Data data)
         {
             Key = key;
             IsConnected = false;

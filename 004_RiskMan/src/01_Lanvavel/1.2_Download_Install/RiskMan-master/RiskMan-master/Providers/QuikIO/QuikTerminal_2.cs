@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using Trans2QuikAPI_2;
 using RiskMan.DataClass.Models.Quik;
+using TheDoubleStop.Models;
 
 namespace RiskMan.Providers.QuikIO
 {
