@@ -1,6 +1,7 @@
 using System;
 using RiskMan;
 using RiskMan.DataClass.Models;
+using RiskMan.DataClass.Models.Quik;
 using RiskMan.Models;
 using TheControllerRisk;
 using TheDoubleStop.Models;

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
-using RiskMan.DataClass;
 using RiskMan.Properties;
 
-namespace RiskMan
+namespace RiskMan.DataClass
 {
     /// <summary>
     /// Сохранение и загрузка списков пользователя (терминалы, правила риск менеджера, стопы, лимиты)

@@ -4,7 +4,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 
-namespace RiskMan
+namespace RiskMan.DataClass
 {
     /// <summary>
     /// Открытые документы главного окна (XML в папке RiskMan общих документов)
