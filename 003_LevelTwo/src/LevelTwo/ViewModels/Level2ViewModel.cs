@@ -114,7 +114,7 @@ namespace LevelTwo.ViewModels
                 if (level2.IsTrade != value)
                 {
                     level2.IsTrade = value;
-                    OnPropertyChanged("IsTrade");
+                    OnPropertyChanged("isTrade");
                 }
             }
         }
@@ -438,7 +438,7 @@ namespace LevelTwo.ViewModels
                     //активный
                     if (Settings.cfg.ACTIVE == LogicStop.Status)//обновляем цену - актуализируем
                     {
-                        if (LogicStop.TradeAccount != null && LogicStop.Count != Math.Abs(CurrentPos))
+                        if (LogicStop.TradeAccount != null && LogicStop.Count != Math.Abs(CurrentPos * 2))
                         {
                             char oper = LogicStop.Operation == Settings.cfg.BUY ? 'B' : 'S';
                             double price = LogicStop.StopPrice;
@@ -452,7 +452,7 @@ namespace LevelTwo.ViewModels
                                                                     Seccode,
                                                                     _main._dataProvider.GetClasscode(Seccode)),
                                 Status = Settings.cfg.ACTIVE,
-                                Count = (int)Math.Abs(CurrentPos)
+                                Count = (int)Math.Abs(CurrentPos * 2)
                             };
                         }
                         return;

@@ -868,6 +868,10 @@ namespace RiskMan.DataClass.Models.RM
 
         public RmItem(SerializationInfo info, StreamingContext context)
         {
+            Account = info.GetString("Account");
+            ClientCode = info.GetString("ClientCode");
+            MinDeposit = info.GetDouble("MinDeposit");
+            SizeMmvb = info.GetString("SizeMmvb");
             ProfitBlock = info.GetDouble("ProfitBlock");
             Variable = info.GetString("Variable");
             DrowDown = info.GetDouble("DrowDown");
@@ -918,6 +922,10 @@ namespace RiskMan.DataClass.Models.RM
 
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
+            info.AddValue("Account", Account);
+            info.AddValue("ClientCode", ClientCode);
+            info.AddValue("MinDeposit", MinDeposit);
+            info.AddValue("SizeMmvb", SizeMmvb);
             info.AddValue("ProfitBlock", ProfitBlock);
             info.AddValue("Variable", Variable);
             info.AddValue("DrowDown", DrowDown);

@@ -486,7 +486,7 @@ namespace RiskMan.Views.RiskManager
             else
             {
                 if (curPoz > 0)
-                    curVm = lastPrice - curparam.ClPrice * curPoz;
+                    curVm = (lastPrice - curparam.ClPrice) * curPoz;
 
                 if (curPoz < 0)
                     curVm = curparam.ClPrice * curPoz - lastPrice;

@@ -124,7 +124,7 @@ namespace RiskMan.Providers.Channels
                     {
                         if (limitByAccoountModel.TypeLimit == Config.cfg.ZalogMoney) 
                         {
-                           break;
+                           continue;
                         }
                         bool IsAdded = false;      
                         for (int f1 = 0; f1 < observableCollection.Count; f1++)

@@ -357,7 +357,7 @@ namespace RiskMan.Views.Stop
                 if (!c)
                 {
                     
-                    mainWindow._dataProvider.OrderList.Remove(mainWindow._dataProvider.OrderList[j]);
+                    mainWindow._dataProvider.TakeOrderList.Remove(mainWindow._dataProvider.TakeOrderList[j]);
                     j--;
                 }
             }
