@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Windows;
@@ -12,7 +13,8 @@ namespace UpdaterClass
 {
     class Updater
     {
-        private readonly string _versionXmlAddress = "http://updates.example/userid/SampleUser/version.xml";
+        /// <summary>Адрес version.xml: настройка VersionXmlAddress в Updater.dll.config</summary>
+        public string VersionXmlAddress = ConfigurationManager.AppSettings["VersionXmlAddress"] ?? "http://updates.example/userid/SampleUser/version.xml";
 
         private ListBox _logListBox;
         private ProgressBar _progressBar;
@@ -39,7 +41,7 @@ namespace UpdaterClass
             var doc = new XmlDocument();
 
             var settings = new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit };
-            using (var reader = XmlReader.Create(_versionXmlAddress, settings))
+            using (var reader = XmlReader.Create(VersionXmlAddress, settings))
             {
                 doc.Load(reader);
             }
@@ -84,12 +86,12 @@ namespace UpdaterClass
 
                 //Создаем локальный путь для загрузки
 
-                UpdateLoadFilePath =
-                    System.Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments) +
-                    "\\RiskMan\\" +
+                var folder = System.IO.Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.CommonDocuments), "RiskMan");
+                Directory.CreateDirectory(folder);
+                UpdateLoadFilePath = System.IO.Path.Combine(folder,
                     string.Format("v{0}_{1}_{2}_{3}.zip",
                         VersionNew.Major, VersionNew.Minor, VersionNew.Build, VersionNew.Revision
-                    );
+                    ));
 
                 client.DownloadFileAsync(new Uri(Path), UpdateLoadFilePath);
 
@@ -135,7 +137,7 @@ namespace UpdaterClass
         /// </summary>
         public void InstallLoadedFile()
         {
-            if (ExtractZipFile(System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location) + "\\"))
+            if (ExtractZipFile(System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location)))
             {
                 _logListBox.Items.Add("Установка обновления завершена");
                 _button1.IsEnabled = false;

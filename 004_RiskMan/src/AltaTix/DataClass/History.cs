@@ -28,7 +28,6 @@ namespace RiskMan.DataClass
             Load("MmvbComisList", _data.MmvbComisList);
             Load("LimitStockList", _data.LimitStockList);
             Load("LimitMoneyAndDealsList", _data.LimitMoneyAndDealsList);
-            Load("RMInvestorItems", _data.RMInvestorItems);
         }
 
         public void Save()
@@ -39,7 +38,6 @@ namespace RiskMan.DataClass
             Save("MmvbComisList", _data.MmvbComisList);
             Save("LimitStockList", _data.LimitStockList);
             Save("LimitMoneyAndDealsList", _data.LimitMoneyAndDealsList);
-            Save("RMInvestorItems", _data.RMInvestorItems);
         }
 
         private static string FileName(string name)
