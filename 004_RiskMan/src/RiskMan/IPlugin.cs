@@ -32,9 +32,17 @@ namespace RiskMan
             {
                 try
                 {
-                    var types = Assembly.LoadFrom(file).GetTypes()
-                        .Where(t => typeof(IPlugin).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract);
-                    plugins.AddRange(types.Select(t => (IPlugin)Activator.CreateInstance(t)));
+                    Type[] types;
+                    try
+                    {
+                        types = Assembly.LoadFrom(file).GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException ex)
+                    {
+                        types = ex.Types;
+                    }
+                    plugins.AddRange(types.Where(t => t != null && typeof(IPlugin).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
+                        .Select(t => (IPlugin)Activator.CreateInstance(t)));
                 }
                 catch (Exception ex)
                 {

@@ -1,0 +1,34 @@
+using System;
+using System.IO;
+using System.Linq;
+using RiskMan;
+using Xunit;
+
+namespace Enterprise.Tests
+{
+    /// <summary>Запуск RiskMan: лицензия и загрузка плагинов</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void LicenceCheckRefuses()
+        {
+            var reg = new Register(RiskMan.Config.cfg.GetID() + RiskMan.Config.cfg.GetMacAddress());
+            Assert.False(reg.IsRun);
+            Assert.NotEmpty(reg.message);
+        }
+
+        [Fact]
+        public void LoaderCreatesThePluginsOfThePluginsFolder()
+        {
+            var folder = TestData.TempDir();
+            foreach (var name in new[] { "QuavaBex", "LevelTwo", "Scalp", "IntevalerPlugin" })
+                File.Copy(Path.Combine(AppContext.BaseDirectory, name + ".dll"), Path.Combine(folder, name + ".dll"));
+            File.WriteAllText(Path.Combine(folder, "broken.dll"), "not an assembly");
+
+            var plugins = PluginLoader.Load(folder);
+            Assert.Equal(new[] { "IntervalerModul.Modul", "LevelTwo.MultyScalp", "Scalp.ScalpModul", "ScalpIxmevio.MultyScalp" },
+                plugins.Select(p => p.GetType().FullName).OrderBy(n => n));
+            Assert.Empty(PluginLoader.Load(Path.Combine(folder, "missing")));
+        }
+    }
+}
