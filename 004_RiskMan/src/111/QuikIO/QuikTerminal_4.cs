@@ -9,6 +9,9 @@ namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_4 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_4.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_4.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         int error;
         StringBuilder msg = new StringBuilder(256);
         string acc;
@@ -84,10 +87,10 @@ namespace RiskMan.Providers.QuikIO
             len = rng.Next(10000, 999999);
             #region callbacks
             if (Trans2QuikAPI_4.Trans2Quik.SET_CONNECTION_STATUS_CALLBACK
-                    (StatusCallback, out error, msg, msg.Capacity) !=
+                    (statusCallback = StatusCallback, out error, msg, msg.Capacity) !=
                         Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS ||
                         Trans2QuikAPI_4.Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK
-                        (TransactionReplyCallback, out error, msg, msg.Capacity) !=
+                        (replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) !=
                             Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;

@@ -7,6 +7,9 @@ namespace RiskMan.Providers.QuikIO
 {
 	public class QuikTerminal_6:AbstractEventHandlers
 	{
+		// делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+		private RiskMan.Providers.Trans2QuikAPI_6.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+		private RiskMan.Providers.Trans2QuikAPI_6.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
 		public bool IsConnected;
 		private Int32 error;
 		private string acc;
@@ -57,9 +60,9 @@ namespace RiskMan.Providers.QuikIO
 			this.Path = path;
 			Random d = new Random();
 			len = d.Next(10000, 999999);
-			if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+			if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
 			{ IsConnected = false; return; }
-			if (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+			if (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
 			{ IsConnected = false; return; }
 			bool er = false;
 			Trans2Quik.Result res=Trans2Quik.Result.SUCCESS;

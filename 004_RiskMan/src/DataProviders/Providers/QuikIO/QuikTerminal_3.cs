@@ -10,6 +10,9 @@ namespace RiskMan.Providers.QuikIO
 
     public class QuikTerminal_3 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_3.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_3.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         public bool IsConnected;
         public string Key = "";
         public string Path = "";
@@ -56,9 +59,9 @@ namespace RiskMan.Providers.QuikIO
             var random = new Random();
             this.len = random.Next(0x2710, 0xf423f);
 
-            var result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(new Trans2Quik.CONNECTION_STATUS_CALLBACK(this.StatusCallback), out this.error, this.msg, this.msg.Capacity);
+            var result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = new Trans2Quik.CONNECTION_STATUS_CALLBACK(this.StatusCallback), out this.error, this.msg, this.msg.Capacity);
 
-            if ((result != Trans2Quik.Result.SUCCESS) || (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(new Trans2Quik.TRANSACTION_REPLY_CALLBACK(this.TransactionReplyCallback), out this.error, this.msg, this.msg.Capacity) != Trans2Quik.Result.SUCCESS))
+            if ((result != Trans2Quik.Result.SUCCESS) || (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = new Trans2Quik.TRANSACTION_REPLY_CALLBACK(this.TransactionReplyCallback), out this.error, this.msg, this.msg.Capacity) != Trans2Quik.Result.SUCCESS))
             {
                 this.IsConnected = false;
                 return;

@@ -15,6 +15,9 @@ namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_5 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_5.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_5.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
 
         public bool IsConnected;
         private int error;
@@ -63,14 +66,14 @@ namespace RiskMan.Providers.QuikIO
             Random L = new Random();
             len = L.Next(10000, 999999);
 
-            Trans2Quik.Result result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(new Trans2Quik.CONNECTION_STATUS_CALLBACK(StatusCallback), out error, msg, msg.Capacity);
+            Trans2Quik.Result result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = new Trans2Quik.CONNECTION_STATUS_CALLBACK(StatusCallback), out error, msg, msg.Capacity);
             if (result != Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;
                 return;
             }
 
-            Trans2Quik.Result result2 = Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(new Trans2Quik.TRANSACTION_REPLY_CALLBACK(TransactionReplyCallback), out error, msg, msg.Capacity);
+            Trans2Quik.Result result2 = Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = new Trans2Quik.TRANSACTION_REPLY_CALLBACK(TransactionReplyCallback), out error, msg, msg.Capacity);
             if (result2 != Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;

@@ -8,6 +8,9 @@ namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_7 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_7.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_7.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         public bool IsConnected;
 
         public string Key = "";
@@ -75,9 +78,9 @@ namespace RiskMan.Providers.QuikIO
             Path = path;
             var rnd = new Random();
             len = rnd.Next(10000, 999999);
-            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) !=
+            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) !=
                 Trans2Quik.Result.SUCCESS ||
-                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) !=
+                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) !=
                 Trans2Quik.Result.SUCCESS)
                 IsConnected = false;
             else

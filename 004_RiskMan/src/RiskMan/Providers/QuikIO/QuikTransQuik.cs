@@ -7,6 +7,9 @@ namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_0 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_0.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_0.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         StringBuilder msg = new StringBuilder(256);
         string acc;
         public bool IsConnected;
@@ -28,8 +31,8 @@ namespace RiskMan.Providers.QuikIO
             Path = path;
             Random rnd = new Random();
             len = rnd.Next(10000, 999999);
-			Trans2QuikAPI_0.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback = this.StatusCallback;
-			Trans2QuikAPI_0.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback = this.TransactionReplyCallback;
+			statusCallback = this.StatusCallback;
+			replyCallback = this.TransactionReplyCallback;
 			
             if (Trans2QuikAPI_0.Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback, out error, msg, msg.Capacity) != Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS ||
                 Trans2QuikAPI_0.Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback, out error, msg, msg.Capacity) != Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)

@@ -14,6 +14,9 @@ namespace RiskMan.Providers.QuikIO
 
     public class QuikTerminal_9 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_9.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_9.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         public bool IsConnected;
         private int error;
         private string acc;
@@ -63,8 +66,8 @@ namespace RiskMan.Providers.QuikIO
 
             this.len = new Random().Next(10000, 999999);
 
-            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
-                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
+                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;
                 return;

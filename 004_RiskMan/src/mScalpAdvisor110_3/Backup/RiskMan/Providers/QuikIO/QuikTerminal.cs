@@ -13,6 +13,9 @@ namespace RiskMan.Providers.QuikIO
     //Класс для взаимодействия терминала QUIK и программы
     public class QuikTerminal_1 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_1.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_1.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         private StringBuilder msg = new StringBuilder(256);//Используемое сообщение
         public bool IsConnected;//Признак того, что соединение установлено
         private int error;//Номер ошибки
@@ -62,8 +65,8 @@ namespace RiskMan.Providers.QuikIO
             Path = path;
             var r = new Random();
             len = r.Next(10000, 999999);
-            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
-                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
+            if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
+                Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;
                 return;

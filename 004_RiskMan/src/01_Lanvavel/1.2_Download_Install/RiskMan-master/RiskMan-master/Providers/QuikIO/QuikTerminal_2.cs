@@ -9,6 +9,9 @@ namespace RiskMan.Providers.QuikIO
 {
     public class QuikTerminal_2 : AbstractEventHandlers
     {
+        // делегаты, отданные TRANS2QUIK, живут, пока живет соединение
+        private Trans2QuikAPI_2.Trans2Quik.CONNECTION_STATUS_CALLBACK statusCallback;
+        private Trans2QuikAPI_2.Trans2Quik.TRANSACTION_REPLY_CALLBACK replyCallback;
         public String Key = "";
         public String Path = "";
         public bool IsConnected;
@@ -57,11 +60,11 @@ namespace RiskMan.Providers.QuikIO
             // устанавливаем функцию обратного вызова  
             if (
                     // для получения информации о соединении к Quik
-                    Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(new Trans2Quik.CONNECTION_STATUS_CALLBACK(this.StatusCallback),
+                    Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = new Trans2Quik.CONNECTION_STATUS_CALLBACK(this.StatusCallback),
                                               out error, this.msg, this.msg.Capacity) != Trans2Quik.Result.SUCCESS ||
                     // для получения информации о результатах выполнения транзакций   
                     Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(
-                        new Trans2Quik.TRANSACTION_REPLY_CALLBACK(this.TransactionReplyCallback), out error, this.msg,
+                        replyCallback = new Trans2Quik.TRANSACTION_REPLY_CALLBACK(this.TransactionReplyCallback), out error, this.msg,
                         this.msg.Capacity) != Trans2Quik.Result.SUCCESS)
             {
                 IsConnected = false;
