@@ -1,7 +1,6 @@
 using System;
-using System.Collections.Generic;
+using System.Collections;
 using System.IO;
-using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using RiskMan.Properties;
 
@@ -20,24 +19,29 @@ namespace RiskMan.DataClass
             _data = data;
         }
 
+        /// <summary>Сохраняемые списки Data и имена их файлов</summary>
+        private (string, IList)[] Lists
+        {
+            get
+            {
+                return new (string, IList)[]
+                {
+                    ("T2QItems", _data.T2QItems), ("RMItems", _data.RMItems), ("StopList", _data.StopList), ("MmvbComisList", _data.MmvbComisList),
+                    ("LimitStockList", _data.LimitStockList), ("LimitMoneyAndDealsList", _data.LimitMoneyAndDealsList)
+                };
+            }
+        }
+
         public void Load()
         {
-            Load("T2QItems", _data.T2QItems);
-            Load("RMItems", _data.RMItems);
-            Load("StopList", _data.StopList);
-            Load("MmvbComisList", _data.MmvbComisList);
-            Load("LimitStockList", _data.LimitStockList);
-            Load("LimitMoneyAndDealsList", _data.LimitMoneyAndDealsList);
+            foreach (var (name, list) in Lists)
+                Load(name, list);
         }
 
         public void Save()
         {
-            Save("T2QItems", _data.T2QItems);
-            Save("RMItems", _data.RMItems);
-            Save("StopList", _data.StopList);
-            Save("MmvbComisList", _data.MmvbComisList);
-            Save("LimitStockList", _data.LimitStockList);
-            Save("LimitMoneyAndDealsList", _data.LimitMoneyAndDealsList);
+            foreach (var (name, list) in Lists)
+                Save(name, list);
         }
 
         private static string FileName(string name)
@@ -46,13 +50,13 @@ namespace RiskMan.DataClass
         }
 
 #pragma warning disable SYSLIB0011
-        private static void Save<T>(string name, IEnumerable<T> list)
+        private static void Save(string name, IList list)
         {
             try
             {
                 Directory.CreateDirectory(Settings.Default.PathSaveSetting);
                 using (var stream = File.Create(FileName(name)))
-                    new BinaryFormatter().Serialize(stream, list.ToList());
+                    new BinaryFormatter().Serialize(stream, new ArrayList(list));
             }
             catch (Exception ex)
             {
@@ -60,7 +64,7 @@ namespace RiskMan.DataClass
             }
         }
 
-        private static void Load<T>(string name, ICollection<T> list)
+        private static void Load(string name, IList list)
         {
             if (!File.Exists(FileName(name)))
                 return;
@@ -68,7 +72,7 @@ namespace RiskMan.DataClass
             {
                 using (var stream = File.OpenRead(FileName(name)))
                 {
-                    var items = (List<T>)new BinaryFormatter().Deserialize(stream);
+                    var items = (ArrayList)new BinaryFormatter().Deserialize(stream);
                     list.Clear();
                     foreach (var item in items)
                         list.Add(item);
