@@ -758,7 +758,7 @@ public partial class MainWindow : Window
     {
         string dirPath = Settings.Default.PathSaveSetting;
         if (System.IO.Directory.Exists(dirPath))
-            Process.Start(new ProcessStartInfo(dirPath) { UseShellExecute = true });
+            Process.Start("explorer", dirPath);
     }
     
     private void MenuMainSettingClick_OnClick(object sender, RoutedEventArgs e)

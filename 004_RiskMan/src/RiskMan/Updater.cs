@@ -41,6 +41,8 @@ namespace RiskMan
 
         public void Run(Version current, bool manual)
         {
+            if (!manual && !Settings.Default.CheckUpdate)
+                return;
             try
             {
                 var version = Check(current);
