@@ -123,25 +123,27 @@ namespace AvalonDock
 
         private void SourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (e.Action == NotifyCollectionChangedAction.Reset)
+            var pane = Pane;
+            if (pane != null && e.Action == NotifyCollectionChangedAction.Reset)
             {
                 foreach (var doc in Documents.Where(d => d.Manager == this))
-                    Pane.Items.Remove(doc);
+                    pane.Items.Remove(doc);
             }
-            if (e.OldItems != null && Pane != null)
+            if (pane != null && e.OldItems != null)
                 foreach (var doc in e.OldItems.OfType<DocumentContent>())
-                    Pane.Items.Remove(doc);
+                    pane.Items.Remove(doc);
             Add(e.NewItems);
         }
 
         private void Add(IEnumerable docs)
         {
-            if (docs == null || Pane == null)
+            var pane = Pane;
+            if (docs == null || pane == null)
                 return;
-            foreach (var doc in docs.OfType<DocumentContent>().Where(d => !Pane.Items.Contains(d)))
+            foreach (var doc in docs.OfType<DocumentContent>().Where(d => !pane.Items.Contains(d)))
             {
                 doc.Manager = this;
-                Pane.Items.Add(doc);
+                pane.Items.Add(doc);
             }
         }
     }

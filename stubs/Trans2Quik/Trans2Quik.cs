@@ -34,8 +34,6 @@ namespace Trans2QuikStub
         /// <summary>Заявки и стоп-заявки, принятые терминалом: номер → поля транзакции</summary>
         public static readonly Dictionary<double, Dictionary<string, string>> Orders = new Dictionary<double, Dictionary<string, string>>();
 
-        public static bool IsConnected { get { return _path != null; } }
-
         public static Result SET_CONNECTION_STATUS_CALLBACK(CONNECTION_STATUS_CALLBACK callback, out int error, StringBuilder msg, int msgSize)
         {
             _status = callback;

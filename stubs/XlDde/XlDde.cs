@@ -118,10 +118,7 @@ namespace XlDde
 
         public XlDdeServer(string service)
         {
-            Service = service;
         }
-
-        public string Service { get; private set; }
         public bool IsRegistered { get; private set; }
 
         public void AddChannel(string topic, XlDdeChannel channel)
