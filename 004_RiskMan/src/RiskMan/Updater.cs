@@ -52,8 +52,13 @@ namespace RiskMan
                         new DialogMessage("Установлена последняя версия " + current, "Обновление");
                     return;
                 }
-                if (new DialogUpdateYesNo("Доступна новая версия " + version + ". Обновить?", "Обновление").Result == MessageBoxResult.Yes)
+                var text = "Доступна новая версия " + version + ". Обновить?";
+                if ((manual ? new DialogYesNo(text, "Обновление").Result : new DialogUpdateYesNo(text, "Обновление").Result) == MessageBoxResult.Yes)
+                {
                     Process.Start(new ProcessStartInfo(Path.Combine(AppContext.BaseDirectory, "Updater.exe")) { UseShellExecute = true });
+                    // закрываемся, как при "Выход" (документы и данные сохраняются), чтобы Updater.exe мог заменить файлы
+                    Application.Current.Shutdown();
+                }
             }
             catch (Exception ex)
             {
