@@ -190,15 +190,15 @@ namespace RiskMan.DataClass {
       return 1;
     }
     internal void Clear() {
-      CurrentList = new ObservableCollection<CurrentParamModel>();
-      DealList = new List<DealModel>();
-      EmitentLimiteList = new List<EmitentLimitModel>();
-      FortsPositionsList = new List<PositionToClientAccountModel>();
-      StopOrderList = new List<StopOrderModel>();
-      OrderList = new ObservableCollection<OrderModel>();
-      LimitebyAccount = new ObservableCollection<LimitByAccountModel>();
-      Portfel = new List<PortfelModel>();
-      LimiteByMoneySredstva = new List<LimitByCashModel>();
+      CurrentList.Clear();
+      DealList.Clear();
+      EmitentLimiteList.Clear();
+      FortsPositionsList.Clear();
+      StopOrderList.Clear();
+      OrderList.Clear();
+      LimitebyAccount.Clear();
+      Portfel.Clear();
+      LimiteByMoneySredstva.Clear();
     }
 
     internal double GetStepPrice(string seccode) {
