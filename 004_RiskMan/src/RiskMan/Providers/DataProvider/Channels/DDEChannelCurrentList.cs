@@ -8,7 +8,7 @@ using XlDde;
 namespace WpfApplication1.Providers
 {
     /// <summary>
-    /// Канал "Текущая таблица параметров": строки обновляются на месте по коду бумаги
+    /// Канал "Текущая таблица параметров": строки обновляются на месте по коду бумаги (CODE)
     /// </summary>
     class DDEChannelCurrentList : XlDdeChannel
     {
@@ -37,12 +37,12 @@ namespace WpfApplication1.Providers
                         Namespace = new List<string>(lastStr);
                         continue;
                     }
-                    if (!isSend || !row.ContainsKey("SEC_CODE"))
+                    if (!isSend || !row.ContainsKey("CODE"))
                         continue;
 
                     CurrentParamModel item = null;
                     for (int k = 0; k < list.Count; k++)
-                        if (list[k].Seccode == row["SEC_CODE"].S)
+                        if (list[k].Seccode == row["CODE"].S)
                             item = list[k];
                     bool isNew = item == null;
                     item = item ?? new CurrentParamModel();
@@ -72,7 +72,7 @@ namespace WpfApplication1.Providers
             {
                 switch (cell.Key)
                 {
-                    case "SEC_CODE": item.Seccode = cell.Value.S; break;
+                    case "CODE": item.Seccode = cell.Value.S; break;
                     case "CLASS_CODE": item.ClassCode = cell.Value.S; break;
                     case "SEC_SCALE": item.Accurasy = (int)cell.Value.F; break;
                     case "SEC_PRICE_STEP": item.StepPrice = cell.Value.F; break;
@@ -89,8 +89,23 @@ namespace WpfApplication1.Providers
                     case "TRADINGSTATUS": item.TradingStatus = cell.Value.S; break;
                     case "CLSTATE": item.ClState = cell.Value.S; break;
                     case "STATUS": item.Status = cell.Value.S; break;
+                    case "TRADE_DATE_CODE": item.TradeDateCode = Time(cell.Value.S); break;
+                    case "STARTTIME": item.StartTime = Time(cell.Value.S); break;
+                    case "ENDTIME": item.EndTime = Time(cell.Value.S); break;
+                    case "EVNSTARTTIME": item.EvenStartTime = Time(cell.Value.S); break;
+                    case "EVNENDTIME": item.EvenEndTime = Time(cell.Value.S); break;
+                    case "MONSTARTTIME": item.MonStartTime = Time(cell.Value.S); break;
+                    case "MONENDTIME": item.MonEndTime = Time(cell.Value.S); break;
                 }
             }
+        }
+
+        /// <summary>Время (дата) из текста QUIK; пустая ячейка - 00:00</summary>
+        private static DateTime Time(string s)
+        {
+            DateTime time;
+            DateTime.TryParse(s, out time);
+            return time;
         }
 
         public override void Disconnected(bool isConnected)
