@@ -37,6 +37,7 @@ namespace Enterprise.Tests
             Assert.Equal(Path.GetTempPath(), loaded.T2QItems[0].Path);
             Assert.Equal("C1", loaded.T2QItems[1].TradeList[0].ClientCode);
             var rm = loaded.RMItems.Single();
+            Assert.Empty(rm.TradeList);
             Assert.Equal(("SPBFUT001", "SPBFUT001", 5000d, 10000d), (rm.Account, rm.ClientCode, rm.DrowDown, rm.MinDeposit));
             Assert.Equal(RiskMan.Config.cfg.SizeMmvbLot, rm.SizeMmvb);
             Assert.Equal(2.5, rm.ComissionForts);
@@ -46,6 +47,20 @@ namespace Enterprise.Tests
             Assert.Equal(("C1", "SBER", RiskMan.Config.cfg.StopLimit, 1.5, 3d), (stop.ClientCode, stop.Seccode, stop.TypeStop, stop.StopOtst, stop.TakeOtst));
             Assert.Equal(100, loaded.LimitStockList.Single().LimitStock);
             Assert.Equal((20000d, 7), (loaded.LimitMoneyAndDealsList.Single().LimitMoney, loaded.LimitMoneyAndDealsList.Single().LimitDeals));
+        }
+
+        [Fact]
+        public void ClearEmptiesTheListsTheTablesAreBoundTo()
+        {
+            var data = TestData.Filled();
+            var current = data.CurrentList;
+            var limits = data.LimitebyAccount;
+            data.Clear();
+            Assert.Same(current, data.CurrentList);
+            Assert.Same(limits, data.LimitebyAccount);
+            Assert.Empty(current);
+            Assert.Empty(limits);
+            Assert.Empty(data.Portfel);
         }
 
         [Fact]

@@ -39,7 +39,22 @@ namespace Enterprise.Tests
         }
 
         [Fact]
-        public void WorkingTimeFollowsSessionAndClearingOfTheAccountsMarket()
+        public void VariationMarginWithoutTodaysDealsFollowsThePositionsSide()
+        {
+            var data = TestData.Filled();
+            data.CurrentList[0].ClPrice = 99500;
+            data.CurrentList[0].LastPrice = 100500;
+            var logic = new RiskMan.Views.RiskManager.RMILogik();
+            typeof(RiskMan.Views.RiskManager.RMILogik).GetField("data", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(logic, data);
+            var rm = new RmItem { Account = "SPBFUT001", ClientCode = "SPBFUT001" };
+
+            Assert.Equal(-3000, logic.GetCurrentVm("RIZ6", -3, rm));
+            Assert.Equal(3000, logic.GetCurrentVm("RIZ6", 3, rm));
+            Assert.Empty(rm.TradeList);
+        }
+
+        [Fact]
+        public void WorkingTimeFollowsTheSessionOfTheAccountsMarketAndCoversTheClosingBeforeClearing()
         {
             var data = TestData.Filled();
             Settings.Default.StartFortsSession = "10:00:00";
@@ -54,8 +69,9 @@ namespace Enterprise.Tests
             var mmvb = new WorkingTimeClass("L01-00000F00", data);
 
             Assert.True(forts.IsWork(new TimeSpan(12, 0, 0)));
-            Assert.False(forts.IsWork(new TimeSpan(14, 2, 0)));
-            Assert.False(forts.IsWork(new TimeSpan(18, 50, 0)));
+            // окна RMILogik.TimeClose перед окончанием клирингов
+            Assert.True(forts.IsWork(new TimeSpan(14, 4, 30)));
+            Assert.True(forts.IsWork(new TimeSpan(18, 59, 30)));
             Assert.True(forts.IsWork(new TimeSpan(20, 0, 0)));
             Assert.False(forts.IsWork(new TimeSpan(9, 0, 0)));
             Assert.True(mmvb.IsWork(new TimeSpan(14, 2, 0)));

@@ -6,7 +6,8 @@ using RiskMan.Properties;
 namespace RiskMan
 {
     /// <summary>
-    /// Торговое время счета: сессия его площадки (ФОРТС или ММВБ) вне клирингов, по времени из настроек
+    /// Торговое время счета: сессия его площадки (ФОРТС или ММВБ) по времени из настроек; в клиринг ФОРТС
+    /// робот работает, чтобы закрыть позиции перед его окончанием (RMILogik.TimeClose)
     /// </summary>
     public class WorkingTimeClass
     {
@@ -32,8 +33,7 @@ namespace RiskMan
         {
             var s = Settings.Default;
             if ((_data ?? CurrentData()).GetMarketPlace(_account, _account) == MarketPlace.FORTS.ToString())
-                return In(time, s.StartFortsSession, s.EndFortsSession) && !In(time, s.StartDayKliring, s.EndDayKliring) &&
-                       !In(time, s.StartEveningKliring, s.EndEveningKliring);
+                return In(time, s.StartFortsSession, s.EndFortsSession);
             return In(time, s.StartMmvbSession, s.EndMmvbSession);
         }
 

@@ -70,7 +70,7 @@ namespace RiskMan.DataClass.Models.RM
 
         private ObservableCollection<LimitInstruments> _limitInstrumentses;
 
-        private ObservableCollection<TradesOpen> _tradeList;
+        private ObservableCollection<TradesOpen> _tradeList = new ObservableCollection<TradesOpen>();
 
         private bool _isAllowClose;
 

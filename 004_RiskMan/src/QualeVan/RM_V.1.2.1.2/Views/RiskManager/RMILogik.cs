@@ -489,7 +489,7 @@ namespace RiskMan.Views.RiskManager
                     curVm = (lastPrice - curparam.ClPrice) * curPoz;
 
                 if (curPoz < 0)
-                    curVm = curparam.ClPrice * curPoz - lastPrice;
+                    curVm = (lastPrice - curparam.ClPrice) * curPoz;
 
                 return curVm;
             }
