@@ -45,7 +45,7 @@ namespace RiskMan.Config
         public static string TakeProfit = "Тэйк-профит";
         public static string LinkedOrder = "Связанная заявка";
         public static string StopTakeOrder = "Тэйк-профит и стоп-лимит";
-        public static string TakeProfitLimitOrder = "Тэйк-профит и лимитная заявка";
+        public static string TakeProfitLimitOrder = "Тейк-профит(Лимит. заявка)";
         public static string ValutPrice = "Валюта цены";
         public static string Persent = "Процентах";
         public static string Rub = "Рублях";

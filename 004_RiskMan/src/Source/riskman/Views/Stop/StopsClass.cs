@@ -77,7 +77,7 @@ namespace RiskMan.Views.Stop
                             }
                             else
                             {
-                                SPrice sp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                                SPrice sp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                                 if(IsSend(filteredlist.Where(a=>a.TypeStop==cfg.StopLimit).ToList(), sp))
                                     SendStop((positionModel.Count < 0) ? 'B' : 'S',
                                               sp.Stopprice,
@@ -93,11 +93,11 @@ namespace RiskMan.Views.Stop
                             stoplist[j].CurrentPrice=stoplist[j].PriceDeal;
                             if (stoplist[j].PriceDeal == 0)
                                 stoplist[j].PriceDeal = mainWindow._dataProvider.GetLastPrice(stoplist[j].Seccode);
-                            SPrice sp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode), (positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            SPrice sp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode), (positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                             if (IsSend(filteredlist.Where(a=>a.TypeStop==cfg.StopLimit).ToList(), sp))
                             {
                                 if (stoplist[j].ClassCode == null)
-                                    mainWindow._dataProvider.GetClasscode(stoplist[j].Seccode);
+                                    stoplist[j].ClassCode = mainWindow._dataProvider.GetClasscode(stoplist[j].Seccode);
 
 
                                 SendStop((positionModel.Count < 0) ? 'B' : 'S',
@@ -122,7 +122,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            sp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            sp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
                         if(IsSend(stoplist[j], filteredlist.Where(a=>a.TypeStop==cfg.TakeProfit).ToList(),sp))
                             SendTake(getOperation(deal), sp.Stopprice, Math.Abs(positionModel.Count), deal,stoplist[j].TakeOtst,stoplist[j].TakeSprd,GetTypeR(stoplist[j].TypeRasch));
@@ -138,7 +138,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            tsp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            tsp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
 
                         SPrice ssp;
@@ -149,7 +149,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            ssp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            ssp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
 
                         if (IsSend(stoplist[j], filteredlist.Where(a => a.TypeStop == cfg.StopTakeOrder).ToList(), tsp, ssp))
@@ -168,7 +168,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            ssp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            ssp = SPrice.GetStopLimitePrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
                         SPrice p;
 
@@ -178,7 +178,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            p = SPrice.GetLinkedOrderPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            p = SPrice.GetLinkedOrderPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
                         if (IsSendLinked(stoplist[j], filteredlist.Where(a => a.TypeStop == cfg.LinkedOrder).ToList(), ssp, p))
                             SendLinkedStop(getOperation(deal), ssp, p, Math.Abs(positionModel.Count), deal);
@@ -195,7 +195,7 @@ namespace RiskMan.Views.Stop
                         }
                         else
                         {
-                            tpsp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count < 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
+                            tpsp = SPrice.GetTakeProfitPrices(stoplist[j], stoplist[j].PriceDeal, mainWindow._dataProvider.GetAccuraccy(positionModel.Seccode),(positionModel.Count > 0) ? cfg.Buy : cfg.Sell, positionModel.Seccode);
                         }
 
                         var fList = mainWindow._dataProvider.TakeOrderList.Where(a=>a.Seccode==positionModel.Seccode).Where(a=>a.Account==positionModel.Account).Where(a=>a.ClientCode==positionModel.ClientCode).ToList();
@@ -317,10 +317,9 @@ namespace RiskMan.Views.Stop
 
         private void Load()
         {
-            bool b = false;
-            bool c = false;
             for (int j = 0; j < mainWindow._dataProvider.StopLossOrderList.Count; j++)
             {
+                bool b = false;
                 for (int i = 0; i < mainWindow._dataProvider.StopOrderList.Count; i++)
                 {
                     if (mainWindow._dataProvider.StopLossOrderList[j].TID == mainWindow._dataProvider.StopOrderList[i].TID)
@@ -346,6 +345,7 @@ namespace RiskMan.Views.Stop
 
             for (int j = 0; j < mainWindow._dataProvider.TakeOrderList.Count; j++)
             {
+                bool c = false;
                 for (int i = 0; i < mainWindow._dataProvider.OrderList.Count; i++)
                 {
                     if (mainWindow._dataProvider.TakeOrderList[j].TID == mainWindow._dataProvider.OrderList[i].TID)
@@ -730,7 +730,7 @@ namespace RiskMan.Views.Stop
                 for (int j = 0; j < list.Count; j++)
                 {
                     if (list[j].Status == cfg.Active)
-                        mainWindow.Terminals.TransQuikItems_0.CancelOrder(list[j].Number, list[j].Seccode, mainWindow._dataProvider.GetClasscode(list[j].Seccode));
+                        CancelOrder(list[j]);
 
                 }
 
