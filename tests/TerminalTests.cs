@@ -56,9 +56,9 @@ namespace Enterprise.Tests
             Assert.Equal("WITH_LINKED_LIMIT_ORDER", Quik0.Orders[replies[3].order]["STOP_ORDER_KIND"]);
             Assert.Equal("TAKE_PROFIT_STOP_ORDER", Quik0.Orders[replies[4].order]["STOP_ORDER_KIND"]);
 
-            terminal.SendMoveOrder("SPBFUT", "RIZ6", (long)replies[0].order, 101, 2);
+            terminal.SendMoveOrder("SPBFUT", "RIZ6", (long)replies[0].order, 101, 5);
             Assert.Equal("SUCCESS", replies[5].result);
-            Assert.Equal("101", Quik0.Orders[replies[0].order]["PRICE"]);
+            Assert.Equal(("101", "5"), (Quik0.Orders[replies[0].order]["PRICE"], Quik0.Orders[replies[0].order]["QUANTITY"]));
 
             Assert.Null(terminal.CancelOrder((long)replies[0].order, "RIZ6", "SPBFUT"));
             Assert.Null(terminal.CancelStopOrder((long)replies[2].order, "RIZ6", "SPBFUT", "SPBFUT001", "SPBFUT001"));

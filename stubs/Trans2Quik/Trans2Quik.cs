@@ -95,6 +95,8 @@ namespace Trans2QuikStub
                 {
                     if (fields.ContainsKey("FIRST_ORDER_NEW_PRICE"))
                         Orders[number]["PRICE"] = fields["FIRST_ORDER_NEW_PRICE"];
+                    if (fields.ContainsKey("MODE") && fields["MODE"] == "1" && fields.ContainsKey("FIRST_ORDER_NEW_QUANTITY"))
+                        Orders[number]["QUANTITY"] = fields["FIRST_ORDER_NEW_QUANTITY"];
                     Reply(Result.SUCCESS, 3, tid, number, "Заявка " + number + " перемещена");
                 }
                 else
