@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Enterprise.Tests
 {
-    /// <summary>Запуск RiskMan: лицензия и загрузка плагинов</summary>
+    /// <summary>Запуск RiskMan и Updater: окно StartupUri, лицензия и загрузка плагинов</summary>
     public class StartTests
     {
         [Fact]
@@ -15,6 +15,15 @@ namespace Enterprise.Tests
             var reg = new Register(RiskMan.Config.cfg.GetID() + RiskMan.Config.cfg.GetMacAddress());
             Assert.False(reg.IsRun);
             Assert.NotEmpty(reg.message);
+        }
+
+        [Theory]
+        [InlineData("RiskMan", "riskman/mainwindow.baml")]
+        [InlineData("Updater", "mainwindow.baml")]
+        public void StartupUriNamesAWindowTheAssemblyHolds(string assembly, string startupBaml)
+        {
+            using var reader = new System.Resources.ResourceReader(System.Reflection.Assembly.Load(assembly).GetManifestResourceStream(assembly + ".g.resources"));
+            Assert.Contains(startupBaml, reader.Cast<System.Collections.DictionaryEntry>().Select(e => (string)e.Key));
         }
 
         [Fact]
