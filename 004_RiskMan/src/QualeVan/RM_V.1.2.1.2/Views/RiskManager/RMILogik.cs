@@ -485,11 +485,7 @@ namespace RiskMan.Views.RiskManager
             }
             else
             {
-                if (curPoz > 0)
-                    curVm = (lastPrice - curparam.ClPrice) * curPoz;
-
-                if (curPoz < 0)
-                    curVm = (lastPrice - curparam.ClPrice) * curPoz;
+                curVm = (lastPrice - curparam.ClPrice) * curPoz;
 
                 return curVm;
             }
