@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using RiskMan.DataClass;
 using RiskMan.Providers.QuikIO;
@@ -32,11 +33,16 @@ namespace Enterprise.Tests
         [Fact]
         public void EveryTransactionKindReachesTheTerminalAndItsReplyComesBack()
         {
-            var terminal = new QuikTerminal_0("Q0", new Data());
+            var culture = CultureInfo.CurrentCulture;
+            var comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            comma.NumberFormat.NumberDecimalSeparator = ",";
+            CultureInfo.CurrentCulture = comma;
+            var data = new Data();
+            var terminal = new QuikTerminal_0("Q0", data);
             var replies = new List<(string result, int tid, double order)>();
-            var accReplies = 0;
+            var accReplies = new List<string>();
             terminal.OnStatusTrans += (e, tid, order, msg) => replies.Add((e.ToString(), tid, order));
-            terminal.OnStatusTransAcc += (e, tid, order, msg, acc) => accReplies++;
+            terminal.OnStatusTransAcc += (e, tid, order, msg, acc) => accReplies.Add(acc);
             terminal.Connect(Path.GetTempPath());
 
             int limit = terminal.SendOrder('B', 100.5, 2, "RIZ6", "SPBFUT", "SPBFUT001", "SPBFUT001");
@@ -50,6 +56,7 @@ namespace Enterprise.Tests
 
             var limitOrder = Quik0.Orders[replies[0].order];
             Assert.Equal("NEW_ORDER", limitOrder["ACTION"]);
+            Assert.Equal("100.5", limitOrder["PRICE"]);
             Assert.Equal("L", limitOrder["TYPE"]);
             Assert.Equal("M", Quik0.Orders[replies[1].order]["TYPE"]);
             Assert.Equal("NEW_STOP_ORDER", Quik0.Orders[replies[2].order]["ACTION"]);
@@ -67,9 +74,23 @@ namespace Enterprise.Tests
 
             terminal.CancelOrder((long)replies[0].order, "RIZ6", "SPBFUT");
             Assert.Equal("FAILED", replies[replies.Count - 1].result);
-            Assert.Equal(replies.Count, accReplies);
+            Assert.Equal(replies.Count, accReplies.Count);
+
+            // ответ несет код клиента своей стоп-заявки, и только своей, даже если она отвергнута
+            data.StopLossOrderList.Add(new TheDoubleStop.Models.StopOrderModel { TID = take + 2, ClientCode = "C1" });
+            terminal.SendStopOrder('S', 95, 94, 2, "RIZ6", "SPBFUT", "SPBFUT001", "C1");
+            Assert.Equal("C1", accReplies[accReplies.Count - 1]);
+            terminal.SendOrder('B', 100, 1, "RIZ6", "SPBFUT", "SPBFUT001", "SPBFUT001");
+            Assert.Null(accReplies[accReplies.Count - 1]);
+            data.StopLossOrderList.Add(new TheDoubleStop.Models.StopOrderModel { TID = take + 4, ClientCode = "C2" });
+            terminal.SendMoveOrder("SPBFUT", "RIZ6", 999999, 101, 1);
+            Assert.Equal(("FAILED", "C2"), (replies[replies.Count - 1].result, accReplies[accReplies.Count - 1]));
+            Assert.Empty(data.StopLossOrderList.FindAll(s => s.TID == take + 4));
+
             terminal.Disconnect();
             Assert.Equal("No Connection", terminal.CancelOrder(1, "RIZ6", "SPBFUT"));
+            Assert.Equal(0, terminal.SendOrder('B', 100, 1, "RIZ6", "SPBFUT", "SPBFUT001", "SPBFUT001"));
+            CultureInfo.CurrentCulture = culture;
         }
 
         [Fact]

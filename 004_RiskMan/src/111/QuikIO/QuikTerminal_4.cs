@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Windows;
 using System.Collections.Generic;
 using RiskMan.DataClass.Models.Quik;
@@ -78,7 +79,7 @@ namespace RiskMan.Providers.QuikIO
 
                 #endregion
             }
-            return len;
+            return 0;
         }
         public void Connect(string path)
         {
@@ -147,6 +148,14 @@ namespace RiskMan.Providers.QuikIO
         }
         void TransactionReplyCallback(Trans2QuikAPI_4.Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach (StopOrderModel item in data.StopLossOrderList)
+            {
+                if (item.TID == tid)
+                {
+                    acc = item.ClientCode.ToString();
+                }
+            }
             if (order_id <= 0 && tid != 500)
             {
                 List<StopOrderModel> list = new List<StopOrderModel>();
@@ -158,13 +167,6 @@ namespace RiskMan.Providers.QuikIO
                     }
                 }
                 data.StopLossOrderList = list;
-            }
-            foreach (StopOrderModel item in data.StopLossOrderList)
-            {
-                if (item.TID == tid)
-                {
-                    acc = item.ClientCode.ToString();
-                }
             }
             this.OnTransStatus(r, tid, order_id, msg);
             this.OnTransStatusAcc(r, tid, order_id, msg, acc);
@@ -203,7 +205,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string sendStopOrder = string.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                string sendStopOrder = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
 
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendStopOrder, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
@@ -211,14 +213,14 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
         public int SendTakeProfit(char op, double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
         {
             if (IsConnected)
             {
                 len++;
-                string sendTakeProfit = string.Format("ACTION=NEW_STOP_ORDER;" +
+                string sendTakeProfit = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID               ={0};" +
                     "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                     "STOPPRICE              ={1};" +
@@ -240,14 +242,14 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
         {
             if (IsConnected)
             {
                 len++;
-                string sendStopAndTake = string.Format("ACTION=NEW_STOP_ORDER;" +
+                string sendStopAndTake = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID          ={0};" +
                     "CLASSCODE         ={1};" +
                     "SECCODE           ={2};" +
@@ -274,14 +276,14 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
         {
             if (IsConnected)
             {
                 len++;
-                string sendOrder = string.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
+                string sendOrder = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendOrder, out error, msg, msg.Capacity);
 
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
@@ -289,7 +291,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         // Kill stop order
@@ -358,7 +360,7 @@ namespace RiskMan.Providers.QuikIO
                             "; CLASSCODE=" + classcode +
                             "; ACTION=NEW_ORDER" +
                             "; OPERATION=" + type +
-                            "; PRICE=" + price +
+                            "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) +
                             "; QUANTITY=" + lot +
                             ";TYPE=L";
                 #endregion
@@ -377,7 +379,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string linkedstoporder = string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
+                string linkedstoporder = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                     "ACCOUNT= {0}; TRANS_ID={1}; " +
                     "CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; " +
                     "CLIENT_CODE={6}; " +
@@ -392,7 +394,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
@@ -407,7 +409,7 @@ namespace RiskMan.Providers.QuikIO
                                                                   "SECCODE=" + seccode + "; " +
                                                                   "MODE=0; " +
                                                                   "FIRST_ORDER_NUMBER=" + number + "; " +
-                                                                  "FIRST_ORDER_NEW_PRICE=" + price + "; " +
+                                                                  "FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; " +
                                                                   "FIRST_ORDER_NEW_QUANTITY=" + lot + ";",
                                                                   out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
@@ -415,7 +417,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
         public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
         {
@@ -435,8 +437,8 @@ namespace RiskMan.Providers.QuikIO
                             ";STOPPRICE_CONDITION=<=" +
                             ";OPERATION=B" +
                             ";CLIENT_CODE=" + clientcode +
-                            ";STOPPRICE=" + stopprice +
-                            ";PRICE=" + price +
+                            ";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) +
+                            ";PRICE=" + price.ToString(CultureInfo.InvariantCulture) +
                             ";";
 
                 #endregion
@@ -450,7 +452,7 @@ namespace RiskMan.Providers.QuikIO
 
                 #endregion
             }
-            return len;
+            return 0;
         }
 
     }

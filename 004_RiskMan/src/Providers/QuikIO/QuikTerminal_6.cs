@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using RiskMan.Providers.Trans2QuikAPI_6;
 
 namespace RiskMan.Providers.QuikIO
@@ -53,7 +54,7 @@ namespace RiskMan.Providers.QuikIO
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		public void Connect(string path)
 		{
@@ -123,6 +124,14 @@ namespace RiskMan.Providers.QuikIO
 		}
 		private void TransactionReplyCallback(Trans2Quik.Result r, Int32 err, Int32 rc, Int32 tid, double order_id, string msg)
 		{
+			acc = null;
+			foreach (TheDoubleStop.Models.StopOrderModel m in data.StopLossOrderList)
+			{
+				if (m.TID == tid)
+				{
+					acc = m.ClientCode.ToString();
+				}
+			}
 			if (order_id <= 0 && tid!=500)
 			{
 				List<TheDoubleStop.Models.StopOrderModel> list = new List<TheDoubleStop.Models.StopOrderModel>();
@@ -132,13 +141,6 @@ namespace RiskMan.Providers.QuikIO
 						list.Add(data.StopLossOrderList[i]);
 				}
 				data.StopLossOrderList = list;
-			}
-			foreach (TheDoubleStop.Models.StopOrderModel m in data.StopLossOrderList)
-			{
-				if (m.TID == tid)
-				{
-					acc = m.ClientCode.ToString();
-				}
 			}
 			OnTransStatus((object)r, tid, order_id, msg);
 			OnTransStatusAcc((object)r, tid, order_id, msg, acc);
@@ -175,12 +177,12 @@ namespace RiskMan.Providers.QuikIO
 			if (IsConnected)
 			{
 				len++;
-				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION($"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};"
+				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		
 		#region Stop-Take
@@ -190,24 +192,24 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-						$"ACTION=NEW_STOP_ORDER;TRANS_ID               ={len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};"
+						FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};")
 						, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
 		{
 			if (IsConnected)
 			{
 				len++;
-				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};"
+				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		#endregion
 		public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -216,12 +218,12 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-					$"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION={"NEW_ORDER"}; OPERATION={operation}; PRICE={price}; QUANTITY={lot};"
+					FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION={"NEW_ORDER"}; OPERATION={operation}; PRICE={price}; QUANTITY={lot};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
 		{
@@ -273,7 +275,7 @@ namespace RiskMan.Providers.QuikIO
 				string CMD = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode +
 							"; CLASSCODE=" + classcode +
 							"; ACTION=NEW_ORDER; OPERATION=" + type +
-							"; PRICE=" + price + "; " +
+							"; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; " +
 							"QUANTITY=" + lot+";TYPE=L";
 				Trans2Quik.SEND_ASYNC_TRANSACTION(CMD, out error, msg, msg.Capacity);
 			}
@@ -288,12 +290,12 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; "+
-						$"ACCOUNT= {account}; TRANS_ID={len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;"
+						FormattableString.Invariant($"ACCOUNT= {account}; TRANS_ID={len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		#endregion
 		#region move order
@@ -303,13 +305,13 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID="+len+";CLASSCODE="+classcode+
-					"; SECCODE="+seccode+"; MODE=0; FIRST_ORDER_NUMBER="+number+"; FIRST_ORDER_NEW_PRICE="+price+
+					"; SECCODE="+seccode+"; MODE=0; FIRST_ORDER_NUMBER="+number+"; FIRST_ORDER_NEW_PRICE="+price.ToString(CultureInfo.InvariantCulture)+
 					"; FIRST_ORDER_NEW_QUANTITY="+lot+";"
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		#endregion
 		#region
@@ -319,12 +321,12 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;"+
-						$"ACCOUNT= {account};QUANTITY={lot};TRANS_ID={len};CLASSCODE={classcode};SECCODE={seccode};STOPPRICE_CLASSCODE={stoppriceclasscode};STOPPRICE_SECCODE={stoppriceseccode};STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE={clientcode};STOPPRICE={stopprice};PRICE={price};"
+						FormattableString.Invariant($"ACCOUNT= {account};QUANTITY={lot};TRANS_ID={len};CLASSCODE={classcode};SECCODE={seccode};STOPPRICE_CLASSCODE={stoppriceclasscode};STOPPRICE_SECCODE={stoppriceseccode};STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE={clientcode};STOPPRICE={stopprice};PRICE={price};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 		#endregion
 

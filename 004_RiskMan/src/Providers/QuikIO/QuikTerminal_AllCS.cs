@@ -169,6 +169,7 @@ namespace RiskMan.Providers.QuikIO
             catch(Exception ex)
             {
                 Config.cfg.SetLog(string.Format("{0} :    {1}", System.Reflection.MethodBase.GetCurrentMethod().Name, ex.ToString()), this.GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+                result = false;
             }
             return result;
         }

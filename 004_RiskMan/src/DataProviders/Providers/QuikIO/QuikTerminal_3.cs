@@ -5,6 +5,7 @@ namespace RiskMan.Providers.QuikIO
     using DataClass;
     using DataClass.Models.Quik;
     using System.Text;
+    using System.Globalization;
     using Trans2QuikAPI_3;
     using TheDoubleStop.Models;
 
@@ -45,12 +46,12 @@ namespace RiskMan.Providers.QuikIO
                 ++this.len;
                 string cmd = string.Concat(new object[] { "TRANS_ID=", this.len, "; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", 0, "; QUANTITY=", lot, ";TYPE=M" });
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public void Connect(string path)
@@ -116,6 +117,14 @@ namespace RiskMan.Providers.QuikIO
 
         private void TransactionReplyCallback(Trans2QuikAPI_3.Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            this.acc = null;
+            foreach (var model in this.data.StopLossOrderList)
+            {
+                if (model.TID == tid)
+                {
+                    this.acc = model.ClientCode.ToString();
+                }
+            }
             if ((order_id <= 0.0) && (tid != 500))
             {
                 var list = new System.Collections.Generic.List<StopOrderModel>();
@@ -127,13 +136,6 @@ namespace RiskMan.Providers.QuikIO
                     }
                 }
                 this.data.StopLossOrderList = list;
-            }
-            foreach (var model in this.data.StopLossOrderList)
-            {
-                if (model.TID == tid)
-                {
-                    this.acc = model.ClientCode.ToString();
-                }
             }
             this.OnTransStatus(r, tid, order_id, msg);
             this.OnTransStatusAcc(r, tid, order_id, msg, this.acc);
@@ -168,14 +170,14 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                string cmd = $"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};";
+                string cmd = FormattableString.Invariant($"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public int SendTakeProfit(char op, double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
@@ -183,14 +185,14 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                string cmd = $"ACTION=NEW_STOP_ORDER;TRANS_ID               ={this.len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};";
+                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={this.len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -198,14 +200,14 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                var cmd = $"ACTION=NEW_STOP_ORDER;TRANS_ID          ={this.len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};";
+                var cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={this.len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -213,14 +215,14 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                string cmd = $"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION=NEW_ORDER; OPERATION={operation}; PRICE={price}; QUANTITY={lot};";
+                string cmd = FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION=NEW_ORDER; OPERATION={operation}; PRICE={price}; QUANTITY={lot};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
@@ -257,7 +259,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                string cmd = string.Concat(new object[] { "TRANS_ID=90009; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", price, "; QUANTITY=", lot, ";TYPE=L" });
+                string cmd = string.Concat(new object[] { "TRANS_ID=90009; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", price.ToString(CultureInfo.InvariantCulture), "; QUANTITY=", lot, ";TYPE=L" });
                 Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
             }
         }
@@ -267,21 +269,21 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                string cmd = $"ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {account}; TRANS_ID={this.len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;";
+                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {account}; TRANS_ID={this.len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
         {
             if (!this.IsConnected)
             {
-                return this.len;
+                return 0;
             }
             ++this.len;
             var cmd = "ACTION=MOVE_ORDERS;TRANS_ID="
@@ -293,14 +295,14 @@ namespace RiskMan.Providers.QuikIO
                 + "; MODE=0; FIRST_ORDER_NUMBER="
                 + number
                 + "; FIRST_ORDER_NEW_PRICE="
-                + price
+                + price.ToString(CultureInfo.InvariantCulture)
                 + "; FIRST_ORDER_NEW_QUANTITY="
                 + lot + ";";
 
             var r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
             if (r != Trans2Quik.Result.SUCCESS)
             {
-                return this.len;
+                return 0;
             }
             return this.len;
         }
@@ -310,14 +312,14 @@ namespace RiskMan.Providers.QuikIO
             if (this.IsConnected)
             {
                 ++this.len;
-                string cmd = string.Concat(new object[] { "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= ", account, ";QUANTITY=", lot, ";TRANS_ID=", this.len, ";CLASSCODE=", classcode, ";SECCODE=", seccode, ";STOPPRICE_CLASSCODE=", stoppriceclasscode, ";STOPPRICE_SECCODE=", stoppriceseccode, ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=", clientcode, ";STOPPRICE=", stopprice, ";PRICE=", price, ";" });
+                string cmd = string.Concat(new object[] { "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= ", account, ";QUANTITY=", lot, ";TRANS_ID=", this.len, ";CLASSCODE=", classcode, ";SECCODE=", seccode, ";STOPPRICE_CLASSCODE=", stoppriceclasscode, ";STOPPRICE_SECCODE=", stoppriceseccode, ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=", clientcode, ";STOPPRICE=", stopprice.ToString(CultureInfo.InvariantCulture), ";PRICE=", price.ToString(CultureInfo.InvariantCulture), ";" });
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
-                if (r != Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
     }
 }

@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using RiskMan.DataClass.Models.Quik;
 using Trans2QuikAPI_5;
 using RiskMan.DataClass;
@@ -56,7 +57,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public void Connect(string path)
@@ -139,6 +140,15 @@ namespace RiskMan.Providers.QuikIO
 
         void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, System.String msg)
         {
+            acc = null;
+            foreach (StopOrderModel o in data.StopLossOrderList)
+            {
+                if (o.TID == tid)
+                {
+                    acc = o.ClientCode.ToString();
+                }
+            }
+
             if (order_id <= 0 & tid != 500)
             {
                 List<StopOrderModel> orders = new List<StopOrderModel>();
@@ -148,14 +158,6 @@ namespace RiskMan.Providers.QuikIO
                         orders.Add(data.StopLossOrderList[i]);
                 }
                 data.StopLossOrderList = orders;
-            }
-
-            foreach (StopOrderModel o in data.StopLossOrderList)
-            {
-                if (o.TID == tid)
-                {
-                    acc = o.ClientCode.ToString();
-                }
             }
 
             OnTransStatus(r, tid, order_id, msg);
@@ -198,14 +200,14 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
+                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
 
                 if (f == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public int SendTakeProfit(char op, double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
@@ -213,7 +215,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                               "TRANS_ID               ={0};" +
                                                               "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                                                               "STOPPRICE              ={1};" +
@@ -234,7 +236,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -242,7 +244,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                "TRANS_ID          ={0};" +
                                                                "CLASSCODE         ={1};" +
                                                                "SECCODE           ={2};" +
@@ -267,7 +269,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -276,7 +278,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    string.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
+                    string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
                       account, clientcode, len, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
 
                 if (result == Trans2Quik.Result.SUCCESS)
@@ -284,7 +286,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public string CancelStopOrder(Int64 number, string secCode, string classCode, string account, string clientcode)
@@ -320,7 +322,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                string transaction = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                string transaction = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
             }
         }
@@ -330,7 +332,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string str = string.Format("ACTION=NEW_STOP_ORDER; " +
+                string str = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; " +
                                                        "STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                                                        "ACCOUNT= {0}; " +
                                                        "TRANS_ID={1}; " +
@@ -351,7 +353,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
 
@@ -366,14 +368,14 @@ namespace RiskMan.Providers.QuikIO
                  "SECCODE=" + seccode + "; " +
                  "MODE=0; " +
                  "FIRST_ORDER_NUMBER=" + number + "; " +
-                 "FIRST_ORDER_NEW_PRICE=" + price + "; " +
+                 "FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; " +
                  "FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
                 if (f == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
            
 
@@ -394,14 +396,14 @@ namespace RiskMan.Providers.QuikIO
     "STOPPRICE_CONDITION=<=;" +
     "OPERATION=B;" +
     "CLIENT_CODE=" + clientcode + ";" +
-    "STOPPRICE=" + stopprice + ";" +
-    "PRICE=" + price + ";" , out error, msg, msg.Capacity);
+    "STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
+    "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";" , out error, msg, msg.Capacity);
                 if (f == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using RiskMan.DataClass;
 using Trans2QuikAPI_7;
 
@@ -70,7 +71,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public void Connect(string path)
@@ -135,6 +136,14 @@ namespace RiskMan.Providers.QuikIO
 
         private void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach (var t in data.StopLossOrderList)
+            {
+                if (t.TID == tid)
+                {
+                    acc = t.ClientCode.ToString();
+                }
+            }
             if ((order_id <= 0) && (tid != 500))
             {
                 var li = new List<TheDoubleStop.Models.StopOrderModel>();
@@ -144,13 +153,6 @@ namespace RiskMan.Providers.QuikIO
                         li.Add(data.StopLossOrderList[i]);
                 }
                 data.StopLossOrderList = li;
-            }
-            foreach (var t in data.StopLossOrderList)
-            {
-                if (t.TID == tid)
-                {
-                    acc = t.ClientCode.ToString();
-                }
             }
             OnTransStatus(r, tid, order_id, msg);
             OnTransStatusAcc(r, tid, order_id, msg, acc);
@@ -193,7 +195,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len = len + 1;
-                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION={0}; " +
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION={0}; " +
                                                                                          "ACCOUNT={1}; " +
                                                                                          "TRANS_ID={2}; " +
                                                                                          "CLASSCODE={3}; " +
@@ -206,7 +208,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendTakeProfit(char op, double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
@@ -214,7 +216,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len = len + 1;
-                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                                          "TRANS_ID               ={0};" +
                                                                                          "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                                                                                          "STOPPRICE              ={1};" +
@@ -232,7 +234,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -240,7 +242,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len = len + 1;
-                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACTION=NEW_STOP_ORDER;" +
+                Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                                          "TRANS_ID          ={0};" +
                                                                                          "CLASSCODE         ={1};" +
                                                                                          "SECCODE           ={2};" +
@@ -262,7 +264,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -270,7 +272,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len = len + 1;
-                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format("ACCOUNT={0}; " +
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; " +
                                                                             "CLIENT_CODE={1}; " +
                                                                             "TYPE=L; " +
                                                                             "TRANS_ID={2}; " +
@@ -284,7 +286,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
@@ -341,7 +343,7 @@ namespace RiskMan.Providers.QuikIO
                                         "; SECCODE=" + seccode +
                                         "; CLASSCODE=" + classcode +
                                         "; ACTION=NEW_ORDER; OPERATION=" + type +
-                                        "; PRICE=" + price +
+                                        "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) +
                                         "; QUANTITY=" + lot +
                                         ";TYPE=L";
 
@@ -364,15 +366,15 @@ namespace RiskMan.Providers.QuikIO
                     "OPERATION=" + op + "; " +
                     "QUANTITY=" + lot + "; " +
                     "CLIENT_CODE=" + clientcode + "; " +
-                    "STOPPRICE=" + stop_price + "; " +
-                    "PRICE=" + price + "; " +
-                    "LINKED_ORDER_PRICE=" + linked_price + "; " +
+                    "STOPPRICE=" + stop_price.ToString(CultureInfo.InvariantCulture) + "; " +
+                    "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; " +
+                    "LINKED_ORDER_PRICE=" + linked_price.ToString(CultureInfo.InvariantCulture) + "; " +
                     "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", out error, msg, msg.Capacity
                                                                                              );
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
@@ -383,14 +385,14 @@ namespace RiskMan.Providers.QuikIO
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len +
                                                               ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
                                                               "; MODE=0; FIRST_ORDER_NUMBER=" + number +
-                                                              "; FIRST_ORDER_NEW_PRICE=" + price +
+                                                              "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) +
                                                               "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";"
                                                                                              , out error, msg, msg.Capacity
                                                              );
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode,
@@ -410,14 +412,14 @@ namespace RiskMan.Providers.QuikIO
                     "STOPPRICE_SECCODE=" + stoppriceseccode + ";" +
                     "STOPPRICE_CONDITION=<=;OPERATION=B;" +
                     "CLIENT_CODE=" + clientcode + ";" +
-                    "STOPPRICE=" + stopprice + ";" +
-                    "PRICE=" + price + ";" +
+                    "STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
+                    "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";" +
                     "", out error, msg, msg.Capacity
                 );
                 if (result == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using Trans2QuikAPI_0;
 
 namespace RiskMan.Providers.QuikIO
@@ -89,6 +90,14 @@ namespace RiskMan.Providers.QuikIO
 
         private void TransactionReplyCallback(Trans2QuikAPI_0.Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach (var item in data.StopLossOrderList)
+            {
+                if (item.TID == tid)
+                {
+                    acc = item.ClientCode.ToString();
+                }
+            }
             if(order_id <= 0 && tid!=500)
             {
                 List<TheDoubleStop.Models.StopOrderModel> newlist = new List<TheDoubleStop.Models.StopOrderModel>();
@@ -100,13 +109,6 @@ namespace RiskMan.Providers.QuikIO
                     }
 			    }
                 data.StopLossOrderList =newlist;
-            }
-            foreach (var item in data.StopLossOrderList)
-            {
-                if (item.TID == tid)
-                {
-                    acc = item.ClientCode.ToString();
-                }
             }
             foreach (var item in data.RMItems)
             {
@@ -148,7 +150,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len ++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    String.Format(
+                    String.Format(CultureInfo.InvariantCulture,
                     "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; " +
                     "CLASSCODE={3}; SECCODE={4}; OPERATION={5}; " +
                     "QUANTITY={6}; CLIENT_CODE={7}; " +
@@ -159,7 +161,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 
                 } 
-            return len;
+            return 0;
         }
 
         public int SendTakeProfit(char op,double stopprice, string clientcode, string seccode, string classcode, string account, int lot, double offset, double spread, string units)
@@ -168,7 +170,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    string.Format(
+                    string.Format(CultureInfo.InvariantCulture,
                     "ACTION=NEW_STOP_ORDER;" + 
                     "TRANS_ID               ={0};" +
                     "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
@@ -190,7 +192,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 
                 }
-            return len;
+            return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode,string account, string clientcode,int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -199,7 +201,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-                                            string.Format(
+                                            string.Format(CultureInfo.InvariantCulture,
 "ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};" +
 "CLASSCODE         ={1};" +
 "SECCODE           ={2};" +
@@ -223,7 +225,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 
                 }
-            return len;
+            return 0;
         }
 
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -232,7 +234,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len ++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    String.Format(
+                    String.Format(CultureInfo.InvariantCulture,
                     "ACCOUNT={0}; CLIENT_CODE={1}; " + 
                     "TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; " +
                     "ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",account, clientcode, len,classCode, secCode, operation, price,lot),
@@ -241,7 +243,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 
                 }
-            return len;
+            return 0;
         }
 
 
@@ -291,7 +293,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                string str = "TRANS_ID=90009; ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; SECCODE="+seccode+"; CLASSCODE="+classcode+"; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                string str = "TRANS_ID=90009; ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; SECCODE="+seccode+"; CLASSCODE="+classcode+"; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
 
                 Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,
                 out this.error, this.msg, this.msg.Capacity);
@@ -310,7 +312,7 @@ namespace RiskMan.Providers.QuikIO
 				if (r == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 
 		public void MMMarket(char type, string classcode, string seccode, int lot, string account, string clientcode)
@@ -329,7 +331,7 @@ namespace RiskMan.Providers.QuikIO
 			{
 				len++;
 				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-					string.Format(
+					string.Format(CultureInfo.InvariantCulture,
 "ACTION=NEW_STOP_ORDER; " +
 "STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
 "ACCOUNT= {0}; " +
@@ -347,7 +349,7 @@ namespace RiskMan.Providers.QuikIO
 				if (r == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 
 		internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
@@ -359,7 +361,7 @@ namespace RiskMan.Providers.QuikIO
 				Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
 					@"ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode
 					+ "; MODE=1; FIRST_ORDER_NUMBER=" + number
-					+ "; FIRST_ORDER_NEW_PRICE=" + price
+					+ "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture)
 					+ "; FIRST_ORDER_NEW_QUANTITY=" + lot
 					+ ";",
 					out this.error, this.msg, this.msg.Capacity);
@@ -367,7 +369,7 @@ namespace RiskMan.Providers.QuikIO
 				if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
 
 		public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
@@ -385,13 +387,13 @@ namespace RiskMan.Providers.QuikIO
 ";STOPPRICE_CONDITION=<=;" +
 "OPERATION=B;" +
 "CLIENT_CODE=" + clientcode +
-";STOPPRICE=" + stopprice +
-";PRICE=" + price
+";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) +
+";PRICE=" + price.ToString(CultureInfo.InvariantCulture)
  + ";", out error, msg, msg.Capacity);
 				if (r == Trans2Quik.Result.SUCCESS)
 					return len;
 			}
-			return len;
+			return 0;
 		}
     }
 }

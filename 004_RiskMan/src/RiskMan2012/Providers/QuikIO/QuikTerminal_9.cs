@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using RiskMan.Config;
 using RiskMan.DataClass;
 using RiskMan.DataClass.Models.Quik;
@@ -57,7 +58,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public void Connect(string path)
@@ -123,6 +124,14 @@ namespace RiskMan.Providers.QuikIO
 
         private void TransactionReplyCallback(Trans2Quik.Result procedureResult, int extendedErrorCode, int replyCode, int transactionIdentifier, double orderNumber, string replyMessage)
         {
+            acc = null;
+            foreach (StopOrderModel SOfMd in data.StopLossOrderList)
+            {
+                if (SOfMd.TID == transactionIdentifier)
+                {
+                    acc = SOfMd.ClientCode.ToString();
+                }
+            }
             if (orderNumber <= 0.0 && transactionIdentifier != 500)
             {
                 List<StopOrderModel> neworder = new List<StopOrderModel>();
@@ -134,13 +143,6 @@ namespace RiskMan.Providers.QuikIO
                     }
                 }
                 data.StopLossOrderList = neworder;
-            }
-            foreach (StopOrderModel SOfMd in data.StopLossOrderList)
-            {
-                if (SOfMd.TID == transactionIdentifier)
-                {
-                    acc = SOfMd.ClientCode.ToString();
-                }
             }
             OnTransStatus(procedureResult, transactionIdentifier, orderNumber, replyMessage);
             OnTransStatusAcc(procedureResult, transactionIdentifier, orderNumber, replyMessage, acc);
@@ -174,14 +176,14 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = string.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, this.len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, this.len, classCode, secCode, operation, lot, clientcode, stopprice, price);
                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out this.error, this.msg, this.msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
                 {
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public int SendTakeProfit(char op,double stopprice,string clientcode,string seccode,string classcode,string account,int lot,double offset,double spread,string units)
@@ -189,14 +191,14 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = string.Format("ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -205,14 +207,14 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = string.Format("ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};CLASSCODE         ={1};SECCODE           ={2};ACCOUNT           ={3};CLIENT_CODE       ={4};OPERATION         ={5};QUANTITY          ={6};PRICE             ={7};STOPPRICE         ={8};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={9};OFFSET_UNITS      ={10};SPREAD            ={11};SPREAD_UNITS      ={12};MARKET_TAKE_PROFIT={13};STOPPRICE2        ={14};MARKET_STOP_LIMIT ={15};", len, classcode, seccode, account, clientcode, op,lot,price,stopprice, offset, units, spread, units, byMarket,stopprice2,byMarket);
+                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};CLASSCODE         ={1};SECCODE           ={2};ACCOUNT           ={3};CLIENT_CODE       ={4};OPERATION         ={5};QUANTITY          ={6};PRICE             ={7};STOPPRICE         ={8};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={9};OFFSET_UNITS      ={10};SPREAD            ={11};SPREAD_UNITS      ={12};MARKET_TAKE_PROFIT={13};STOPPRICE2        ={14};MARKET_STOP_LIMIT ={15};", len, classcode, seccode, account, clientcode, op,lot,price,stopprice, offset, units, spread, units, byMarket,stopprice2,byMarket);
                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
         
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
@@ -220,7 +222,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = string.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", new object[]
+                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", new object[]
 		{
 			account,
 			clientcode,
@@ -238,7 +240,7 @@ namespace RiskMan.Providers.QuikIO
                     return this.len;
                 }
             }
-            return this.len;
+            return 0;
         }
 
         public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
@@ -280,7 +282,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 string order =
-                    "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot +";TYPE=L";
+                    "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot +";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(order, out error, msg, msg.Capacity);
             }
         }
@@ -291,14 +293,14 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode,stop_price,price,linked_price);
+                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode,stop_price,price,linked_price);
                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
                 {
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
@@ -306,7 +308,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                string struct1 = "ACTION=MOVE_ORDERS;TRANS_ID=" +  len +  ";CLASSCODE="  + classcode +  "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" +number + "; FIRST_ORDER_NEW_PRICE=" +price + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
+                string struct1 = "ACTION=MOVE_ORDERS;TRANS_ID=" +  len +  ";CLASSCODE="  + classcode +  "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" +number + "; FIRST_ORDER_NEW_PRICE=" +price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
 
                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
@@ -314,7 +316,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
 
         public int SendSOWithOtherEmitent(string classcode,
@@ -329,7 +331,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 this.len++;
-                 string struct1 = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "  +account +  ";QUANTITY=" + lot + ";TRANS_ID=" + len +  ";CLASSCODE=" + classcode +  ";SECCODE="+seccode  +  ";STOPPRICE_CLASSCODE="  +stoppriceclasscode +  ";STOPPRICE_SECCODE=" +stoppriceseccode +  ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" +clientcode +  ";STOPPRICE=" +stopprice +  ";PRICE=" +price +  ";";
+                 string struct1 = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "  +account +  ";QUANTITY=" + lot + ";TRANS_ID=" + len +  ";CLASSCODE=" + classcode +  ";SECCODE="+seccode  +  ";STOPPRICE_CLASSCODE="  +stoppriceclasscode +  ";STOPPRICE_SECCODE=" +stoppriceseccode +  ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" +clientcode +  ";STOPPRICE=" +stopprice.ToString(CultureInfo.InvariantCulture) +  ";PRICE=" +price.ToString(CultureInfo.InvariantCulture) +  ";";
 
                  Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
                 if (struct2 == Trans2Quik.Result.SUCCESS)
@@ -337,7 +339,7 @@ namespace RiskMan.Providers.QuikIO
                     return len;
                 }
             }
-            return len;
+            return 0;
         }
     }
 }

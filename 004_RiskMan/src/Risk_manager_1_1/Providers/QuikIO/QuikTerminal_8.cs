@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using System.IO;
 using Trans2QuikAPI_8;
 using NLog;
@@ -47,7 +48,7 @@ namespace RiskMan.Providers.QuikIO
                 if(res==Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public void Connect(String path)
         {
@@ -108,6 +109,14 @@ namespace RiskMan.Providers.QuikIO
         }
         void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach (StopOrderModel ord in data.StopLossOrderList) 
+            {
+                if (ord.TID == tid) 
+                {
+                    acc = ord.ClientCode.ToString(); 
+                }
+            }
             if (order_id <= 0 && tid != 500)
             {
                 List<StopOrderModel> ndat = new List<StopOrderModel>();
@@ -117,13 +126,6 @@ namespace RiskMan.Providers.QuikIO
                         ndat.Add(data.StopLossOrderList[i]);
                     }
                 data.StopLossOrderList = ndat;
-            }
-            foreach (StopOrderModel ord in data.StopLossOrderList) 
-            {
-                if (ord.TID == tid) 
-                {
-                    acc = ord.ClientCode.ToString(); 
-                }
             }
             OnTransStatus(r, tid, order_id, msg);
             OnTransStatusAcc(r, tid, order_id, msg, acc);
@@ -161,11 +163,11 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=" + "NEW_STOP_ORDER" + "; ACCOUNT=" + account + "; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; OPERATION=" + operation + "; QUANTITY=" + lot + "; CLIENT_CODE=" + clientcode + "; STOPPRICE=" + stopprice + "; PRICE=" + price + ";", out error, msg, msg.Capacity);
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=" + "NEW_STOP_ORDER" + "; ACCOUNT=" + account + "; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; OPERATION=" + operation + "; QUANTITY=" + lot + "; CLIENT_CODE=" + clientcode + "; STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public int SendTakeProfit(char op, double stopprice, string clientcode,string seccode, string classcode,string account, int lot,double offset,double spread,string units)
         {
@@ -175,22 +177,22 @@ namespace RiskMan.Providers.QuikIO
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
                            "TRANS_ID               ="+len+";" +
                             "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
-                           "STOPPRICE              ="+stopprice+";" +
+                           "STOPPRICE              ="+stopprice.ToString(CultureInfo.InvariantCulture)+";" +
                            "CLIENT_CODE            ="+clientcode+";" +
                            "OPERATION              ="+op+";" +
                            "SECCODE                ="+seccode+";" +
                            "CLASSCODE              ="+classcode+";" +
                            "ACCOUNT                ="+account+";" +
                            "QUANTITY               ="+lot+";" +
-                           "OFFSET                 ="+offset+";" +
+                           "OFFSET                 ="+offset.ToString(CultureInfo.InvariantCulture)+";" +
                            "OFFSET_UNITS="+units+";" +
-                           "SPREAD="+spread+";" +
+                           "SPREAD="+spread.ToString(CultureInfo.InvariantCulture)+";" +
                            "SPREAD_UNITS="+units+";"
                            , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
         {
@@ -205,33 +207,33 @@ namespace RiskMan.Providers.QuikIO
                            "CLIENT_CODE       =" + clientcode + ";" +
                            "OPERATION         =" + op + ";" +
                            "QUANTITY          =" + lot + ";" +
-                           "PRICE             =" + price + ";" +
-                           "STOPPRICE         =" + stopprice + ";" +
+                           "PRICE             =" + price.ToString(CultureInfo.InvariantCulture) + ";" +
+                           "STOPPRICE         =" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
                            "STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;" +
-                           "OFFSET            =" + offset + ";" +
+                           "OFFSET            =" + offset.ToString(CultureInfo.InvariantCulture) + ";" +
                            "OFFSET_UNITS      =" + units + ";" +
-                           "SPREAD            =" + spread + ";" +
+                           "SPREAD            =" + spread.ToString(CultureInfo.InvariantCulture) + ";" +
                            "SPREAD_UNITS      =" + units + ";" +
                            "MARKET_TAKE_PROFIT=" + byMarket + ";" +
-                           "STOPPRICE2        =" + stopprice2 + ";" +
+                           "STOPPRICE2        =" + stopprice2.ToString(CultureInfo.InvariantCulture) + ";" +
                            "MARKET_STOP_LIMIT =" + byMarket + ";"
                            , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, string account, string clientcode)
         {
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; TYPE=L; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; ACTION=NEW_ORDER; OPERATION=" + operation + "; PRICE=" + price + "; QUANTITY=" + lot + ";"
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; TYPE=L; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; ACTION=NEW_ORDER; OPERATION=" + operation + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";"
                     , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
         {
@@ -271,7 +273,7 @@ namespace RiskMan.Providers.QuikIO
             //clientcode-код клиента для срочного рынка
             if (IsConnected)
             {
-                string transaction_str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                string transaction_str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
             }
         }
@@ -281,11 +283,11 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price) ,out error, msg, msg.Capacity);
+                    string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price) ,out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         internal int SendMoveOrder(string classcode, string seccode, long number, double price, int lot)
         {
@@ -293,22 +295,22 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
-                    "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
+                    "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode,string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
         {
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "+account+";QUANTITY="+lot+";TRANS_ID="+len+";CLASSCODE="+classcode+";SECCODE="+seccode+";STOPPRICE_CLASSCODE="+stoppriceclasscode+";STOPPRICE_SECCODE="+stoppriceseccode+";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE="+clientcode+";STOPPRICE="+stopprice+";PRICE="+price+";", out error, msg, msg.Capacity);
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "+account+";QUANTITY="+lot+";TRANS_ID="+len+";CLASSCODE="+classcode+";SECCODE="+seccode+";STOPPRICE_CLASSCODE="+stoppriceclasscode+";STOPPRICE_SECCODE="+stoppriceseccode+";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE="+clientcode+";STOPPRICE="+stopprice.ToString(CultureInfo.InvariantCulture)+";PRICE="+price.ToString(CultureInfo.InvariantCulture)+";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
     }
 }

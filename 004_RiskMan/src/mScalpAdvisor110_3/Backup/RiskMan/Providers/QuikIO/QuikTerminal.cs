@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Globalization;
 using System.Collections.Generic;
 using Trans2QuikAPI_1;
 using RiskMan.Config;
@@ -56,7 +57,7 @@ namespace RiskMan.Providers.QuikIO
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         //Подключение к терминалу
@@ -125,6 +126,12 @@ namespace RiskMan.Providers.QuikIO
         //Обработчик статусов и ошибок при взаимодействии с терминалом
         void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach (StopOrderModel item in data.StopLossOrderList)
+            {
+                if (item.TID == tid)
+                    acc = item.ClientCode.ToString();
+            }
             if (order_id <= 0 && tid != 500)
             {
                 var lst = new List<StopOrderModel>();
@@ -136,11 +143,6 @@ namespace RiskMan.Providers.QuikIO
                     }
                 }
                 data.StopLossOrderList = lst;
-            }
-            foreach (StopOrderModel item in data.StopLossOrderList)
-            {
-                if (item.TID == tid)
-                    acc = item.ClientCode.ToString();
             }
             OnTransStatus(r, tid, order_id, msg);//событые об ошибке
             OnTransStatusAcc(r, tid, order_id, msg, acc);
@@ -183,12 +185,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = string.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         
         //Выставление стоп заявки take profit
@@ -197,12 +199,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = string.Format("ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         //Выставление стоп заявки take profit / parent stop limit order
@@ -211,7 +213,7 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = string.Format(
+                string s = string.Format(CultureInfo.InvariantCulture,
                     "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID          ={0};" +
                     "CLASSCODE         ={1};" +
@@ -251,7 +253,7 @@ namespace RiskMan.Providers.QuikIO
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         //Отправка заявки
@@ -260,12 +262,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = string.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
+                string s = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             } 
-            return len;
+            return 0;
         }
 
         //Отмена стоп заявки
@@ -311,7 +313,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                string str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                string str = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
             }
         }
@@ -322,12 +324,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = string.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode, stop_price, price, linked_price);
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode, stop_price, price, linked_price);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
         
         //Перенос заявки
@@ -336,12 +338,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                string s = "ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
+                string s = "ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
 
         //Выставление стоп заявки по условию по другой бумаге
@@ -350,11 +352,11 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + len + ";CLASSCODE=" + classcode + ";SECCODE=" + seccode + ";STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";STOPPRICE_SECCODE=" + stoppriceseccode + ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" + clientcode + ";STOPPRICE=" + stopprice + ";PRICE=" + price + ";", out error, msg, msg.Capacity);
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + len + ";CLASSCODE=" + classcode + ";SECCODE=" + seccode + ";STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";STOPPRICE_SECCODE=" + stoppriceseccode + ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" + clientcode + ";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
                     return len;
             }
-            return len;
+            return 0;
         }
     }
 

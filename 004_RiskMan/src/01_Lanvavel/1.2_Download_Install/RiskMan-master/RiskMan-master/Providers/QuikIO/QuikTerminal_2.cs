@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Globalization;
 using Trans2QuikAPI_2;
 using RiskMan.DataClass.Models.Quik;
 using TheDoubleStop.Models;
@@ -49,7 +50,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS) return len;
 
             }
-            return len;
+            return 0;
         }
 
         public void Connect(string path)
@@ -121,6 +122,15 @@ namespace RiskMan.Providers.QuikIO
 
         private void TransactionReplyCallback(Trans2Quik.Result r, int err, int rc, int tid, double order_id, string msg)
         {
+            acc = null;
+            foreach(StopOrderModel so in this.data.StopLossOrderList) 
+            {
+                if (so.TID == tid) 
+                {
+                    acc = so.ClientCode.ToString();
+                }
+            }
+
             if (order_id<=0 && tid!=500)
             {
                 List<StopOrderModel> tmp = new List<StopOrderModel>();
@@ -129,14 +139,6 @@ namespace RiskMan.Providers.QuikIO
                     if (this.data.StopLossOrderList[i].TID != tid)  tmp.Add(this.data.StopLossOrderList[i]);
                 }
                 this.data.StopLossOrderList = tmp;
-            }
-
-            foreach(StopOrderModel so in this.data.StopLossOrderList) 
-            {
-                if (so.TID == tid) 
-                {
-                    acc = so.ClientCode.ToString();
-                }
             }
 
             OnTransStatus(r, tid, order_id, msg);
@@ -178,13 +180,13 @@ namespace RiskMan.Providers.QuikIO
                 len++;
 
                     var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                           String.Format("ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};",
+                           String.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};",
                            "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price),
                            out error, msg, msg.Capacity);
 
                     if (result == Trans2Quik.Result.SUCCESS) return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendTakeProfit(char op, double stopprice, 
@@ -196,7 +198,7 @@ namespace RiskMan.Providers.QuikIO
                     len++;
 
                     var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                           String.Format("ACTION=NEW_STOP_ORDER;" +
+                           String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                 "TRANS_ID               ={0};" +
                                                 "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                                                 "STOPPRICE              ={1};" +
@@ -225,7 +227,7 @@ namespace RiskMan.Providers.QuikIO
 
                     if (result == Trans2Quik.Result.SUCCESS) return len;
                 }
-                return len;
+                return 0;
         }
 
         public int SendStopAndTake(char op, string classcode, string seccode, string account, string clientcode, int lot, double price, double stopprice, double offset, string units, double spread, string byMarket, double stopprice2)
@@ -234,7 +236,7 @@ namespace RiskMan.Providers.QuikIO
             {
                 len++;
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
-              String.Format("ACTION=NEW_STOP_ORDER;" +
+              String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                    "TRANS_ID          ={0};" +
                                    "CLASSCODE         ={1};" +
                                    "SECCODE           ={2};" +
@@ -275,7 +277,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS) return len;
 
             }
-            return len;
+            return 0;
         }
 
         public int SendOrder(char operation, double price, int lot, string secCode, string classCode, String account, String clientcode)
@@ -285,13 +287,13 @@ namespace RiskMan.Providers.QuikIO
                 len++;
                 var result =
                         Trans2Quik.SEND_ASYNC_TRANSACTION(
-                                String.Format("ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
+                                String.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
                                 account, clientcode, len, classCode, secCode, operation, price, lot),
                                 out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS) return len;
 
             }
-            return len;
+            return 0;
         }
         public string CancelStopOrder(long number, string secCode, string classCode, string account, string clientcode)
         {
@@ -333,7 +335,7 @@ namespace RiskMan.Providers.QuikIO
 
             if (IsConnected)
             {
-                string query = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price + "; QUANTITY=" + lot + ";TYPE=L";
+                string query = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(query, out error, msg, msg.Capacity);
             }
         }
@@ -345,7 +347,7 @@ namespace RiskMan.Providers.QuikIO
                 len++;
 
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    String.Format("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
+                    String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                          "ACCOUNT= {0}; " +
                          "TRANS_ID={1}; " +
                          "CLASSCODE={2}; " +
@@ -363,7 +365,7 @@ namespace RiskMan.Providers.QuikIO
                 if (result == Trans2Quik.Result.SUCCESS) return len;
 
             }
-            return len;
+            return 0;
 
         }
 
@@ -377,12 +379,12 @@ namespace RiskMan.Providers.QuikIO
 "TRANS_ID=" + len + ";" +
 "CLASSCODE="+classcode+"; SECCODE="+seccode+"; MODE=0; " +
 "FIRST_ORDER_NUMBER=" + number + "; " +
-"FIRST_ORDER_NEW_PRICE="+price+"; " +
+"FIRST_ORDER_NEW_PRICE="+price.ToString(CultureInfo.InvariantCulture)+"; " +
 "FIRST_ORDER_NEW_QUANTITY="+lot+";", out error, msg, msg.Capacity);
 
                 if (result == Trans2Quik.Result.SUCCESS) return len;
             }
-            return len;
+            return 0;
         }
 
         public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
@@ -403,12 +405,12 @@ namespace RiskMan.Providers.QuikIO
                           "STOPPRICE_CONDITION=<=;" +
                           "OPERATION=B;" +
                           "CLIENT_CODE=" + clientcode + ";" +
-                          "STOPPRICE=" + stopprice + ";" +
-                          "PRICE=" + price + ";", out error, msg, msg.Capacity);
+                          "STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
+                          "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
 
                 if (result == Trans2Quik.Result.SUCCESS) return len;
             }
-            return len;
+            return 0;
         }
     }
 }
