@@ -36,7 +36,7 @@ namespace RiskMan.Providers.Channels
                             continue;
                         }
 
-                        if (IsSend(xt))
+                        if (item != null && IsSend(xt))
                         {
                             try
                             {

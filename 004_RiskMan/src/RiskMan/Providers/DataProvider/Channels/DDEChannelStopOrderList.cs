@@ -36,7 +36,7 @@ namespace RiskMan.Providers
                             continue;
                         }
 
-                        if (IsSend(xt))
+                        if (item != null && IsSend(xt))
                         {
                             try
                             {

@@ -30,7 +30,7 @@ namespace RiskMan.Providers.Channels
                         }
                         else 
                         {
-                            if (IsSend(xt))
+                            if (dealsModel != null && IsSend(xt))
                             {
                                 try
                                 {
@@ -105,6 +105,7 @@ namespace RiskMan.Providers.Channels
                                 catch (Exception ex) 
                                 {
                                    new Views.Dialogs.DialogMessage(ex.Message, "DDEChannelDealList");
+                                   dealsModel = null;
                                 }
                             }
                             else 

@@ -33,7 +33,7 @@ namespace RiskMan.Providers.Channels
                         }
                         else 
                         {
-                            if (IsSend(xt))
+                            if (limitByAccoountModel != null && IsSend(xt))
                             {
                                 try
                                 {

@@ -30,7 +30,7 @@ namespace RiskMan.Providers.Channels
                         }
                         else
                         {
-                            if (IsSend(xt))
+                            if (limitByCashModel != null && IsSend(xt))
                             {
                                 try
                                 {

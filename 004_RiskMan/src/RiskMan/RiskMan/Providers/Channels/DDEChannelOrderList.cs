@@ -32,7 +32,7 @@ namespace RiskMan.Providers.Channels
                         }
                         else 
                         {
-                            if (IsSend(xt))
+                            if (orderModel != null && IsSend(xt))
                             {
                                 try
                                 {

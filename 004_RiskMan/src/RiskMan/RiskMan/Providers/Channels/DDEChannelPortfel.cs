@@ -29,7 +29,7 @@ namespace RiskMan.Providers.Channels
                         }
                         else 
                         {
-                            if (IsSend(xt))
+                            if (portfelModel != null && IsSend(xt))
                             {
                                 try
                                 {
