@@ -84,6 +84,14 @@ namespace Enterprise.Tests
             Assert.Equal(new[] { "SPBFUT001", "L01-00000F00" }, data.GetTradeList().Select(t => t.Account));
             Assert.Equal("FORTS", data.GetMarketPlace("SPBFUT001", "SPBFUT001"));
             Assert.Equal("MMVB", data.GetMarketPlace("L01-00000F00", "C1"));
+
+            // цена входа - последняя сделка в сторону позиции; строка лимитов без фирмы - не ФОРТС
+            data.DealList.Add(new RiskMan.DataClass.Models.Quik.DealModel { Seccode = "SBER", Operation = RiskMan.Config.cfg.Buy, Price = 300 });
+            data.DealList.Add(new RiskMan.DataClass.Models.Quik.DealModel { Seccode = "SBER", Operation = RiskMan.Config.cfg.Buy, Price = 310 });
+            Assert.Equal(310, data.GetLastPrice("SBER", 10));
+            Assert.Equal(MarketPlace.FORTS, data.GetFirm(new AccountLimiteItem { Account = "SPBFUT001" }));
+            data.LimitebyAccount.Add(new RiskMan.DataClass.Models.Quik.LimitByAccountModel { Account = "L01-00000F00", Company = "MC" });
+            Assert.Equal(MarketPlace.NONE, data.GetFirm(new AccountLimiteItem { Account = "L01-00000F00" }));
         }
     }
 }

@@ -392,7 +392,7 @@ namespace RiskMan.DataClass {
 
     public double GetLastPrice(string seccode, int pos) {
       try {
-        for (int i = 0; i < DealList.Count; i++) {
+        for (int i = DealList.Count - 1; i >= 0; i--) {
           if (DealList[i].Seccode == seccode) {
             if (DealList[i].Operation == (pos > 0 ? cfg.Buy : cfg.Sell)) {
               return DealList[i].Price;
@@ -430,7 +430,7 @@ namespace RiskMan.DataClass {
     public MarketPlace GetFirm(AccountLimiteItem item) {
       for (int i = 0; i < LimitebyAccount.Count; i++) {
         if (LimitebyAccount[i].Account == item.Account) {
-          if (LimitebyAccount[i].Company.Substring(0, 6) == "SPBFUT") {
+          if (LimitebyAccount[i].Company != null && LimitebyAccount[i].Company.StartsWith("SPBFUT")) {
             return MarketPlace.FORTS;
           }
         }
