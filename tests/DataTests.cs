@@ -18,6 +18,8 @@ namespace Enterprise.Tests
             Settings.Default.PathSaveSetting = TestData.TempDir();
             var data = TestData.Filled();
             data.T2QItems[0].Comments = "основной";
+            data.T2QItems[0].TypeAccount = "Клиентский";
+            data.T2QItems[0].MarketPlace = "FORTS";
             data.RMItems.Add(new RmItem
             {
                 Account = "SPBFUT001", ClientCode = "SPBFUT001", DrowDown = 5000, MinDeposit = 10000, SizeMmvb = RiskMan.Config.cfg.SizeMmvbLot,
@@ -33,7 +35,7 @@ namespace Enterprise.Tests
             var loaded = new Data();
             new RiskMan.DataClass.History(loaded).Load();
             Assert.Equal(new[] { "Q0", "Q1" }, loaded.T2QItems.Select(q => q.Name));
-            Assert.Equal("основной", loaded.T2QItems[0].Comments);
+            Assert.Equal(("основной", "Клиентский", "FORTS"), (loaded.T2QItems[0].Comments, loaded.T2QItems[0].TypeAccount, loaded.T2QItems[0].MarketPlace));
             Assert.Equal(Path.GetTempPath(), loaded.T2QItems[0].Path);
             Assert.Equal("C1", loaded.T2QItems[1].TradeList[0].ClientCode);
             var rm = loaded.RMItems.Single();

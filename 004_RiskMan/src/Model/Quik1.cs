@@ -54,6 +54,12 @@ namespace RiskMan.DataClass.Models
             Path = (string)info.GetValue("Path", typeof(string));
             Comments = (string)info.GetValue("Comments", typeof(string));
             TradeList = (ObservableCollection<Trade>)info.GetValue("TradeList", typeof(ObservableCollection<Trade>));
+            // тип счета и площадка есть только в файлах, сохраненных после их добавления
+            foreach (SerializationEntry entry in info)
+            {
+                if (entry.Name == "TypeAccount") TypeAccount = (string)entry.Value;
+                if (entry.Name == "MarketPlace") MarketPlace = (string)entry.Value;
+            }
         }
 
         public void GetObjectData(
@@ -63,6 +69,8 @@ namespace RiskMan.DataClass.Models
             info.AddValue("Path", _Path);
             info.AddValue("Comments", _Comments);
             info.AddValue("TradeList", _TradeList);
+            info.AddValue("TypeAccount", _TypeAccount);
+            info.AddValue("MarketPlace", _MarketPlace);
         }
     }
 
