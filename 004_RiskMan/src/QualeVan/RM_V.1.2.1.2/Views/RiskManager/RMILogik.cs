@@ -47,9 +47,9 @@ namespace RiskMan.Views.RiskManager
         {
            IsParam();
 
-            try
+            for (int i = 0; i < rmRunnedItems.Count; i++)
             {
-                for (int i = 0; i < rmRunnedItems.Count; i++)
+                try
                 {
                     if (rmRunnedItems[i].AccountLimeteItem == null)
                         rmRunnedItems[i].AccountLimeteItem = new AccountLimiteItem();
@@ -84,7 +84,8 @@ namespace RiskMan.Views.RiskManager
 
                                 for (int j = 0; j < data.FortsPositionsList.Count; j++)
                                 {
-                                    item.CumVM = GetCurrentVm(data.FortsPositionsList[j].Seccode, data.FortsPositionsList[j].CurrentEmptyPos, rmRunnedItems[i]);
+                                    if (data.FortsPositionsList[j].Account == item.Account)
+                                        item.CumVM += GetCurrentVm(data.FortsPositionsList[j].Seccode, data.FortsPositionsList[j].CurrentEmptyPos, rmRunnedItems[i]);
 
                                     if (data.FortsPositionsList[j].Account == item.Account)
                                         if (item.InstrumetnsPricOpen != null)
@@ -213,10 +214,10 @@ namespace RiskMan.Views.RiskManager
                             UpdateList(item);
                         }
                 }
-            }
-            catch
-            {
-
+                catch (Exception ex)
+                {
+                    cfg.SetLog(ex.Message, MainWindow.StaticRiskMan.ListBox_Logs, GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+                }
             }
         }
 
