@@ -67,7 +67,7 @@ namespace RiskMan.Views.LimitStock
             List<string> _list = new List<string>();
             for (int j = 0; j < mainWindow._dataProvider.LimitStockList.Count; j++) 
             {
-                if (mainWindow._dataProvider.LimitStockList[j].IsRun)
+                if (mainWindow._dataProvider.LimitStockList[j].IsRun && !_list.Contains(mainWindow._dataProvider.LimitStockList[j].ClientCode))
                     _list.Add(mainWindow._dataProvider.LimitStockList[j].ClientCode);
             }
             return _list;
@@ -192,6 +192,7 @@ namespace RiskMan.Views.LimitStock
             Title = TheControllerRisk.Settings.cfg.MAINFUNCTION_LIMITSTOCK;
             positionModel = GetCount(mainWindow._dataProvider.EmitentLimiteList);
             positionModel.AddRange(GetCount(mainWindow._dataProvider.FortsPositionsList));
+            Closed += (sender, args) => _dsUpdate?.Stop();
         }
         private void UpdataLines(object sender, EventArgs args)
         {
@@ -219,6 +220,7 @@ namespace RiskMan.Views.LimitStock
         {
             Update();
 
+            _dsUpdate?.Stop();
             _dsUpdate = new DispatcherTimer();
             _dsUpdate.Interval = TheControllerRisk.Settings.cfg.UPDATE_LIMITSTOCK_INTERVAL;
             _dsUpdate.Start();
@@ -458,8 +460,8 @@ namespace RiskMan.Views.LimitStock
         {
             if ((sender as DataGrid).SelectedItems.Count == 1)
             {
-                bool metka = (!mainWindow._dataProvider.LimitStockList[(sender as DataGrid).SelectedIndex].Check);
-                mainWindow._dataProvider.LimitStockList[(sender as DataGrid).SelectedIndex].Check = metka;
+                bool metka = (!((LimitStockModel)(sender as DataGrid).SelectedItem).Check);
+                ((LimitStockModel)(sender as DataGrid).SelectedItem).Check = metka;
             }
             dtgdLimitStock.ItemsSource = mainWindow._dataProvider.LimitStockList;
         }

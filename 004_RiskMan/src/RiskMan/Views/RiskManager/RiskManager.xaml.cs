@@ -167,12 +167,15 @@ namespace RiskMan.Views.RiskManager
 
         private void Button_DeleteItem_Click(object sender, RoutedEventArgs e)
         {
+            if (this.DtgdRm.SelectedIndex < 0)
+                return;
             for (int i = 0; i < this.mainWindow._dataProvider.ACLimiteItems.Count; i++)
             {
                 if (this.mainWindow._dataProvider.ACLimiteItems[i].Account == this.mainWindow._dataProvider.RMItems[this.DtgdRm.SelectedIndex].Account &&
                    this.mainWindow._dataProvider.ACLimiteItems[i].ClientCode == this.mainWindow._dataProvider.RMItems[this.DtgdRm.SelectedIndex].ClientCode)
                 {
                     this.mainWindow._dataProvider.ACLimiteItems.RemoveAt(i);
+                    i--;
                 }
             }
 
@@ -196,7 +199,7 @@ namespace RiskMan.Views.RiskManager
 
         private void Account_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (((ComboBox)sender).SelectedValue.ToString() != cfg.Unknown)
+            if (((ComboBox)sender).SelectedValue != null && this.DtgdRm.SelectedIndex >= 0 && ((ComboBox)sender).SelectedValue.ToString() != cfg.Unknown)
             {
                 string account = ((ComboBox)sender).SelectedValue.ToString();
                 List<string> clients = new List<string>();
@@ -288,6 +291,7 @@ namespace RiskMan.Views.RiskManager
                              this.mainWindow._dataProvider.ACLimiteItems[j].ClientCode == this.mainWindow._dataProvider.RMItems[i].ClientCode)
                         {
                             this.mainWindow._dataProvider.ACLimiteItems.RemoveAt(j);
+                            j--;
                         }
                     }
 
@@ -385,6 +389,7 @@ namespace RiskMan.Views.RiskManager
 
             this._dsTimer.Interval = TimeSpan.FromMilliseconds(500);
             this._dsTimer.Start();
+            this._dsTimer.Tick -= new EventHandler(_dsTimer_Tick);
             this._dsTimer.Tick += new EventHandler(_dsTimer_Tick);
         }
 

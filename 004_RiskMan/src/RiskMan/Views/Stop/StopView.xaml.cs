@@ -231,7 +231,7 @@ namespace RiskMan.Views.Stop
         /// </summary>
         private void TadeAccount_SelectionChanged (object sender, SelectionChangedEventArgs e)
         {
-            if (((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString () != Config.cfg.Unknown)
+            if (DataGrid_SL.SelectedItem is StopListModel && ((System.Windows.Controls.ComboBox)sender).SelectedValue != null && ((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString () != Config.cfg.Unknown)
             {
                 string selAccount = ((System.Windows.Controls.ComboBox)sender).SelectedValue.ToString ();
                 List<string> tempAccount = new List<string> ();
@@ -246,8 +246,8 @@ namespace RiskMan.Views.Stop
                         }
                     }
                 }
-                mainWindow._dataProvider.StopList[DataGrid_SL.SelectedIndex].ClientCodeList = tempAccount;
-                mainWindow._dataProvider.StopList[DataGrid_SL.SelectedIndex].ClientCode = Config.cfg.Unknown;
+                ((StopListModel)DataGrid_SL.SelectedItem).ClientCodeList = tempAccount;
+                ((StopListModel)DataGrid_SL.SelectedItem).ClientCode = Config.cfg.Unknown;
             }
 
         }
@@ -545,6 +545,7 @@ namespace RiskMan.Views.Stop
         /// </summary>
         private void StopViewLayout_Loaded (object sender, RoutedEventArgs e)
         {
+            _dsUpdate?.Stop ();
             _dsUpdate = new DispatcherTimer ();
 
             _dsUpdate.Interval = Config.cfg.UpdateStoptableInterval;
