@@ -43,7 +43,8 @@ namespace RiskMan.Views.LimitMoneyAndDeals
                        
             newLimitMoneyAndDealsform.ShowDialog();
 
-            mainWindow._dataProvider.LimitMoneyAndDealsList.Add(lmadm);
+            if (newLimitMoneyAndDealsform.DialogResult == true)
+                mainWindow._dataProvider.LimitMoneyAndDealsList.Add(lmadm);
             Update();
         }
 

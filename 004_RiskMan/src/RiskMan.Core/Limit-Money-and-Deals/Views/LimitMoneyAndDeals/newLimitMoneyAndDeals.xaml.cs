@@ -62,6 +62,7 @@ namespace RiskMan.Views.LimitMoneyAndDeals
 
             cmbxSelectAccount.ItemsSource = trades.Select(a => a.ClientCode).ToList();
             if (cmbxSelectAccount.Items.Count > 0) cmbxSelectAccount.SelectedIndex = 0;
+            if (isEdit) cmbxSelectAccount.SelectedValue = limitMoneyAndDealListModel.ClientCode;
 
             string[] types = { "Валюта счета", "Проценты" };
 
@@ -93,7 +94,8 @@ namespace RiskMan.Views.LimitMoneyAndDeals
                     return;
 }
 
-            limit.Account = cmbxSelectAccount.Text;
+            limit.ClientCode = cmbxSelectAccount.Text;
+            limit.Account = trades.First(a => a.ClientCode == limit.ClientCode).Account;
 
             limit.LimiMoneyType = cmbxType.Text;
 
@@ -103,14 +105,22 @@ namespace RiskMan.Views.LimitMoneyAndDeals
             else
                 limit.LimitMoney = 0;
 
-            limit.LimitDeals = string.IsNullOrEmpty(txbxLimitDeals.Text) ? 0 : Convert.ToInt32(txbxLimitDeals.Text);
-            limit.SeriesLossDeals = string.IsNullOrEmpty(txbxSeriesLossDeals.Text) ? 0 : Convert.ToInt32(txbxSeriesLossDeals.Text);
-            limit.LossAtInterval = string.IsNullOrEmpty(txbxLossInterval.Text) ? 0 : Convert.ToInt32(txbxLossInterval.Text);
-            limit.DealsLossAtPeriod = string.IsNullOrEmpty(txbxLossDealsPeriod.Text) ? 0 : Convert.ToInt32(txbxLossDealsPeriod.Text);
-            limit.PeriodLossDeals = string.IsNullOrEmpty(txbxPeriodLossDeals.Text) ? 0 : Convert.ToInt32(txbxPeriodLossDeals.Text);
-            limit.TimePause = Convert.ToInt32(txbxPause.Text);
+            try
+            {
+                limit.LimitDeals = string.IsNullOrEmpty(txbxLimitDeals.Text) ? 0 : Convert.ToInt32(txbxLimitDeals.Text);
+                limit.SeriesLossDeals = string.IsNullOrEmpty(txbxSeriesLossDeals.Text) ? 0 : Convert.ToInt32(txbxSeriesLossDeals.Text);
+                limit.LossAtInterval = string.IsNullOrEmpty(txbxLossInterval.Text) ? 0 : Convert.ToInt32(txbxLossInterval.Text);
+                limit.DealsLossAtPeriod = string.IsNullOrEmpty(txbxLossDealsPeriod.Text) ? 0 : Convert.ToInt32(txbxLossDealsPeriod.Text);
+                limit.PeriodLossDeals = string.IsNullOrEmpty(txbxPeriodLossDeals.Text) ? 0 : Convert.ToInt32(txbxPeriodLossDeals.Text);
+                limit.TimePause = Convert.ToInt32(txbxPause.Text);
+            }
+            catch (Exception)
+            {
+                DialogMessage dm = new DialogMessage("Количество сделок, интервалы и пауза - целые числа", "Предупреждение");
+                return;
+            }
 
-            this.Close();
+            DialogResult = true;
         }
 
         private void button3_Click(object sender, RoutedEventArgs e)
