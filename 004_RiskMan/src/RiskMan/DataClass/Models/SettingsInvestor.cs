@@ -346,7 +346,7 @@ namespace RiskMan.DataClass.Models
             {
                 for (int i = 0; i < _data.FortsPositionsList.Count; i++)
                 {
-                    if (_data.FortsPositionsList[i].CurrentEmptyPos != 0)
+                    if (_data.FortsPositionsList[i].Account == _account && _data.FortsPositionsList[i].CurrentEmptyPos != 0)
                     {
                         Tid = MainWindow.StaticRiskMan.Terminals.SendOrder(_account, _clientCode,
                         _data.FortsPositionsList[i].CurrentEmptyPos > 0 ? 'S' : 'B',

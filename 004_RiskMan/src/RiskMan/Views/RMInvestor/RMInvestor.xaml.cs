@@ -78,6 +78,7 @@ namespace RiskMan.Views.RMInvestor
             {
                 if (_list[i].Check == true)
                 {
+                    MainWindow.StaticRiskMan.Terminals.OnTerminalsTransaction -= new QuiksTransEventHandler(_list[i].Terminals_OnTerminalsTransaction);
                     MainWindow.StaticRiskMan.Terminals.OnTerminalsTransaction += new QuiksTransEventHandler(_list[i].Terminals_OnTerminalsTransaction);
                     _list[i].Run = true;
                 }
@@ -143,6 +144,8 @@ namespace RiskMan.Views.RMInvestor
             {
                 if (_list[i].Check == true)
                 {
+                    if (MainWindow.StaticRiskMan.Terminals != null)
+                        MainWindow.StaticRiskMan.Terminals.OnTerminalsTransaction -= new QuiksTransEventHandler(_list[i].Terminals_OnTerminalsTransaction);
                     _list.RemoveAt(i);
                     i--;
                 }
