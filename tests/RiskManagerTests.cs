@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using RiskMan;
 using RiskMan.DataClass.Models.Quik;
 using RiskMan.DataClass.Models.RM;
@@ -51,6 +52,26 @@ namespace Enterprise.Tests
             Assert.Equal(-3000, logic.GetCurrentVm("RIZ6", -3, rm));
             Assert.Equal(3000, logic.GetCurrentVm("RIZ6", 3, rm));
             Assert.Empty(rm.TradeList);
+        }
+
+        [Fact]
+        public void StopsKeepTheLatestDealOfThePositionOnce()
+        {
+            var position = new RiskMan.DataClass.Models.PositionModel { Account = "SPBFUT001", ClientCode = "SPBFUT001", Seccode = "RIZ6", Count = -2 };
+            // конструкторы StopsClass принимают MainWindow: объект без конструктора, позиция в поле
+            var stops = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(RiskMan.Views.Stop.StopsClass));
+            typeof(RiskMan.Views.Stop.StopsClass).GetField("positionModel", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(stops, position);
+            var search = typeof(RiskMan.Views.Stop.StopsClass).GetMethod("Search", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var deals = new System.Collections.Generic.List<DealModel>
+            {
+                new DealModel { Account = "SPBFUT001", ClientCode = "SPBFUT001", Seccode = "RIZ6", Operation = RiskMan.Config.cfg.Sell, Price = 100000 },
+                new DealModel { Account = "SPBFUT001", ClientCode = "SPBFUT001", Seccode = "RIZ6", Operation = RiskMan.Config.cfg.Buy, Price = 99000 },
+            };
+            var last = new System.Collections.Generic.List<DealModel>();
+
+            Assert.Equal(100000, ((DealModel)search.Invoke(stops, new object[] { deals, last })).Price);
+            search.Invoke(stops, new object[] { deals, last });
+            Assert.Same(deals[0], last.Single());
         }
 
         [Fact]

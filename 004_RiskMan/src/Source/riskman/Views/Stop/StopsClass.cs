@@ -37,6 +37,9 @@ namespace RiskMan.Views.Stop
             List<StopListModel> stoplist = GetStops(positionModel);
 
             DealModel deal =Search(mainWindow._dataProvider.DealList, mainWindow._dataProvider.DealSOrderList);
+            // сделок по позиции нет: заявки выставляются по счету и бумаге позиции
+            if (deal.Seccode == null)
+                deal = new DealModel { Seccode = positionModel.Seccode, ClassCode = GetClasscode(positionModel.Seccode), Account = positionModel.Account, ClientCode = positionModel.ClientCode, Operation = positionModel.Count > 0 ? cfg.Buy : cfg.Sell };
 
             for (int j = 0; j < stoplist.Count; j++)
             {
@@ -305,7 +308,7 @@ namespace RiskMan.Views.Stop
 
             foreach (var item in mainWindow._dataProvider.TakeOrderList)
             {
-                if (item.Status == cfg.Active)
+                if (item.Status == cfg.Active && item.Seccode == _pM.Seccode && item.Account == _pM.Account && item.ClientCode == _pM.ClientCode)
                     CancelOrder(item);
             }
 
@@ -690,6 +693,7 @@ namespace RiskMan.Views.Stop
                         {
                             if (mainWindow._dataProvider.OrderList[i].Status == cfg.Cancel || mainWindow._dataProvider.OrderList[i].Status == cfg.Performed)
                             {
+                                mainWindow._dataProvider.TakeOrderList.RemoveAll(a => a.TID == performed[j].TID);
                                 result = true;
                                 break;
                             }
@@ -1276,7 +1280,7 @@ namespace RiskMan.Views.Stop
                     bool isFirst = false;
                     for (int j = 0; j < lastdeal.Count; j++)
                     {
-                        if (lastdeal[j].Seccode == deal.Seccode && (object)lastdeal[j] != (object)deal)
+                        if (lastdeal[j].Seccode == deal.Seccode)
                         {
                             lastdeal[j] = deal;
                             isFirst = true;
