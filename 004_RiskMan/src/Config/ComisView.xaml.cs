@@ -33,10 +33,11 @@ namespace RiskMan.Config
         {
             try
             {
+                double from = cfg.ToDoubleFormControls(TxbxFrom.Text), to = cfg.ToDoubleFormControls(TxbxTo.Text), comission = cfg.ToDoubleFormControls(TxbxComission.Text);
                 var item = _edit ?? new MmvbComisClass();
-                item.FromMonetaryTurn = cfg.ToDoubleFormControls(TxbxFrom.Text);
-                item.ToMonetaryTurn = cfg.ToDoubleFormControls(TxbxTo.Text);
-                item.Comission = cfg.ToDoubleFormControls(TxbxComission.Text);
+                item.FromMonetaryTurn = from;
+                item.ToMonetaryTurn = to;
+                item.Comission = comission;
                 Item = item;
                 DialogResult = true;
             }

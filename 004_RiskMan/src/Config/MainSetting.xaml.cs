@@ -116,7 +116,11 @@ namespace RiskMan.Config
                 Properties.Settings.Default.MailFrom = TxbxMailFrom.Text;
                 Properties.Settings.Default.MailServer = TxbxMailServer.Text;
                 Properties.Settings.Default.MailPas = TxbxPassword.Text;
-                Properties.Settings.Default.MailPort = Convert.ToInt32(TxbxProt.Text);
+                int port;
+                if (int.TryParse(TxbxProt.Text, out port))
+                    Properties.Settings.Default.MailPort = port;
+                else
+                    new DialogOkCancel("Неверно записан порт", "Ошибка");
                 Properties.Settings.Default.StartMmvbSession = TxbxStartMmvbSesseon.Text;
                 Properties.Settings.Default.EndMmvbSession = TxbxEndMmvbSesseon.Text;
                 Properties.Settings.Default.StartFortsSession = TxbxStartFortsSesseon.Text;

@@ -659,11 +659,11 @@ namespace RiskMan.Views.RiskManager
                 rmItem.UseModulKomis = Convert.ToBoolean(ChbxUseModulComis.IsChecked);
                 rmItem.ComissionForts = Convert.ToDouble(TxbxCommisForts.Text);
 
-                this.Close();
+                DialogResult = true;
             }
             catch (Exception)
             {
-                
+                new Dialogs.DialogOkCancel("Проверьте числовые поля", "Ошибка добавления");
             }
 
             

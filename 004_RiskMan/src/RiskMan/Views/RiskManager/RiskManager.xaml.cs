@@ -75,7 +75,7 @@ namespace RiskMan.Views.RiskManager
             NewRmItem window = new NewRmItem(item, this.mainWindow._dataProvider, false);
             window.ShowDialog();
 
-            if (item.Account != null)
+            if (window.DialogResult == true && item.Account != null)
             {
                 this.mainWindow._dataProvider.RMItems.Add(item);
             }
