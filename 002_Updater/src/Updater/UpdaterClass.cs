@@ -155,6 +155,11 @@ namespace UpdaterClass
             {
                 using (var zip = ZipFile.Read(UpdateLoadFilePath))
                 {
+                    // файлы архива ложатся только в папку программы
+                    var root = System.IO.Path.GetFullPath(path + System.IO.Path.DirectorySeparatorChar);
+                    foreach (ZipEntry e in zip)
+                        if (!System.IO.Path.GetFullPath(System.IO.Path.Combine(root, e.FileName)).StartsWith(root, StringComparison.OrdinalIgnoreCase))
+                            throw new InvalidDataException("Файл архива вне папки программы: " + e.FileName);
                     foreach (ZipEntry e in zip)
                     {
                         e.Extract(path, ExtractExistingFileAction.OverwriteSilently);
