@@ -84,6 +84,17 @@ namespace Enterprise.Tests
             Assert.False(loaded.isRun);
         }
 
+        [Theory]
+        [InlineData(typeof(QuavaBex.Models.TableItem))]
+        [InlineData(typeof(IntervalerPlugin.Model.TableItem))]
+        public void ControlTextThatIsNoNumberIsAFormatError(Type plugin)
+        {
+            var read = plugin.Assembly.GetType("TheControllerRisk.Settings.Config").GetMethod("ToDoubleFormControls");
+            Assert.Equal(2.5, (double)read.Invoke(null, new object[] { "2.5" }));
+            foreach (var text in new[] { "abc", "100x" })
+                Assert.IsType<FormatException>(Assert.Throws<System.Reflection.TargetInvocationException>(() => read.Invoke(null, new object[] { text })).InnerException);
+        }
+
         [Fact]
         public void IntervalerModeAndHistory()
         {

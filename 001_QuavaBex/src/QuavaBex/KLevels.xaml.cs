@@ -131,7 +131,8 @@ namespace QuavaBex
                             if(item.StopOrder.Result== "Связ. заявка исполнена")
                             {
                                 item.StopOrder = null;
-                                TableItems[indexItem].Order=null;
+                                if (indexItem != -1)
+                                    TableItems[indexItem].Order=null;
                             }
                             else if(item.StopOrder.Result== "Выставлена заявка в ТС")
                             {
@@ -266,7 +267,8 @@ namespace QuavaBex
         {
             View row = new View(new Models.TableItem(),_main._dataProvider);
             row.ShowDialog();
-            TableItems.Add(row.tabItem);
+            if (row.DialogResult == true)
+                TableItems.Add(row.tabItem);
             Update(null, null);
         }
 

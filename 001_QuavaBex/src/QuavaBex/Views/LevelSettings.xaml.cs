@@ -109,7 +109,7 @@ namespace LevelSettings
                 {
                     new DialogOkCancel("Связанная стоп-заявка выставляться не будет. Введите не нулевые знаяченияч","Внимание! ");
                 }
-                Close();
+                DialogResult = true;
             }
             catch (Exception ex)
             {

@@ -125,6 +125,8 @@ namespace TheControllerRisk.Settings
                         fsign = text[i];
                     }
                 }
+                if (fsign == '0')
+                    throw;
                 string[] arr = text.Split(fsign);
 
                 if (fsign == '.')

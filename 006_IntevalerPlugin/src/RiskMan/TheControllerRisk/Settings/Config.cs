@@ -86,6 +86,7 @@ namespace TheControllerRisk.Settings
                 {
                     if (text[i] == '.' || text[i] == ',') resault = text[i];
                 }
+                if (resault == '0') throw;
                 string[] a = text.Split(resault);
                 if (resault == '.')
                     return Convert.ToDouble(a[0] + "," + a[1]);
