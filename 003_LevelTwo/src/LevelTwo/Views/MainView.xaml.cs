@@ -185,6 +185,7 @@ namespace LevelTwo.Views
                 if (resultDialog.Result == MessageBoxResult.Yes)
                 {
                     TableItems.RemoveAt(DataGrid_Level2.SelectedIndex);
+                    History.Save(TableItems);
                 }
             }
             else

@@ -63,8 +63,9 @@ namespace Scalp
 
         private void Button_Edit_Click(object sender, RoutedEventArgs e)
         {
-            if (DataGrid_Codes.SelectedItem is CodeSettingsItem)
-                Fill((CodeSettingsItem)DataGrid_Codes.SelectedItem);
+            var item = new CodeSettingsItem();
+            if (DataGrid_Codes.SelectedItem is CodeSettingsItem && Fill(item))
+                _view.CodeItems[_view.CodeItems.IndexOf((CodeSettingsItem)DataGrid_Codes.SelectedItem)] = item;
             DataGrid_Codes.Items.Refresh();
         }
 

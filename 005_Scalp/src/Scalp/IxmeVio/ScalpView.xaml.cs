@@ -402,6 +402,7 @@ namespace Scalp
         }
         public void ScalpView_Closed(object sender, EventArgs e)
         {
+            timer.Stop();
             history.Save();
         }
         private void DocumentContent_MouseWheel(object sender, MouseWheelEventArgs e)
@@ -850,6 +851,8 @@ namespace Scalp
             {
                 s = "B";
             }
+            if (comboBox1.SelectedValue == null)
+                return;
             double price = Settings.cfg.ToDoubleFormControls(textBox1.Text);
             List<ScalpIxmevio.Models.Item> perflist = new List<ScalpIxmevio.Models.Item>();
             for (int i = 0; i < CodeItems.Count; i++)
@@ -937,7 +940,7 @@ namespace Scalp
                                     price = Settings.cfg.ToDoubleFormControls(textBox1.Text) + CodeItems[j].OrderOtst;
                                 OrderList.Add(new RiskMan.Models.OrderModel
                                 {
-                                    TID = mainWindow.Terminals.SendMoveOrder(OrderList[i].Account, OrderList[i].ClientCode, OrderList[i].Number, price, checkBox3.IsChecked == false ? OrderList[i].OstCount : InfoTableItems[j].CurPosition, OrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(OrderList[i].Seccode)),
+                                    TID = mainWindow.Terminals.SendMoveOrder(OrderList[i].Account, OrderList[i].ClientCode, OrderList[i].Number, price, checkBox3.IsChecked == false ? OrderList[i].OstCount : Math.Abs(InfoTableItems[j].CurPosition), OrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(OrderList[i].Seccode)),
                                     Seccode = OrderList[i].Seccode,
                                     Account = OrderList[i].Account,
                                     ClientCode = OrderList[i].ClientCode

@@ -53,7 +53,11 @@ namespace IntervalerPlugin
         private void Button_DelRow_Click(object sender, RoutedEventArgs e)
         {
             if (dataGrid1.SelectedIndex >= 0)
+            {
+                var row = TableItems[dataGrid1.SelectedIndex];
+                LogicItems.RemoveAll(a => a.Account == row.Account && a.ClientCode == row.ClientCode && a.Seccode == row.Seccode);
                 TableItems.RemoveAt(dataGrid1.SelectedIndex);
+            }
             Update();
         }
 
@@ -89,7 +93,7 @@ namespace IntervalerPlugin
             ViewSettings b = new ViewSettings(new TableItem(), _main);
             b.ShowDialog();
 
-            if (b.tableItem != null)
+            if (b.DialogResult == true)
             {
                 bool isChange = false; // флаг добавления строки или обновления
                 for (int i = 0; i < TableItems.Count; i++)
@@ -164,7 +168,7 @@ namespace IntervalerPlugin
                 ViewSettings b = new ViewSettings(dataGrid1.SelectedItem as IntervalerPlugin.Model.TableItem, _main);
                 b.ShowDialog();
 
-                if (b.tableItem != null)
+                if (b.DialogResult == true)
                 {
                     LogicItems[dataGrid1.SelectedIndex] = new LogicItem()
                     {

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 using IntervalerPlugin.Model;
 
@@ -80,6 +81,21 @@ namespace IntervalerPlugin
 
         private void Button_Accept_Click(object sender, RoutedEventArgs e)
         {
+            // время ЧЧ:ММ, интервал и объем - числа; до них строка не меняется
+            DateTime start, end;
+            int interval, volume;
+            if (!DateTime.TryParseExact(TextBox_sHH.Text.Trim() + ":" + TextBox_sMM.Text.Trim(), "H:m", CultureInfo.InvariantCulture, DateTimeStyles.None, out start)
+                || !DateTime.TryParseExact(TextBox_eHH.Text.Trim() + ":" + TextBox_eMM.Text.Trim(), "H:m", CultureInfo.InvariantCulture, DateTimeStyles.None, out end))
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите дату корректно", "Ошибка ввода данных");
+                return;
+            }
+            if (!int.TryParse(TextBox_Interval.Text, out interval) || !int.TryParse(TextBox_Volume.Text, out volume))
+            {
+                new RiskMan.Views.Dialogs.DialogOkCancel("Интервал и объем - целые числа", "Ошибка ввода данных");
+                return;
+            }
+
             // проверки выбран ли ComboBox
             if (ComboBox_ClientCode.SelectedIndex >= 0)
             {
@@ -107,8 +123,7 @@ namespace IntervalerPlugin
 
             if (TextBox_sHH.Text.Trim() != "" && TextBox_sMM.Text.Trim() != "")
             {
-                tableItem.StartTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day,
-                    Convert.ToInt32(TextBox_sHH.Text), Convert.ToInt32(TextBox_sMM.Text), 0);
+                tableItem.StartTime = start;
             }
             else
             {
@@ -118,8 +133,7 @@ namespace IntervalerPlugin
 
             if (TextBox_eHH.Text.Trim() != "" && TextBox_eMM.Text.Trim() != "")
             {
-                tableItem.EndTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day,
-                    Convert.ToInt32(TextBox_eHH.Text), Convert.ToInt32(TextBox_eMM.Text), 0);
+                tableItem.EndTime = end;
             }
             else
             {
@@ -127,7 +141,7 @@ namespace IntervalerPlugin
                 return;
             }
 
-            tableItem.Interval = Convert.ToInt32(TextBox_Interval.Text);
+            tableItem.Interval = interval;
 
 
 
@@ -141,9 +155,9 @@ namespace IntervalerPlugin
                 return;
             }
 
-            tableItem.Volume = Convert.ToInt32(TextBox_Volume.Text);
+            tableItem.Volume = volume;
 
-            this.Close();
+            DialogResult = true;
         }
     }
 }
