@@ -146,7 +146,7 @@ namespace RiskMan.Views.LimitStock
         private void btnAddRow_Click(object sender, RoutedEventArgs e)
         {
             //Проверка не пустых полей
-            if (!string.IsNullOrEmpty(cmbxSelectInstrument.Text.Trim()) && int.TryParse(txbxLimitQuantity.Text.Trim(), out int quantity) && !string.IsNullOrEmpty(cmbxRegim.Text.Trim()))
+            if (!string.IsNullOrEmpty(cmbxSelectInstrument.Text.Trim()) && int.TryParse(txbxLimitQuantity.Text.Trim(), out _) && !string.IsNullOrEmpty(cmbxRegim.Text.Trim()))
             {
                 coll.Add(new Limits() { instrument = cmbxSelectInstrument.Text.Trim(), limit = txbxLimitQuantity.Text.Trim(), regim = cmbxRegim.Text });
                 dtgdLimit.ItemsSource = coll;
