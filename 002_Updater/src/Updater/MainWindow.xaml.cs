@@ -21,18 +21,18 @@ namespace Updater
             InitializeComponent();
 
             //Изначально супер-кнопок нет
-            button1.Visibility = Visibility.Collapsed;
-            button3.Visibility = Visibility.Collapsed;
+            buttonInstall.Visibility = Visibility.Collapsed;
+            buttonRun.Visibility = Visibility.Collapsed;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            RichTextBox_Log.Items.Add("Вас приветствует модуль обновления Риск Менеджера");
-            RichTextBox_Log.Items.Add("Нажмите \"загрузить\" для загрузки новой версии.");
+            ListBox_Log.Items.Add("Вас приветствует модуль обновления Риск Менеджера");
+            ListBox_Log.Items.Add("Нажмите \"загрузить\" для загрузки новой версии.");
 
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void buttonLoad_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -40,16 +40,16 @@ namespace Updater
 
                 if (_update.VersionNew != null && _update.Path != null)
                 {
-                    RichTextBox_Log.Items.Add(string.Format("Загружаемая версия: {0} {1} ", _update.VersionNew.ToString(), _update.Path));
+                    ListBox_Log.Items.Add(string.Format("Загружаемая версия: {0} {1} ", _update.VersionNew, _update.Path));
 
-                    RichTextBox_Log.Items.Add("Запуск процесса загрузки...");
+                    ListBox_Log.Items.Add("Запуск процесса загрузки...");
 
-                    _update.LoadZipFile(RichTextBox_Log, progressBar1, button2, button1); //Загружаем  
+                    _update.LoadZipFile(ListBox_Log, progressBar, buttonLoad, buttonInstall); //Загружаем  
 
                 }
                 else
                 {
-                    RichTextBox_Log.Items.Add(string.Format("При загрузке версии произошла ошибка"));
+                    ListBox_Log.Items.Add("При загрузке версии произошла ошибка");
                 }
             }
             catch (Exception ex)
@@ -58,24 +58,24 @@ namespace Updater
             }
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void buttonInstall_Click(object sender, RoutedEventArgs e)
         {
-            RichTextBox_Log.Items.Add("Запуск процесса установки...");
+            ListBox_Log.Items.Add("Запуск процесса установки...");
 
-            RichTextBox_Log.Items.Add("Файл с обновлением: " + _update.UpdateLoadFilePath);
+            ListBox_Log.Items.Add("Файл с обновлением: " + _update.UpdateLoadFilePath);
 
             _update.InstallLoadedFile();
 
 
-            button3.Visibility = Visibility.Visible;
+            buttonRun.Visibility = Visibility.Visible;
         }
 
 
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void buttonRun_Click(object sender, RoutedEventArgs e)
         {
             var startInfo = new ProcessStartInfo();
-            startInfo.FileName = System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location) + "/" + "RiskMan.exe";
+            startInfo.FileName = System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location) + "/RiskMan.exe";
             Process.Start(startInfo);
             System.Environment.Exit(1);
         }

@@ -18,10 +18,8 @@ namespace UpdaterClass
 
         private ListBox _logListBox;
         private ProgressBar _progressBar;
-        private Button _button2;
-        private Button _button1;
-
-        private int _perSent;
+        private Button _buttonLoad;
+        private Button _buttonInstall;
 
         public string UpdateLoadFilePath = "";
 
@@ -47,14 +45,14 @@ namespace UpdaterClass
             }
 
 
-            XmlNodeList xnList = doc.GetElementsByTagName("version");//Тег с версией
-            XmlNodeList xnList2 = doc.GetElementsByTagName("path");//Тег с путем
+            XmlNodeList versionList = doc.GetElementsByTagName("version");//Тег с версией
+            XmlNodeList pathList = doc.GetElementsByTagName("path");//Тег с путем
 
-            if (xnList.Count == 1 && xnList2.Count == 1)
+            if (versionList.Count == 1 && pathList.Count == 1)
             {
-                VersionNew = new Version(xnList.Item(0).InnerText);
+                VersionNew = new Version(versionList.Item(0).InnerText);
 
-                Path = xnList2.Item(0).InnerText;
+                Path = pathList.Item(0).InnerText;
             }
             else
             {
@@ -67,18 +65,18 @@ namespace UpdaterClass
         /// <summary>
         /// Загрузка файла из сети
         /// </summary>
-        /// <param name="RichTextBox_Log">Управление выводом сообщений</param>
-        /// <param name="progressBar1">Прогрессбар</param>
-        /// <param name="button2">Кнопка "Загрузить"</param>
-        /// <param name="button1">Кнопка "Установить"</param>
-        public void LoadZipFile(ListBox RichTextBox_Log, ProgressBar progressBar1, Button button2, Button button1)
+        /// <param name="ListBox_Log">Управление выводом сообщений</param>
+        /// <param name="progressBar">Прогрессбар</param>
+        /// <param name="buttonLoad">Кнопка "Загрузить"</param>
+        /// <param name="buttonInstall">Кнопка "Установить"</param>
+        public void LoadZipFile(ListBox ListBox_Log, ProgressBar progressBar, Button buttonLoad, Button buttonInstall)
         {
             try
             {
-                _logListBox = RichTextBox_Log;
-                _progressBar = progressBar1;
-                _button2 = button2;
-                _button1 = button1;
+                _logListBox = ListBox_Log;
+                _progressBar = progressBar;
+                _buttonLoad = buttonLoad;
+                _buttonInstall = buttonInstall;
 
                 var client = new WebClient();
                 client.DownloadFileCompleted += client_DownloadFileCompleted;
@@ -115,8 +113,8 @@ namespace UpdaterClass
             }
             else
             {
-                _button1.Visibility = Visibility.Visible;
-                _button2.IsEnabled = false;
+                _buttonInstall.Visibility = Visibility.Visible;
+                _buttonLoad.IsEnabled = false;
 
                 _logListBox.Items.Add("Загрузка обновления завершена");
             }
@@ -140,7 +138,7 @@ namespace UpdaterClass
             if (ExtractZipFile(System.IO.Path.GetDirectoryName(Application.ResourceAssembly.Location)))
             {
                 _logListBox.Items.Add("Установка обновления завершена");
-                _button1.IsEnabled = false;
+                _buttonInstall.IsEnabled = false;
             }
         }
 
