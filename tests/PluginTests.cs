@@ -31,19 +31,19 @@ namespace Enterprise.Tests
         {
             var buy = new TableItem { Operation = RiskMan.Config.cfg.Buy, Level = 100, PriceActivated = 95, OtstCancel = 105 };
             buy.Price = 99;
-            Assert.Equal(Sended.SENDING, buy.CheckLelels());
+            Assert.Equal(Sended.SENDING, buy.CheckLevels());
             buy.Price = 106;
-            Assert.Equal(Sended.CANCEL, buy.CheckLelels());
+            Assert.Equal(Sended.CANCEL, buy.CheckLevels());
             buy.Price = 102;
-            Assert.Equal(Sended.WAITING, buy.CheckLelels());
+            Assert.Equal(Sended.WAITING, buy.CheckLevels());
 
             var sell = new TableItem { Operation = RiskMan.Config.cfg.Sell, Level = 100, PriceActivated = 105, OtstCancel = 95 };
             sell.Price = 101;
-            Assert.Equal(Sended.SENDING, sell.CheckLelels());
+            Assert.Equal(Sended.SENDING, sell.CheckLevels());
             sell.Price = 94;
-            Assert.Equal(Sended.CANCEL, sell.CheckLelels());
+            Assert.Equal(Sended.CANCEL, sell.CheckLevels());
             sell.Price = 97;
-            Assert.Equal(Sended.WAITING, sell.CheckLelels());
+            Assert.Equal(Sended.WAITING, sell.CheckLevels());
 
             Assert.Equal(Sended.SENDING, buy.IsSended());
             buy.Order = new OrderModel { Status = RiskMan.Config.cfg.Active };

@@ -45,7 +45,7 @@ namespace QuavaBex
                 UpdateOrderList(item);
                 if (item.isRun)
                 {
-                    if (item.CheckLelels() == Sended.SENDING && item.IsSended() == Sended.SENDING&&item.CurOstatok==0)
+                    if (item.CheckLevels() == Sended.SENDING && item.IsSended() == Sended.SENDING&&item.CurOstatok==0)
                     {
 
                         var V_Ost = _main._dataProvider.GetMoney(item.ClientCode) < item.Otstup * item.Volume * _main._dataProvider.GetLots(item.Seccode) ? 1 : (int)item.Volume;
@@ -65,7 +65,7 @@ namespace QuavaBex
                         }
 
                     }
-                    if (item.CheckLelels() == Sended.CANCEL&&item.Order!=null&&item.Order.Status==Config.ACTIVE)
+                    if (item.CheckLevels() == Sended.CANCEL&&item.Order!=null&&item.Order.Status==Config.ACTIVE)
                     {
                         _main.Terminals.CancelOrder(
                             item.Order.Number,
@@ -103,8 +103,7 @@ namespace QuavaBex
                         }
                         else
                         {
-                            var Tid = -1;
-                            Tid = _main.Terminals.SendLinkedStop(
+                            var Tid = _main.Terminals.SendLinkedStop(
                                 item.StopType,
                                 item.Account,
                                 _main._dataProvider.GetClasscode(item.Seccode),
@@ -255,7 +254,7 @@ namespace QuavaBex
                 TableItems[dataGrid1.SelectedIndex].CurWorkedLevel = 0;
                 for (int i = 0; i < PosList.Count; i++)
                 {
-                    if (PosList[i].Account == TableItems[dataGrid1.SelectedIndex].Account & PosList[i].ClientCode == TableItems[dataGrid1.SelectedIndex].ClientCode & PosList[i].Seccode == TableItems[dataGrid1.SelectedIndex].Seccode)
+                    if (PosList[i].Account == TableItems[dataGrid1.SelectedIndex].Account && PosList[i].ClientCode == TableItems[dataGrid1.SelectedIndex].ClientCode && PosList[i].Seccode == TableItems[dataGrid1.SelectedIndex].Seccode)
                     { PosList[i].StopOrder = null; }
 
                 }
@@ -283,7 +282,7 @@ namespace QuavaBex
             Update(null, null);
         }
 
-        private void textBox1_MouseWheel(object sender, MouseWheelEventArgs e)
+        private void TextBox_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             double x = Config.ToDoubleFormControls(((TextBox)sender).Text);
             if (e.Delta > 0)

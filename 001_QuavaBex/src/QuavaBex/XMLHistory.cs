@@ -23,24 +23,23 @@ namespace QuavaBex
             {
                 try
                 {
-                    XmlSerializer ser2 = new XmlSerializer(typeof(System.Collections.Generic.List<QuavaBex.Models.TableItem>));
-                    using (StreamReader sr2 = new StreamReader(curFile + filename))
-                    using (XmlReader xr2 = XmlReader.Create(sr2, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
+                    XmlSerializer ser = new XmlSerializer(typeof(List<TableItem>));
+                    using (StreamReader sr = new StreamReader(curFile + filename))
+                    using (XmlReader xr = XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }))
                     {
-                        List<TableItem> liststart = new List<TableItem>();
-                        liststart = (List<TableItem>)ser2.Deserialize(xr2);
+                        var liststart = (List<TableItem>)ser.Deserialize(xr);
                         var listStop = new System.Collections.ObjectModel.ObservableCollection<TableItem>();
                         for (int i = 0; i < liststart.Count; i++)
                         {
                             liststart[i].isRun = false;
                             listStop.Add(liststart[i]);
                         } 
-                        return (object)listStop;
+                        return listStop;
                     }
                 }
                 catch (Exception e)
                 {
-                    return (object)new System.Collections.ObjectModel.ObservableCollection<TableItem>();
+                    return new System.Collections.ObjectModel.ObservableCollection<TableItem>();
                 }
             }
             return null;
@@ -58,10 +57,10 @@ namespace QuavaBex
             {
                 try
                 {
-                    XmlSerializer ser2 = new XmlSerializer(typeof(System.Collections.ObjectModel.ObservableCollection<QuavaBex.Models.TableItem>));
-                    using (StreamWriter sw2 = new StreamWriter(curFile + filename))
+                    XmlSerializer ser = new XmlSerializer(typeof(System.Collections.ObjectModel.ObservableCollection<TableItem>));
+                    using (StreamWriter sw = new StreamWriter(curFile + filename))
                     {
-                        ser2.Serialize(sw2, List);
+                        ser.Serialize(sw, List);
                     }
                 }
                 catch (Exception e)

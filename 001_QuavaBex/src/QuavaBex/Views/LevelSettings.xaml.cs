@@ -23,13 +23,13 @@ namespace LevelSettings
             this.tabItem = tabItem;
             this.data = data;
 
-            var list = data.GetTradeList();
-            ComboBox_ClientCode.ItemsSource = list.Select(a => a.ClientCode+"_"+a.Account);
-            var list2 = data.GetSeccodeList();
-            ComboBox_Seccode.ItemsSource = list2;
+            var tradeList = data.GetTradeList();
+            ComboBox_ClientCode.ItemsSource = tradeList.Select(a => a.ClientCode+"_"+a.Account);
+            var seccodeList = data.GetSeccodeList();
+            ComboBox_Seccode.ItemsSource = seccodeList;
 
             int i = 0;
-            foreach (var item in list)
+            foreach (var item in tradeList)
             {
                 if (item.ClientCode +"_"+item.Account == tabItem.ClientCode+"_"+tabItem.Account)
                 {
@@ -39,7 +39,7 @@ namespace LevelSettings
                 i++;
             }
             i = 0;
-            foreach (var item in list2)
+            foreach (var item in seccodeList)
             {
                 if (item ==tabItem.Seccode)
                 {
@@ -58,8 +58,8 @@ namespace LevelSettings
             }
 
             TextBox_Level.Text = tabItem.Level+"";
-            TextBox_StopLoss.Text = tabItem.OtstCancel + "";
-            TextBox_Profit.Text = tabItem.Otstup+"";
+            TextBox_OtstCancel.Text = tabItem.OtstCancel + "";
+            TextBox_Otstup.Text = tabItem.Otstup+"";
             TextBox_Volume.Text = tabItem.Volume + "";
             TextBox_Count.Text = tabItem.CountWorked + "";
             TextBox_PriceActivated.Text = tabItem.PriceActivated + "";
@@ -97,9 +97,9 @@ namespace LevelSettings
             try
             {
                 tabItem.Level = Config.ToDoubleFormControls(TextBox_Level.Text);
-                tabItem.OtstCancel = Config.ToDoubleFormControls(TextBox_StopLoss.Text);
-                tabItem.Otstup = Config.ToDoubleFormControls(TextBox_Profit.Text);
-                tabItem.Operation = ComboBox_Operation.Text.ToString();
+                tabItem.OtstCancel = Config.ToDoubleFormControls(TextBox_OtstCancel.Text);
+                tabItem.Otstup = Config.ToDoubleFormControls(TextBox_Otstup.Text);
+                tabItem.Operation = ComboBox_Operation.Text;
                 tabItem.Volume = Config.ToDoubleFormControls(TextBox_Volume.Text);
                 tabItem.CountWorked = (int)Config.ToDoubleFormControls(TextBox_Count.Text);
                 tabItem.PriceActivated = Config.ToDoubleFormControls(TextBox_PriceActivated.Text);

@@ -57,18 +57,18 @@ namespace ScalpIxmevio
 
             #region Menu
             Menu MyMenu = null;
-            MenuItem MyMenu2 = null;
+            MenuItem AddPlugins = null;
             if (_main.FindName(MENU_NAME) != null)
             {
                 MyMenu= _main.FindName(MENU_NAME) as Menu;
                 if (MyMenu.FindName(MENUITEM_NAME) != null)
                 {
-                    MyMenu2= MyMenu.FindName(MENUITEM_NAME) as MenuItem;
+                    AddPlugins= MyMenu.FindName(MENUITEM_NAME) as MenuItem;
                     MenuItem MyMenuItem = new MenuItem();
                     MyMenuItem.Header = TITLE;
                     MyMenuItem.Foreground = new SolidColorBrush(Colors.Black);
                     MyMenuItem.Click += MenuItem_Click;
-                    MyMenu2.Items.Add(MyMenuItem);
+                    AddPlugins.Items.Add(MyMenuItem);
                 }
             }
             #endregion
@@ -77,11 +77,10 @@ namespace ScalpIxmevio
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            var SolderPriceAnalisator = new KLevels(_main);
-            SolderPriceAnalisator.Title = TITLE;
-            var content = SolderPriceAnalisator;
-            content.Activate();
-            _main.MyDocuments.Add(content);
+            var kLevels = new KLevels(_main);
+            kLevels.Title = TITLE;
+            kLevels.Activate();
+            _main.MyDocuments.Add(kLevels);
         }
         /// <summary>
         /// Деактивизация плагина

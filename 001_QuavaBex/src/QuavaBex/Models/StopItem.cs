@@ -24,9 +24,9 @@ namespace QuavaBex.Models
             for (int j = 0; j < TableItems.Count; j++)
             {
                 if (TableItems[j].Account == Account && TableItems[j].ClientCode == ClientCode && TableItems[j].Seccode == Seccode && 
-                    TableItems[j].Operation == Type & TableItems[j].isRun &
-                    TableItems[j].PriceActivated != 0 &
-                    TableItems[j].PricePerformed != 0 &
+                    TableItems[j].Operation == Type && TableItems[j].isRun &&
+                    TableItems[j].PriceActivated != 0 &&
+                    TableItems[j].PricePerformed != 0 &&
                     TableItems[j].Profit != 0)
                 {
                     i = j;
@@ -91,7 +91,7 @@ namespace QuavaBex.Models
                 sended = Sended.SENDING;
                 return sended;
             }
-            return sended; ;
+            return sended;
         }
 
     }

@@ -314,7 +314,7 @@ namespace QuavaBex.Models
         public OrderModel Order;
 
 
-        public Sended CheckLelels()
+        public Sended CheckLevels()
         {
             var send = Sended.NULL;
 
