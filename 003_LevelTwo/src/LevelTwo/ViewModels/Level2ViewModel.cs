@@ -352,7 +352,7 @@ namespace LevelTwo.ViewModels
                     }
                     else
                     {
-                        CurrentLevel = MinLevel;;
+                        CurrentLevel = MinLevel;
                         if(cur>MinLevel)
                         {
                             //проставленым стопом закрывают позицию, для этого надо Sell!
@@ -383,7 +383,7 @@ namespace LevelTwo.ViewModels
                     }
                     else
                     {
-                        CurrentLevel = MaxLevel; ;
+                        CurrentLevel = MaxLevel;
                         if (cur < MaxLevel)
                         {
                             var s =_main.Terminals.SentStopOrder(Account, ClientCode, 'B', CurrentLevel,

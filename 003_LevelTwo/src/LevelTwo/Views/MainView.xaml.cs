@@ -114,7 +114,7 @@ namespace LevelTwo.Views
         {
             if (DataGrid_Level2.SelectedItems.Count != 1)
             {
-                var infoAbort = new DialogOkCancel("Выдерите одну строку", "Ошибка");
+                new DialogOkCancel("Выдерите одну строку", "Ошибка");
                 return;
             }
 
@@ -136,7 +136,7 @@ namespace LevelTwo.Views
         {
             if (DataGrid_Level2.SelectedItems.Count != 1)
             {
-                var infoAbort = new DialogOkCancel("Выдерите одну строку", "Ошибка");
+                new DialogOkCancel("Выдерите одну строку", "Ошибка");
                 return;
             }
 
@@ -156,7 +156,7 @@ namespace LevelTwo.Views
         {
             if (DataGrid_Level2.SelectedItems.Count != 1)
             {
-                var infoAbort = new DialogOkCancel("Выдерите одну строку", "Ошибка");
+                new DialogOkCancel("Выдерите одну строку", "Ошибка");
                 return;
             }
 
@@ -176,7 +176,7 @@ namespace LevelTwo.Views
         /// <summary>
         /// Удалить
         /// </summary>
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void Button_Delete_Click(object sender, RoutedEventArgs e)
         {
             History.Save(TableItems);
             if (DataGrid_Level2.SelectedItems.Count == 1)
@@ -190,14 +190,14 @@ namespace LevelTwo.Views
             }
             else
             {
-                var infoAbort = new DialogOkCancel("Выберите строку", "Ошибка");
+                new DialogOkCancel("Выберите строку", "Ошибка");
             }
         }
 
         /// <summary>
         /// Стоп
         /// </summary>
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void Button_Stop_Click(object sender, RoutedEventArgs e)
         {
             History.Save(TableItems);
             if (DataGrid_Level2.SelectedItems.Count == 1)
@@ -209,7 +209,7 @@ namespace LevelTwo.Views
         /// <summary>
         /// Старт
         /// </summary>
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void Button_Start_Click(object sender, RoutedEventArgs e)
         {
             History.Save(TableItems);
             if (DataGrid_Level2.SelectedItems.Count == 1)

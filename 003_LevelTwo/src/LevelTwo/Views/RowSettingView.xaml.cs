@@ -44,10 +44,10 @@ namespace LevelTwo.Views
             ComboBox_ClientCode.ItemsSource = data.GetTradeList().Select(a => a.ClientCode);
             ComboBox_Seccode.ItemsSource = data.GetSeccodeList();
 
-            IntegerUpDown_Volume.Text = level2.Volume.ToString();
-            IntegerUpDown_Interval.Text = level2.Interval.ToString();
-            DoubleUpDown_MinLevel.Text = level2.MinLevel.ToString();
-            DoubleUpDown_MaxLevel.Text = level2.MaxLevel.ToString();
+            TextBox_Volume.Text = level2.Volume.ToString();
+            TextBox_Interval.Text = level2.Interval.ToString();
+            TextBox_MinLevel.Text = level2.MinLevel.ToString();
+            TextBox_MaxLevel.Text = level2.MaxLevel.ToString();
             ComboBox_ModeList.ItemsSource = level2.ModeList;
 
             CheckBox_IsTrade.IsChecked = level2.isTrade;
@@ -71,17 +71,17 @@ namespace LevelTwo.Views
             {
                 if (ComboBox_Seccode.SelectedIndex >= 0 && 
                     ComboBox_ClientCode.SelectedIndex >= 0 && 
-                    Settings.cfg.ToDoubleFormControls(IntegerUpDown_Volume.Text) > 0 &&
-                    Settings.cfg.ToDoubleFormControls(DoubleUpDown_MaxLevel.Text) > 0 && 
-                    Settings.cfg.ToDoubleFormControls(DoubleUpDown_MinLevel.Text) > 0)
+                    Settings.cfg.ToDoubleFormControls(TextBox_Volume.Text) > 0 &&
+                    Settings.cfg.ToDoubleFormControls(TextBox_MaxLevel.Text) > 0 && 
+                    Settings.cfg.ToDoubleFormControls(TextBox_MinLevel.Text) > 0)
                 {
                     level2.ClientCode = ComboBox_ClientCode.SelectedItem.ToString();
                     level2.Account = data.GetAccount(level2.ClientCode);
                     level2.Seccode = ComboBox_Seccode.SelectedItem.ToString();
-                    level2.Volume = Settings.cfg.ToDoubleFormControls(IntegerUpDown_Volume.Text);
-                    level2.Interval = Settings.cfg.ToDoubleFormControls(IntegerUpDown_Interval.Text);
-                    level2.MinLevel = Settings.cfg.ToDoubleFormControls(DoubleUpDown_MinLevel.Text);
-                    level2.MaxLevel = Settings.cfg.ToDoubleFormControls(DoubleUpDown_MaxLevel.Text);
+                    level2.Volume = Settings.cfg.ToDoubleFormControls(TextBox_Volume.Text);
+                    level2.Interval = Settings.cfg.ToDoubleFormControls(TextBox_Interval.Text);
+                    level2.MinLevel = Settings.cfg.ToDoubleFormControls(TextBox_MinLevel.Text);
+                    level2.MaxLevel = Settings.cfg.ToDoubleFormControls(TextBox_MaxLevel.Text);
                     level2.isTrade = CheckBox_IsTrade.IsChecked.Value;
                     level2.Mode = ComboBox_ModeList.SelectedItem as string;
                     DialogResult = true;
