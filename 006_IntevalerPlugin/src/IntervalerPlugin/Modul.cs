@@ -54,9 +54,7 @@ namespace IntervalerModul
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
         {
-            AutoTimerView autoTimer;
-
-            autoTimer = new AutoTimerView(_main);
+            var autoTimer = new AutoTimerView(_main);
             autoTimer.Title = TITLE;
             autoTimer.Activate();
 

@@ -30,20 +30,20 @@ namespace IntervalerPlugin
 
         private void Update()
         {
-            List<Trade> _tr = data.GetTradeList();
-            ComboBox_ClientCode.ItemsSource = _tr.Select(a => a.ClientCode);
-            List<string> _st = data.GetSeccodeList();
-            ComboBox_Seccode.ItemsSource = _st;
+            List<Trade> tradeList = data.GetTradeList();
+            ComboBox_ClientCode.ItemsSource = tradeList.Select(a => a.ClientCode);
+            List<string> seccodeList = data.GetSeccodeList();
+            ComboBox_Seccode.ItemsSource = seccodeList;
 
             int i = 0;
-            foreach (Trade a in _tr)
+            foreach (Trade a in tradeList)
             {
                 if (a.ClientCode == tableItem.ClientCode) ComboBox_ClientCode.SelectedIndex = i;
                 i++;
             }
 
             i = 0;
-            foreach (string a in _st)
+            foreach (string a in seccodeList)
             {
                 if (a == tableItem.Seccode) ComboBox_Seccode.SelectedIndex = i;
                 i++;
@@ -60,8 +60,8 @@ namespace IntervalerPlugin
             TextBox_Interval.Text = tableItem.Interval.ToString();
 
             i = 0;
-            List<string> _st2 = new List<string>() { Config.MODE_0, Config.MODE_1, Config.MODE_2 };
-            ComboBox_Metod.ItemsSource = _st2;
+            List<string> modeList = new List<string>() { Config.MODE_0, Config.MODE_1, Config.MODE_2 };
+            ComboBox_Metod.ItemsSource = modeList;
 
             foreach (var a in ComboBox_Metod.Items)
             {

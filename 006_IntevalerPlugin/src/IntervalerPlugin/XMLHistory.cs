@@ -26,10 +26,9 @@ namespace IntervalerPlugin
                 try
                 {
                     XmlSerializer xmlFormat = new XmlSerializer(typeof(List<TableItem>));
-                    using (StreamReader myWriter = new StreamReader(filepath + filename))
+                    using (StreamReader myReader = new StreamReader(filepath + filename))
                     {
-                        List<TableItem> Items_out = new List<TableItem>();
-                        Items_out = (List<TableItem>)xmlFormat.Deserialize(myWriter);
+                        var Items_out = (List<TableItem>)xmlFormat.Deserialize(myReader);
                         ObservableCollection<TableItem> Items = new ObservableCollection<TableItem>();
 
                         for (int i = 0; i < Items_out.Count; i++)
@@ -50,11 +49,9 @@ namespace IntervalerPlugin
                 try
                 {
                     XmlSerializer xmlFormat = new XmlSerializer(typeof(List<LogicItem>));
-                    using (StreamReader myWriter = new StreamReader(filepath + filename))
+                    using (StreamReader myReader = new StreamReader(filepath + filename))
                     {
-                        List<LogicItem> Items = new List<LogicItem>();
-                        Items = (List<LogicItem>)xmlFormat.Deserialize(myWriter);
-                        return Items;
+                        return (List<LogicItem>)xmlFormat.Deserialize(myReader);
                     }
                 }
                 catch (Exception)

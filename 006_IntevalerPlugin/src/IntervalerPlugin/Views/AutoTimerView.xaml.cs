@@ -90,39 +90,39 @@ namespace IntervalerPlugin
         //добавление/обновление строки row
         private void Button_AddRow_Click(object sender, RoutedEventArgs e)
         {
-            ViewSettings b = new ViewSettings(new TableItem(), _main);
-            b.ShowDialog();
+            ViewSettings view = new ViewSettings(new TableItem(), _main);
+            view.ShowDialog();
 
-            if (b.DialogResult == true)
+            if (view.DialogResult == true)
             {
                 bool isChange = false; // флаг добавления строки или обновления
                 for (int i = 0; i < TableItems.Count; i++)
                 {
-                    if (TableItems[i].Account == b.tableItem.Account && TableItems[i].ClientCode == b.tableItem.ClientCode && TableItems[i].Seccode == b.tableItem.Seccode)
+                    if (TableItems[i].Account == view.tableItem.Account && TableItems[i].ClientCode == view.tableItem.ClientCode && TableItems[i].Seccode == view.tableItem.Seccode)
                     {
-                        TableItems[i] = b.tableItem;
+                        TableItems[i] = view.tableItem;
                         isChange = true;
                     }
                 }
-                if (!isChange) TableItems.Add(b.tableItem);
+                if (!isChange) TableItems.Add(view.tableItem);
 
 
                 isChange = false; // флаг добавления строки или обновления
                 for (int i = 0; i < LogicItems.Count; i++)
                 {
-                    if (LogicItems[i].Account == b.tableItem.Account && LogicItems[i].ClientCode == b.tableItem.ClientCode && LogicItems[i].Seccode == b.tableItem.Seccode)
+                    if (LogicItems[i].Account == view.tableItem.Account && LogicItems[i].ClientCode == view.tableItem.ClientCode && LogicItems[i].Seccode == view.tableItem.Seccode)
                     {
                         LogicItems[i] = new LogicItem()
                         {
-                            Account = b.tableItem.Account,
-                            ClientCode = b.tableItem.ClientCode,
-                            Seccode = b.tableItem.Seccode,
-                            LastTime = b.tableItem.StartTime,
-                            NextTime = b.tableItem.StartTime,
+                            Account = view.tableItem.Account,
+                            ClientCode = view.tableItem.ClientCode,
+                            Seccode = view.tableItem.Seccode,
+                            LastTime = view.tableItem.StartTime,
+                            NextTime = view.tableItem.StartTime,
 
                             CurrRow = 0,
                             Positions = new List<RiskMan.Models.OrderModel>(),
-                            Operations = GetOperation(b.tableItem.Mode)
+                            Operations = GetOperation(view.tableItem.Mode)
                         };
                         isChange = true;
                     }
@@ -131,15 +131,15 @@ namespace IntervalerPlugin
 
                     LogicItems.Add(new LogicItem()
                     {
-                        Account = b.tableItem.Account,
-                        ClientCode = b.tableItem.ClientCode,
-                        Seccode = b.tableItem.Seccode,
-                        LastTime = b.tableItem.StartTime,
-                        NextTime = b.tableItem.StartTime,
+                        Account = view.tableItem.Account,
+                        ClientCode = view.tableItem.ClientCode,
+                        Seccode = view.tableItem.Seccode,
+                        LastTime = view.tableItem.StartTime,
+                        NextTime = view.tableItem.StartTime,
 
                         CurrRow = 0,
                         Positions = new List<RiskMan.Models.OrderModel>(),
-                        Operations = GetOperation(b.tableItem.Mode)
+                        Operations = GetOperation(view.tableItem.Mode)
                     });
 
             }
@@ -150,14 +150,14 @@ namespace IntervalerPlugin
         //парсинг "+B+S+B" в ['B','S','B']
         private List<char> GetOperation(string mode)
         {
-            List<char> resault = new List<char>();
+            List<char> result = new List<char>();
 
             foreach (var a in mode)
             {
-                if (a != '+') resault.Add(a);
+                if (a != '+') result.Add(a);
             }
 
-            return resault;
+            return result;
         }
 
         //показ окна редактирования строки
@@ -165,24 +165,24 @@ namespace IntervalerPlugin
         {
             if (dataGrid1.SelectedIndex >= 0)
             {
-                ViewSettings b = new ViewSettings(dataGrid1.SelectedItem as IntervalerPlugin.Model.TableItem, _main);
-                b.ShowDialog();
+                ViewSettings view = new ViewSettings(dataGrid1.SelectedItem as TableItem, _main);
+                view.ShowDialog();
 
-                if (b.DialogResult == true)
+                if (view.DialogResult == true)
                 {
                     LogicItems[dataGrid1.SelectedIndex] = new LogicItem()
                     {
-                        Account = b.tableItem.Account,
-                        ClientCode = b.tableItem.ClientCode,
-                        Seccode = b.tableItem.Seccode,
+                        Account = view.tableItem.Account,
+                        ClientCode = view.tableItem.ClientCode,
+                        Seccode = view.tableItem.Seccode,
                         CurrRow = 0,
-                        LastTime = b.tableItem.StartTime,
-                        NextTime = b.tableItem.StartTime,
-                        Operations = GetOperation(b.tableItem.Mode),
+                        LastTime = view.tableItem.StartTime,
+                        NextTime = view.tableItem.StartTime,
+                        Operations = GetOperation(view.tableItem.Mode),
                         Positions = new List<RiskMan.Models.OrderModel>()
                     };
 
-                    TableItems[dataGrid1.SelectedIndex] = b.tableItem;
+                    TableItems[dataGrid1.SelectedIndex] = view.tableItem;
                 }
                 Update();
             }

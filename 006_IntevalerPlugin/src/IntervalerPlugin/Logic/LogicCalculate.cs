@@ -12,17 +12,16 @@ namespace IntervalerPlugin.Logic
         private LogicItem logic;
         private MainWindow main;
         private Data data;
-        bool tr;
 
         /// <summary>
         /// Логическая часть
         /// </summary>
-        /// <param name="tmp"></param>
+        /// <param name="tableItem"></param>
         /// <param name="item"></param>
         /// <param name="_main"></param>
-        public LogicCalculate(TableItem tmp, LogicItem item, MainWindow _main)
+        public LogicCalculate(TableItem tableItem, LogicItem item, MainWindow _main)
         {
-            row = tmp;
+            row = tableItem;
             logic = item;
             main = _main;
             data = main._dataProvider;
@@ -51,7 +50,7 @@ namespace IntervalerPlugin.Logic
                                 logic.CurrRow = 0;
                                 break;
                             }
-                            logic.NextTime = logic.NextTime.AddMinutes((double)(row.Interval * 4));
+                            logic.NextTime = logic.NextTime.AddMinutes(row.Interval * 4);
                         }
                     }
                 }
@@ -61,7 +60,7 @@ namespace IntervalerPlugin.Logic
                     if (DateTime.Now >= logic.NextTime)
                     {
                         logic.LastTime = logic.NextTime;
-                        logic.NextTime = logic.LastTime.AddMinutes((double)row.Interval);
+                        logic.NextTime = logic.LastTime.AddMinutes(row.Interval);
 
                         var operation = logic.Operations[logic.CurrRow];
                         if (data.GetMarketPlace(logic.Account, logic.ClientCode) == "FORTS")
