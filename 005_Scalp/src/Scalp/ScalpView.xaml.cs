@@ -61,11 +61,9 @@ namespace Scalp
                         tmp.Seccode = CodeItems[j].Seccode;
 
                         tmp.MaxVolume = (int)Math.Floor(mainWindow._dataProvider.GetBalance(tmp.Account, tmp.ClientCode) / mainWindow._dataProvider.GetGO(tmp.Seccode));
-                        if (tmp.MaxVolume == 5)
-                            tmp.MaxVolume = 5;
                         if (tmp.MaxVolume <= 0) tmp.MaxVolume = 0;
 
-                        tmp.Volume = (int)Math.Floor((double)((tmp.MaxVolume * VolItems.Lot) / 100));
+                        tmp.Volume = tmp.MaxVolume * VolItems.Lot / 100;
 
                         tmp.CurPosition = mainWindow._dataProvider.GetCurPosition(tmp.Seccode, tmp.Account, tmp.ClientCode);
                         if (tmp.IsTrade)
@@ -75,7 +73,7 @@ namespace Scalp
                             {
                                 tmp.SLimitPrice = mainWindow._dataProvider.GetSLActive(tmp.Seccode, tmp.ClientCode, tmp.Account, tmp.CurPosition);
                                 tmp.CurEnter = mainWindow._dataProvider.GetEnterPrice(tmp.Seccode, tmp.ClientCode, tmp.Account, tmp.CurPosition);
-                                if (checkBox1.IsChecked == true && checkBox2.IsChecked == false)
+                                if (CheckBox_StopLoss.IsChecked == true && CheckBox_TakeProfit.IsChecked == false)
                                 {
                                     if (IsSend(tmp, CodeItems[j], "SL"))
                                     {
@@ -92,7 +90,7 @@ namespace Scalp
                                         });
                                     }
                                 }
-                                if (checkBox1.IsChecked == false && checkBox2.IsChecked == true)
+                                if (CheckBox_StopLoss.IsChecked == false && CheckBox_TakeProfit.IsChecked == true)
                                 {
                                     if (IsSend(tmp, CodeItems[j], "OL"))
                                     {
@@ -109,7 +107,7 @@ namespace Scalp
                                         });
                                     }
                                 }
-                                if (checkBox1.IsChecked == true && checkBox2.IsChecked == true)
+                                if (CheckBox_StopLoss.IsChecked == true && CheckBox_TakeProfit.IsChecked == true)
                                 {                                    
                                     if (IsSend(tmp, CodeItems[j], "LO"))
                                     {
@@ -405,7 +403,7 @@ namespace Scalp
             timer.Stop();
             history.Save();
         }
-        private void DocumentContent_MouseWheel(object sender, MouseWheelEventArgs e)
+        private void TextBox_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             double index = Settings.cfg.ToDoubleFormControls(((TextBox)sender).Text);
             if (e.Delta > 0)
@@ -415,23 +413,23 @@ namespace Scalp
             ((TextBox)sender).Text = index.ToString();
         }
 
-        private void button14_Click(object sender, RoutedEventArgs e)
+        private void Button_Volumes_Click(object sender, RoutedEventArgs e)
         {
-            VollumSettings ScalpVolload = new VollumSettings(this);
-            ScalpVolload.ShowDialog();
+            VollumSettings volumeSettings = new VollumSettings(this);
+            volumeSettings.ShowDialog();
             history.Save();
-            comboBox2.ItemsSource = VolItems.VolumeList;
-            comboBox2.Items.Refresh();
+            ComboBox_Volume.ItemsSource = VolItems.VolumeList;
+            ComboBox_Volume.Items.Refresh();
         }
 
-        private void button13_Click(object sender, RoutedEventArgs e)
+        private void Button_Settings_Click(object sender, RoutedEventArgs e)
         {
-            ScalpSetting ScalpCloseLoad = new ScalpSetting(this);
-            ScalpCloseLoad.ShowDialog();
+            ScalpSetting scalpSetting = new ScalpSetting(this);
+            scalpSetting.ShowDialog();
             history.Save();
         }
 
-        private void comboBox1_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ComboBox_Seccode_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (((ComboBox)sender).SelectedValue != null)
             {
@@ -440,7 +438,7 @@ namespace Scalp
             this.Title = VolItems.Seccode;
             history.Save();
         }
-        private void comboBox2_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ComboBox_Volume_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (((ComboBox)sender).SelectedValue != null && ((ComboBox)sender).SelectedValue != "")
             {
@@ -451,16 +449,16 @@ namespace Scalp
 
         private void DocumentContent_Loaded(object sender, RoutedEventArgs e)
         {
-            comboBox2.ItemsSource = VolItems.VolumeList;
-            comboBox2.Items.Refresh();
+            ComboBox_Volume.ItemsSource = VolItems.VolumeList;
+            ComboBox_Volume.Items.Refresh();
             int i = 0;
-            foreach (var item in comboBox2.Items)
+            foreach (var item in ComboBox_Volume.Items)
             {
                 try
                 {
                     if (Convert.ToInt32(item) == VolItems.Lot)
                     {
-                        comboBox2.SelectedIndex = i;
+                        ComboBox_Volume.SelectedIndex = i;
                     }
                     i++;
                 }
@@ -469,14 +467,14 @@ namespace Scalp
 
                 }
             }
-            comboBox1.ItemsSource = mainWindow._dataProvider.GetSeccodeList();
-            comboBox1.Items.Refresh();
+            ComboBox_Seccode.ItemsSource = mainWindow._dataProvider.GetSeccodeList();
+            ComboBox_Seccode.Items.Refresh();
             i = 0;
-            foreach (var item in comboBox1.Items)
+            foreach (var item in ComboBox_Seccode.Items)
             {
                 if (item.ToString() == VolItems.Seccode)
                 {
-                    comboBox1.SelectedIndex = i;
+                    ComboBox_Seccode.SelectedIndex = i;
                 }
                 i++;
             }
@@ -496,11 +494,11 @@ namespace Scalp
                 {
                     s = "B";
                 }
-                double price = Settings.cfg.ToDoubleFormControls(textBox1.Text);
+                double price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text);
                 List<ScalpIxmevio.Models.Item> perflist = new List<ScalpIxmevio.Models.Item>();
                 for (int i = 0; i < CodeItems.Count; i++)
                 {
-                    if (CodeItems[i].Seccode == comboBox1.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
+                    if (CodeItems[i].Seccode == ComboBox_Seccode.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
                     {
                         ScalpIxmevio.Models.Item item = new ScalpIxmevio.Models.Item();
                         item.Account = CodeItems[i].Account;
@@ -510,9 +508,9 @@ namespace Scalp
                         else
                             item.Price = price + CodeItems[i].OrderOtst;
                         item.Operation = s;
-                        item.Seccode = comboBox1.SelectedValue.ToString();
-                        item.Classcode = mainWindow._dataProvider.GetClasscode(comboBox1.SelectedValue.ToString());
-                        if (checkBox3.IsChecked == true)
+                        item.Seccode = ComboBox_Seccode.SelectedValue.ToString();
+                        item.Classcode = mainWindow._dataProvider.GetClasscode(ComboBox_Seccode.SelectedValue.ToString());
+                        if (CheckBox_ByPosition.IsChecked == true)
                             item.Lot = Math.Abs(InfoTableItems[i].CurPosition);
                         else
                             item.Lot = InfoTableItems[i].Volume;
@@ -538,7 +536,7 @@ namespace Scalp
             {
                 for (int i = 0; i < OrderList.Count; i++)
                 {
-                    if (OrderList[i].Status == Settings.cfg.ACTIVE && OrderList[i].Seccode == comboBox1.SelectedValue.ToString())
+                    if (OrderList[i].Status == Settings.cfg.ACTIVE && OrderList[i].Seccode == ComboBox_Seccode.SelectedValue.ToString())
                         mainWindow.Terminals.CancelOrder(OrderList[i].Number, OrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(OrderList[i].Seccode), OrderList[i].Account, OrderList[i].ClientCode);
 
                 }
@@ -568,20 +566,20 @@ namespace Scalp
                     c = 'S';
                     s = "B";
                 }
-                double price = Settings.cfg.ToDoubleFormControls(textBox1.Text);
+                double price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text);
                 List<ScalpIxmevio.Models.Item> perflist = new List<ScalpIxmevio.Models.Item>();
                 for (int i = 0; i < CodeItems.Count; i++)
                 {
-                    if (CodeItems[i].Seccode == comboBox1.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
+                    if (CodeItems[i].Seccode == ComboBox_Seccode.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
                     {
                         ScalpIxmevio.Models.Item item = new ScalpIxmevio.Models.Item();
                         item.Account = CodeItems[i].Account;
                         item.ClientCode = CodeItems[i].ClientCode;
-                        item.Seccode = comboBox1.SelectedValue.ToString();
+                        item.Seccode = ComboBox_Seccode.SelectedValue.ToString();
                         item.Price = mainWindow._dataProvider.GetMaxMinPrice(item.Seccode, c);
                         item.Operation = s;
-                        item.Classcode = mainWindow._dataProvider.GetClasscode(comboBox1.SelectedValue.ToString());
-                        if (checkBox3.IsChecked == true)
+                        item.Classcode = mainWindow._dataProvider.GetClasscode(ComboBox_Seccode.SelectedValue.ToString());
+                        if (CheckBox_ByPosition.IsChecked == true)
                             item.Lot = Math.Abs(InfoTableItems[i].CurPosition);
                         else
                             item.Lot = InfoTableItems[i].Volume;
@@ -614,11 +612,11 @@ namespace Scalp
                 {
                     s = "B";
                 }
-                double price = Settings.cfg.ToDoubleFormControls(textBox2.Text);
+                double price = Settings.cfg.ToDoubleFormControls(TextBox_StopPrice.Text);
                 double price2 = 0;
                 for (int i = 0; i < CodeItems.Count; i++)
                 {
-                    if (CodeItems[i].Seccode == comboBox1.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
+                    if (CodeItems[i].Seccode == ComboBox_Seccode.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
                     {
                         ScalpIxmevio.Models.Item item = new ScalpIxmevio.Models.Item();
                         item.Account = CodeItems[i].Account;
@@ -634,9 +632,9 @@ namespace Scalp
                             item.Price = price2 + CodeItems[i].SSLSpread;
                         }
                         item.Operation = s;
-                        item.Seccode = comboBox1.SelectedValue.ToString();
-                        item.Classcode = mainWindow._dataProvider.GetClasscode(comboBox1.SelectedValue.ToString());
-                        if (checkBox3.IsChecked == true)
+                        item.Seccode = ComboBox_Seccode.SelectedValue.ToString();
+                        item.Classcode = mainWindow._dataProvider.GetClasscode(ComboBox_Seccode.SelectedValue.ToString());
+                        if (CheckBox_ByPosition.IsChecked == true)
                             item.Lot = Math.Abs(InfoTableItems[i].CurPosition);
                         else
                             item.Lot = InfoTableItems[i].Volume;
@@ -661,7 +659,7 @@ namespace Scalp
             {
                 for (int i = 0; i < StopOrderList.Count; i++)
                 {
-                    if (StopOrderList[i].Status == Settings.cfg.ACTIVE && StopOrderList[i].Seccode == comboBox1.SelectedValue.ToString())
+                    if (StopOrderList[i].Status == Settings.cfg.ACTIVE && StopOrderList[i].Seccode == ComboBox_Seccode.SelectedValue.ToString())
                         mainWindow.Terminals.CancelStopOrder(StopOrderList[i].Number, StopOrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(StopOrderList[i].Seccode), StopOrderList[i].TradeAccount, StopOrderList[i].ClientCode);
                     if (StopOrderList[i].Status == Settings.cfg.PERFORMED) // активна Order
                     {
@@ -674,28 +672,28 @@ namespace Scalp
                         }
                     }
                 }
-                checkBox1.IsChecked = false;
-                checkBox2.IsChecked = false;
-                checkBox2_Click(null, null);
+                CheckBox_StopLoss.IsChecked = false;
+                CheckBox_TakeProfit.IsChecked = false;
+                CheckBox_Click(null, null);
             }
             catch (Exception exp)
             {
                 Settings.cfg.SetLog(MethodBase.GetCurrentMethod().Name + " :    " + exp.ToString());
             }
         }
-        private void dataGrid2_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void DataGrid_Info_MouseUp(object sender, MouseButtonEventArgs e)
         {
-            if (dataGrid2.SelectedIndex >= 0)
+            if (DataGrid_Info.SelectedIndex >= 0)
             {
-                if (InfoTableItems[dataGrid2.SelectedIndex].IsTrade)
+                if (InfoTableItems[DataGrid_Info.SelectedIndex].IsTrade)
                 {
-                    InfoTableItems[dataGrid2.SelectedIndex].IsTrade = false;
+                    InfoTableItems[DataGrid_Info.SelectedIndex].IsTrade = false;
                 }
                 else
                 {
-                    InfoTableItems[dataGrid2.SelectedIndex].IsTrade = true;
+                    InfoTableItems[DataGrid_Info.SelectedIndex].IsTrade = true;
                 }
-                dataGrid2.UnselectAll();
+                DataGrid_Info.UnselectAll();
             }
         }
 
@@ -716,48 +714,48 @@ namespace Scalp
                 {
                     isOn = false;
                 }
-                button1.IsEnabled = isOn;
-                button2.IsEnabled = isOn;
-                button3.IsEnabled = isOn;
-                button4.IsEnabled = isOn;
-                button5.IsEnabled = isOn;
-                button6.IsEnabled = isOn;
-                button7.IsEnabled = isOn;
-                button8.IsEnabled = isOn;
-                button9.IsEnabled = isOn;
-                button10.IsEnabled = isOn;
+                Button_Sell.IsEnabled = isOn;
+                Button_Buy.IsEnabled = isOn;
+                Button_Move.IsEnabled = isOn;
+                Button_CancelOrders.IsEnabled = isOn;
+                Button_SellSpread.IsEnabled = isOn;
+                Button_BuySpread.IsEnabled = isOn;
+                Button_SellMarket.IsEnabled = isOn;
+                Button_BuyMarket.IsEnabled = isOn;
+                Button_SellStopLimit.IsEnabled = isOn;
+                Button_BuyStopLimit.IsEnabled = isOn;
                 Button_CancelStopOrder.IsEnabled = isOn;
-                button12.IsEnabled = isOn;
+                Button_CloseAll.IsEnabled = isOn;
             }
             catch (Exception) { }
 
             try
             {
-                if (comboBox1.SelectedIndex >= 0)
+                if (ComboBox_Seccode.SelectedIndex >= 0)
                 {
                     double price1 = 0;
-                    if (textBox3.Text.Trim().Length > 0)
+                    if (TextBox_CurPrice.Text.Trim().Length > 0)
                     {
-                        price1 = Convert.ToDouble(textBox3.Text); 
+                        price1 = Convert.ToDouble(TextBox_CurPrice.Text); 
                     }
                     else price1 = 0;
-                    double price2 = mainWindow._dataProvider.GetPrice(comboBox1.SelectedValue.ToString());
+                    double price2 = mainWindow._dataProvider.GetPrice(ComboBox_Seccode.SelectedValue.ToString());
                     if (price1 < price2)
                     {
-                        textBox3.Background = new SolidColorBrush(new System.Windows.Media.Color { A = 255, R = 190, G = 232, B = 190 });
+                        TextBox_CurPrice.Background = new SolidColorBrush(new System.Windows.Media.Color { A = 255, R = 190, G = 232, B = 190 });
                     }
                     if (price1 > price2)
                     {
-                        textBox3.Background = new SolidColorBrush(new System.Windows.Media.Color { A = 255, R = 239, G = 208, B = 213 });
+                        TextBox_CurPrice.Background = new SolidColorBrush(new System.Windows.Media.Color { A = 255, R = 239, G = 208, B = 213 });
                     }
-                    textBox3.Text = price2.ToString();
+                    TextBox_CurPrice.Text = price2.ToString();
                 }
 
-                comboBox1.ItemsSource = GetSeccodeList();
-                comboBox1.Items.Refresh();
-                comboBox2.ItemsSource = VolItems.VolumeList;
-                comboBox2.Items.Refresh();
-                dataGrid2.ItemsSource= InfoTableItems;
+                ComboBox_Seccode.ItemsSource = GetSeccodeList();
+                ComboBox_Seccode.Items.Refresh();
+                ComboBox_Volume.ItemsSource = VolItems.VolumeList;
+                ComboBox_Volume.Items.Refresh();
+                DataGrid_Info.ItemsSource= InfoTableItems;
                 UpdateOrderList();
                 UpdateStopOrderList();
             }
@@ -851,25 +849,25 @@ namespace Scalp
             {
                 s = "B";
             }
-            if (comboBox1.SelectedValue == null)
+            if (ComboBox_Seccode.SelectedValue == null)
                 return;
-            double price = Settings.cfg.ToDoubleFormControls(textBox1.Text);
+            double price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text);
             List<ScalpIxmevio.Models.Item> perflist = new List<ScalpIxmevio.Models.Item>();
             for (int i = 0; i < CodeItems.Count; i++)
             {
-                if (CodeItems[i].Seccode == comboBox1.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
+                if (CodeItems[i].Seccode == ComboBox_Seccode.SelectedValue.ToString() && InfoTableItems[i].IsTrade)
                 {
                     ScalpIxmevio.Models.Item item = new ScalpIxmevio.Models.Item();
                     item.Account = CodeItems[i].Account;
                     item.ClientCode = CodeItems[i].ClientCode;
-                    item.Seccode = comboBox1.SelectedValue.ToString();
+                    item.Seccode = ComboBox_Seccode.SelectedValue.ToString();
                     if (s == "S")
                         item.Price = mainWindow._dataProvider.GetLastPrice(item.Seccode) - CodeItems[i].OrderOtst - CodeItems[i].Spread;
                     else
                         item.Price = mainWindow._dataProvider.GetLastPrice(item.Seccode) + CodeItems[i].OrderOtst + CodeItems[i].Spread;
                     item.Operation = s;
-                    item.Classcode = mainWindow._dataProvider.GetClasscode(comboBox1.SelectedValue.ToString());
-                    if (checkBox3.IsChecked == true)
+                    item.Classcode = mainWindow._dataProvider.GetClasscode(ComboBox_Seccode.SelectedValue.ToString());
+                    if (CheckBox_ByPosition.IsChecked == true)
                         item.Lot = Math.Abs(InfoTableItems[i].CurPosition);
                     else
                         item.Lot = InfoTableItems[i].Volume;
@@ -896,9 +894,9 @@ namespace Scalp
                 if (StopOrderList[i].Status == Settings.cfg.ACTIVE) // активна StopOrder
                     mainWindow.Terminals.CancelStopOrder(StopOrderList[i].Number, StopOrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(StopOrderList[i].Seccode), StopOrderList[i].TradeAccount, StopOrderList[i].ClientCode);
             }
-            checkBox1.IsChecked = false;
-            checkBox2.IsChecked = false;
-            checkBox2_Click(null, null);
+            CheckBox_StopLoss.IsChecked = false;
+            CheckBox_TakeProfit.IsChecked = false;
+            CheckBox_Click(null, null);
             for (int i = 0; i < InfoTableItems.Count; i++)
             {
                 double Lots = mainWindow._dataProvider.GetLots(InfoTableItems[i].Seccode);
@@ -920,12 +918,12 @@ namespace Scalp
 
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void Button_Move_Click(object sender, RoutedEventArgs e)
         {
             try
             {
 
-                double price = Settings.cfg.ToDoubleFormControls(textBox1.Text);
+                double price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text);
                 for (int i = 0; i < OrderList.Count; i++)
                 {
                     if (OrderList[i].Status == Settings.cfg.ACTIVE && OrderList[i].OstCount != 0)
@@ -935,12 +933,12 @@ namespace Scalp
                             if (CodeItems[j].Account == OrderList[i].Account && CodeItems[j].ClientCode == OrderList[i].ClientCode && CodeItems[j].Seccode == OrderList[i].Seccode)
                             {
                                 if (OrderList[i].Operation == Settings.cfg.SELL)
-                                    price = Settings.cfg.ToDoubleFormControls(textBox1.Text) - CodeItems[j].OrderOtst;
+                                    price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text) - CodeItems[j].OrderOtst;
                                 else
-                                    price = Settings.cfg.ToDoubleFormControls(textBox1.Text) + CodeItems[j].OrderOtst;
+                                    price = Settings.cfg.ToDoubleFormControls(TextBox_Price.Text) + CodeItems[j].OrderOtst;
                                 OrderList.Add(new RiskMan.Models.OrderModel
                                 {
-                                    TID = mainWindow.Terminals.SendMoveOrder(OrderList[i].Account, OrderList[i].ClientCode, OrderList[i].Number, price, checkBox3.IsChecked == false ? OrderList[i].OstCount : Math.Abs(InfoTableItems[j].CurPosition), OrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(OrderList[i].Seccode)),
+                                    TID = mainWindow.Terminals.SendMoveOrder(OrderList[i].Account, OrderList[i].ClientCode, OrderList[i].Number, price, CheckBox_ByPosition.IsChecked == false ? OrderList[i].OstCount : Math.Abs(InfoTableItems[j].CurPosition), OrderList[i].Seccode, mainWindow._dataProvider.GetClasscode(OrderList[i].Seccode)),
                                     Seccode = OrderList[i].Seccode,
                                     Account = OrderList[i].Account,
                                     ClientCode = OrderList[i].ClientCode
@@ -958,12 +956,12 @@ namespace Scalp
 
         }
 
-        private void textBox3_TextChanged(object sender, TextChangedEventArgs e)
+        private void TextBox_CurPrice_TextChanged(object sender, TextChangedEventArgs e)
         {
 
         }
 
-        private void checkBox2_Click(object sender, RoutedEventArgs e)
+        private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -988,24 +986,24 @@ namespace Scalp
 
         }
 
-        private void dataGrid2_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void DataGrid_Info_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
 
         }
 
-        private void checkBox3_Checked(object sender, RoutedEventArgs e)
+        private void CheckBox_ByPosition_Click(object sender, RoutedEventArgs e)
         {
-            if (checkBox3.IsChecked == false)
+            if (CheckBox_ByPosition.IsChecked == false)
             {
-                comboBox2.IsEnabled = true;
+                ComboBox_Volume.IsEnabled = true;
             }
             else
             {
-                comboBox2.IsEnabled = false;
+                ComboBox_Volume.IsEnabled = false;
             }
         }
 
-        private void checkBox1_Checked(object sender, RoutedEventArgs e)
+        private void CheckBox_StopLoss_Checked(object sender, RoutedEventArgs e)
         {
 
 
