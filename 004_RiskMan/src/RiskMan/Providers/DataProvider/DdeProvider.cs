@@ -12,7 +12,7 @@ namespace RiskMan.Providers
         public void Connect()
         {
             _server = new XlDdeServer(cfg.DdeServer);
-            _server.AddChannel(cfg.DdeChannelCurrentList, new WpfApplication1.Providers.DDEChannelCurrentList());
+            _server.AddChannel(cfg.DdeChannelCurrentList, new DDEChannelCurrentList());
             _server.AddChannel(cfg.DdeChannelDealsList, new DDEChannelDealList());
 
             _server.AddChannel(cfg.DdeChannelLimiteToEmitent,

@@ -1,5 +1,4 @@
 using XlDde;
-using WpfApplication1.Providers;
 using RiskMan.Providers.Channels;
 
 namespace TheControllerRisk.Providers

@@ -5,7 +5,7 @@ using RiskMan;
 using RiskMan.DataClass.Models.Quik;
 using XlDde;
 
-namespace WpfApplication1.Providers
+namespace RiskMan.Providers.Channels
 {
     /// <summary>
     /// Канал "Текущая таблица параметров": строки обновляются на месте по коду бумаги (CODE)
