@@ -20,13 +20,11 @@ using RiskMan.Views.RiskManager;
 using RiskMan.Views.Stop;
 using RiskMan.Views.Tables;
 using Timer = System.Windows.Forms.Timer;
-using System.ComponentModel;
 using System.Threading;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using System.ComponentModel;
 using System.Collections.ObjectModel;
 
 
@@ -41,8 +39,6 @@ public partial class MainWindow : Window
     public QuikTerminals Terminals;
     History _history;
     public static Logger Log;
-    public static TimeSpan dd;
-    TimeSpan TimeW;
     public DateTime startNight { get { return WorkingTimeClass.StartNight; } }
     public DateTime endNight { get { return WorkingTimeClass.EndNight; } }
 
@@ -99,7 +95,7 @@ public partial class MainWindow : Window
             catch (Exception)
             {
 
-                var m = new DialogOkCancel("При инициализации произоша ошибка", "Ошибка");
+                new DialogOkCancel("При инициализации произоша ошибка", "Ошибка");
             }
             
 
@@ -108,7 +104,7 @@ public partial class MainWindow : Window
         }
         catch (Exception _ex)
         {
-            var m = new DialogOkCancel("При инициализации произоша ошибка: " + _ex.Source, "Ошибка");
+            new DialogOkCancel("При инициализации произоша ошибка: " + _ex.Source, "Ошибка");
         }
 
 
@@ -135,13 +131,13 @@ public partial class MainWindow : Window
         AppDomain.CurrentDomain.UnhandledException += OnUnhandledException;
 
         LogManager.Flush();
-        var target1 = (FileTarget)LogManager.Configuration.FindTargetByName("run_log");
-        var target2 = (FileTarget)LogManager.Configuration.FindTargetByName("info_log");
-        target1.DeleteOldFileOnStartup = false;
-        target2.DeleteOldFileOnStartup = false;
-        target2.FileName = Settings.Default.PathSaveSetting + "\\Info.log";
+        var runLogTarget = (FileTarget)LogManager.Configuration.FindTargetByName("run_log");
+        var infoLogTarget = (FileTarget)LogManager.Configuration.FindTargetByName("info_log");
+        runLogTarget.DeleteOldFileOnStartup = false;
+        infoLogTarget.DeleteOldFileOnStartup = false;
+        infoLogTarget.FileName = Settings.Default.PathSaveSetting + "\\Info.log";
         Log.Info("Включаем приложение");
-        target1.FileName = Settings.Default.PathSaveSetting + "\\Application.log";
+        runLogTarget.FileName = Settings.Default.PathSaveSetting + "\\Application.log";
     }
 
 
@@ -186,8 +182,8 @@ public partial class MainWindow : Window
             if (_dataProvider.T2QItems.Count <= 0)
             {
                 {
-                    var list = new DialogYesNo("Вы хотите настроить соединения сейчас?", "Загрузка");
-                    if (list.Result == MessageBoxResult.Yes)
+                    var dialog = new DialogYesNo("Вы хотите настроить соединения сейчас?", "Загрузка");
+                    if (dialog.Result == MessageBoxResult.Yes)
                     {
                         CheckOpenDocument(Config.cfg.MainTerminalsSetting);
 
@@ -200,7 +196,7 @@ public partial class MainWindow : Window
         }
         catch (Exception _ex)
         {
-            var m = new DialogOkCancel(_ex.ToString(), "Window_Loaded");
+            new DialogOkCancel(_ex.ToString(), "Window_Loaded");
 
 
         }
@@ -225,10 +221,8 @@ public partial class MainWindow : Window
         CheckOpenDocument(((MenuItem)sender).Header.ToString());
     }
 
-    private void CheckOpenDocument(string sender)
+    private void CheckOpenDocument(string title_document)
     {
-
-        var title_document = sender;
 
         for (int i = 0; i < dockManager.Documents.Count; i++)
         {
@@ -253,7 +247,7 @@ public partial class MainWindow : Window
                 Background = new SolidColorBrush(new Color { R = 145, G = 158, B = 167 }),
             };
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
             newDocument.Activate();
 
         }
@@ -269,7 +263,7 @@ public partial class MainWindow : Window
 
             
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
 
 
             newDocument.Activate();
@@ -288,7 +282,7 @@ public partial class MainWindow : Window
 
             };
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
             newDocument.Activate();
         }
 
@@ -302,7 +296,7 @@ public partial class MainWindow : Window
                 Background = new SolidColorBrush(new Color { R = 145, G = 158, B = 167 }),
             };
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
             newDocument.Activate();
 
         }
@@ -319,7 +313,7 @@ public partial class MainWindow : Window
                 
             };
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
             newDocument.Activate();
         }
 
@@ -333,7 +327,7 @@ public partial class MainWindow : Window
                 Background = new SolidColorBrush(new Color { R = 145, G = 158, B = 167 }),
             };
 
-            MyDocuments.Add(newDocument as DocumentContent);
+            MyDocuments.Add(newDocument);
             newDocument.Activate();
         }
 
@@ -359,12 +353,12 @@ public partial class MainWindow : Window
         XMLHistory.SetXmlData(XMLHistory.FILENAME_WINDOW, list);
     }
 
-    private void Button1_Click_1(object sender, RoutedEventArgs e)
+    private void Button_TopMost_Click(object sender, RoutedEventArgs e)
     {
         if (!this.Topmost)
         {
             this.Topmost = true;
-            Button1.Style = (Style)this.Resources["TopMost_ButtonStyle"];
+            Button_TopMost.Style = (Style)this.Resources["TopMost_ButtonStyle"];
             Config.cfg.SetLog(this.GetType().FullName +
                                      "." +
                                      MethodBase.GetCurrentMethod().Name +
@@ -376,7 +370,7 @@ public partial class MainWindow : Window
         else
         {
             this.Topmost = false;
-            Button1.Style = (Style)this.Resources["TopMostOut_ButtonStyle"];
+            Button_TopMost.Style = (Style)this.Resources["TopMostOut_ButtonStyle"];
             Config.cfg.SetLog(this.GetType().FullName +
                                     "." +
                                     MethodBase.GetCurrentMethod().Name +
@@ -415,7 +409,7 @@ public partial class MainWindow : Window
             MethodInfo.GetCurrentMethod());
 
             
-            var dik = new DialogMessage("Соединение с терминалом \"" + name + "\" потеряно",
+            new DialogMessage("Соединение с терминалом \"" + name + "\" потеряно",
                                                     "Внимание");
             
         }
@@ -460,7 +454,7 @@ public partial class MainWindow : Window
         Config.cfg.SetLog("Cчет: " + acc + ";  Комментарий:  " + msgError, ListBox_Logs, this.GetType(),
         MethodInfo.GetCurrentMethod());
     }
-    public void button2_Click(object sender, RoutedEventArgs e)
+    public void Button_Connect_Click(object sender, RoutedEventArgs e)
     {
         if (!this.reg.IsRun)
         {
@@ -498,8 +492,8 @@ public partial class MainWindow : Window
 
                             Terminals.Connects(ListBox_Logs);
 
-                        button2.IsEnabled = false;
-                        button4.IsEnabled = true;
+                        Button_Connect.IsEnabled = false;
+                        Button_Disconnect.IsEnabled = true;
                         MenuItem_RunConnect.IsEnabled = false;
                         MenuItem_RunDisconnect.IsEnabled = true;
 
@@ -509,7 +503,7 @@ public partial class MainWindow : Window
 
                 else
                 {
-                    var m = new DialogOkCancel("Настроеных терминалов нет. Добавьте и попробуйте снова", "Ошибка");
+                    new DialogOkCancel("Настроеных терминалов нет. Добавьте и попробуйте снова", "Ошибка");
 
                 }
                 
@@ -656,7 +650,7 @@ public partial class MainWindow : Window
 
 
 
-    private void button3_Click_1(object sender, RoutedEventArgs e)
+    private void Button_Refresh_Click(object sender, RoutedEventArgs e)
     {
         try
         {
@@ -667,7 +661,7 @@ public partial class MainWindow : Window
         }
         catch (Exception _ex)
         {
-            var m = new DialogOkCancel(_ex.ToString(), "button3_Click_1");
+            new DialogOkCancel(_ex.ToString(), "button3_Click_1");
         }
     }
 
@@ -680,7 +674,7 @@ public partial class MainWindow : Window
 
         catch (Exception _ex)
         {
-            var m = new DialogOkCancel(_ex.ToString(), "MenuItem_SaveSettings_Click");
+            new DialogOkCancel(_ex.ToString(), "MenuItem_SaveSettings_Click");
         }
 
     }
@@ -691,7 +685,7 @@ public partial class MainWindow : Window
         Settings.Default.Save();
     }
 
-    private void button4_Click(object sender, RoutedEventArgs e)
+    private void Button_Disconnect_Click(object sender, RoutedEventArgs e)
     {
         try
         {
@@ -701,8 +695,8 @@ public partial class MainWindow : Window
                 {
                     Terminals.Disconnect();
                     Terminals = null;
-                    button4.IsEnabled = false;
-                    button2.IsEnabled = true;
+                    Button_Disconnect.IsEnabled = false;
+                    Button_Connect.IsEnabled = true;
                     MenuItem_RunConnect.IsEnabled = true;
                     MenuItem_RunDisconnect.IsEnabled = false;
                     Config.cfg.SetLog("Все имеющиеся соединения разорваны", this.GetType(), MethodInfo.GetCurrentMethod());
@@ -711,7 +705,7 @@ public partial class MainWindow : Window
             }
             else
             {
-                var m = new DialogOkCancel("Настроеных терминалов нет. Добавьте и попробуйте снова", "Ошибка");
+                new DialogOkCancel("Настроеных терминалов нет. Добавьте и попробуйте снова", "Ошибка");
                 
             }
                 
@@ -724,18 +718,18 @@ public partial class MainWindow : Window
         }
     }
 
-    private void MenuItem_Click(object sender, RoutedEventArgs e)
+    private void MenuItem_Exit_Click(object sender, RoutedEventArgs e)
     {
         Close();
     }
 
-    private void MenuItem_Click_2(object sender, RoutedEventArgs e)
+    private void MenuItem_About_Click(object sender, RoutedEventArgs e)
     {
         About about = new About();
         about.ShowDialog();
     }
 
-    private void MenuItem_Click_3(object sender, RoutedEventArgs e)
+    private void MenuItem_Feedback_Click(object sender, RoutedEventArgs e)
     {
         Process.Start(new ProcessStartInfo("http://feedback.example") { UseShellExecute = true });
     }

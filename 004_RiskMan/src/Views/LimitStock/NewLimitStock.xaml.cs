@@ -170,7 +170,7 @@ namespace RiskMan.Views.LimitStock
             else
                 new Dialogs.DialogMessage("Проверьте правильность заполнения полей", "Предупреждение");
         }
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             Close();
         }
@@ -258,7 +258,7 @@ namespace RiskMan.Views.LimitStock
             Close();
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
             if (coll.Count > 0)
                 if (dtgdLimit.SelectedCells.Count > 0)

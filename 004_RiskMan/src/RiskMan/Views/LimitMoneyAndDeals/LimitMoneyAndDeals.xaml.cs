@@ -26,11 +26,11 @@ namespace RiskMan.Views.LimitMoneyAndDeals
             Title = Settings.cfg.MAINFUNCTION_LIMITMONEYANDDEALS;
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void buttonStart_Click(object sender, RoutedEventArgs e)
         {
         }
 
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void btnReset_Click(object sender, RoutedEventArgs e)
         {
         }
 
@@ -49,11 +49,11 @@ namespace RiskMan.Views.LimitMoneyAndDeals
         }
 
 
-        private void button1_Click_1(object sender, RoutedEventArgs e)
+        private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
         }
 
@@ -84,7 +84,7 @@ namespace RiskMan.Views.LimitMoneyAndDeals
         {
         }
 
-        private void dtgdLimitStock_MouseDoubleClick(object sender, MouseButtonEventArgs e)
+        private void dtgdLimitMoneyAndDeals_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
         }
 

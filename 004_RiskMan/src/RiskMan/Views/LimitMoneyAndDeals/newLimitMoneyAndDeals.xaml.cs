@@ -123,7 +123,7 @@ namespace RiskMan.Views.LimitMoneyAndDeals
             DialogResult = true;
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
         {
             this.Close();
         }

@@ -102,7 +102,7 @@ namespace RiskMan.Views.LimitStock
                     active = false;
             }
             buttonStart.IsEnabled = active;
-            button4.IsEnabled = active;
+            btnStop.IsEnabled = active;
 
             if (active)
             {
@@ -347,7 +347,7 @@ namespace RiskMan.Views.LimitStock
         {
         }
 
-        private void button1_Click_1(object sender, RoutedEventArgs e)
+        private void btnEdit_Click(object sender, RoutedEventArgs e)
         {
             ObservableCollection<Limits> _limitslist = new ObservableCollection<Limits>();
             string _clientcode = null;
@@ -381,7 +381,7 @@ namespace RiskMan.Views.LimitStock
                
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void btnDelete_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -404,7 +404,7 @@ namespace RiskMan.Views.LimitStock
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void button4_Click(object sender, RoutedEventArgs e)
+        private void btnStop_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -422,7 +422,7 @@ namespace RiskMan.Views.LimitStock
             Update();
         }
 
-        private void button3_Click(object sender, RoutedEventArgs e)
+        private void buttonStart_Click(object sender, RoutedEventArgs e)
         {
             try
             {

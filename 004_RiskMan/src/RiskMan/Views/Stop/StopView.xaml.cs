@@ -327,7 +327,7 @@ namespace RiskMan.Views.Stop
         /// <summary>
         /// Нажатие на кнопку "Копировать"
         /// </summary>
-        private void button1_Click_1 (object sender, RoutedEventArgs e)
+        private void Button_Copy_Click (object sender, RoutedEventArgs e)
         {
             if (DataGrid_SL.SelectedItems.Count == 1)
             {
@@ -366,7 +366,7 @@ namespace RiskMan.Views.Stop
         /// <summary>
         /// Нажатие на кнопку "Удалить"
         /// </summary>
-        private void button2_Click (object sender, RoutedEventArgs e)
+        private void Button_Delete_Click (object sender, RoutedEventArgs e)
         {
             List<int> delItem = new List<int>();
 
@@ -437,7 +437,7 @@ namespace RiskMan.Views.Stop
         /// <summary>
         /// Нажатие на кнопку остановитиь
         /// </summary>
-        private void button4_Click (object sender, RoutedEventArgs e)
+        private void Button_Stop_Click (object sender, RoutedEventArgs e)
         {
             vers.RemoveAccountLicense (mainWindow, "SL");
             try
@@ -461,7 +461,7 @@ namespace RiskMan.Views.Stop
         /// <summary>
         /// Событие "Нажатие на кнопку "СТАРТ"
         /// </summary>
-        private void button3_Click (object sender, RoutedEventArgs e)
+        private void Button_Start_Click (object sender, RoutedEventArgs e)
         {
             try
             {
@@ -563,7 +563,7 @@ namespace RiskMan.Views.Stop
             cmbxFiltrAccount.SelectedIndex = GetClientCodesForFilter ().Count - 1;
         }
 
-        private void comboBox1_SelectionChanged (object sender, SelectionChangedEventArgs e)
+        private void cmbxFiltrAccount_SelectionChanged (object sender, SelectionChangedEventArgs e)
         {
             GetFilterClientCode ();
         }
@@ -608,8 +608,8 @@ namespace RiskMan.Views.Stop
                     flagRun = false;
                 }
             }
-            button3.IsEnabled = flagRun;
-            button4.IsEnabled = flagRun;
+            Button_Start.IsEnabled = flagRun;
+            Button_Stop.IsEnabled = flagRun;
 
             if (flagRun)
             {

@@ -61,12 +61,12 @@ namespace RiskMan.Views.Stop
             txbxToTransferBezubitok.Text = stop.Lossless.ToString();
         }
 
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void Button_Cancel_Click(object sender, RoutedEventArgs e)
         {
             this.Close(); 
         }
 
-        private void button2_Click(object sender, RoutedEventArgs e)
+        private void Button_Accept_Click(object sender, RoutedEventArgs e)
         {
             if (ComboBox_ClientCode.SelectedIndex >= 0)
             {
