@@ -15,7 +15,7 @@ namespace RiskMan.Providers.QuikIO
 		private Int32 error;
 		private string acc;
 		StringBuilder msg = new StringBuilder(256);
-		private int len;
+		private int transId;
 		public string Key = "";
 		public string Path = "";
 		private RiskMan.DataClass.Data data;
@@ -44,28 +44,28 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				string CMD = "TRANS_ID="+len+"; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode +
+				transId++;
+				string CMD = "TRANS_ID="+transId+"; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode +
 							"; CLASSCODE=" + classcode +
 							"; ACTION=NEW_ORDER; OPERATION=" + type +
 							"; PRICE=" + 0 + "; " +
 							"QUANTITY=" + lot + ";TYPE=M"; //M
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(CMD, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
 		public void Connect(string path)
 		{
 			this.Path = path;
-			Random d = new Random();
-			len = d.Next(10000, 999999);
+			Random rnd = new Random();
+			transId = rnd.Next(10000, 999999);
 			if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
 			{ IsConnected = false; return; }
 			if (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
 			{ IsConnected = false; return; }
-			bool er = false;
+			bool fail = false;
 			Trans2Quik.Result res=Trans2Quik.Result.SUCCESS;
 			try
 			{
@@ -74,10 +74,10 @@ namespace RiskMan.Providers.QuikIO
 			}
 			catch(Exception ex)
 			{
-				er = true;
+				fail = true;
 			}
 
-			if (er)
+			if (fail)
 				return;
 			switch (res)
 			{
@@ -176,11 +176,11 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};")
+				transId++;
+				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION=NEW_STOP_ORDER; ACCOUNT={account}; TRANS_ID={transId}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -190,12 +190,12 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-						FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};")
+						FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={transId};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};")
 						, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -203,11 +203,11 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};")
+				transId++;
+				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={transId};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -216,12 +216,12 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-					FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION={"NEW_ORDER"}; OPERATION={operation}; PRICE={price}; QUANTITY={lot};")
+					FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={transId}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION=NEW_ORDER; OPERATION={operation}; PRICE={price}; QUANTITY={lot};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -288,12 +288,12 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; "+
-						FormattableString.Invariant($"ACCOUNT= {account}; TRANS_ID={len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;")
+						FormattableString.Invariant($"ACCOUNT= {account}; TRANS_ID={transId}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -303,13 +303,13 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID="+len+";CLASSCODE="+classcode+
+				transId++;
+				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID="+transId+";CLASSCODE="+classcode+
 					"; SECCODE="+seccode+"; MODE=0; FIRST_ORDER_NUMBER="+number+"; FIRST_ORDER_NEW_PRICE="+price.ToString(CultureInfo.InvariantCulture)+
 					"; FIRST_ORDER_NEW_QUANTITY="+lot+";"
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -319,12 +319,12 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;"+
-						FormattableString.Invariant($"ACCOUNT= {account};QUANTITY={lot};TRANS_ID={len};CLASSCODE={classcode};SECCODE={seccode};STOPPRICE_CLASSCODE={stoppriceclasscode};STOPPRICE_SECCODE={stoppriceseccode};STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE={clientcode};STOPPRICE={stopprice};PRICE={price};")
+						FormattableString.Invariant($"ACCOUNT= {account};QUANTITY={lot};TRANS_ID={transId};CLASSCODE={classcode};SECCODE={seccode};STOPPRICE_CLASSCODE={stoppriceclasscode};STOPPRICE_SECCODE={stoppriceseccode};STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE={clientcode};STOPPRICE={stopprice};PRICE={price};")
 					, out error, msg, msg.Capacity);
 				if (res == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}

@@ -17,7 +17,7 @@ namespace RiskMan.Providers.QuikIO
         public string Key = "";
         public string Path = ""; 
         int error;
-        int len;
+        int transId;
         RiskMan.DataClass.Data data;
 
         public QuikTerminal_0(string key, RiskMan.DataClass.Data data)
@@ -31,7 +31,7 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
             Random rnd = new Random();
-            len = rnd.Next(10000, 999999);
+            transId = rnd.Next(10000, 999999);
 			statusCallback = this.StatusCallback;
 			replyCallback = this.TransactionReplyCallback;
 			
@@ -148,17 +148,17 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len ++;
+                transId ++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
                     String.Format(CultureInfo.InvariantCulture,
                     "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; " +
                     "CLASSCODE={3}; SECCODE={4}; OPERATION={5}; " +
                     "QUANTITY={6}; CLIENT_CODE={7}; " +
-                    "STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price),
+                    "STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price),
                     out this.error, this.msg, this.msg.Capacity);
                 
                 if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
                 
                 } 
             return 0;
@@ -168,7 +168,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
                     string.Format(CultureInfo.InvariantCulture,
                     "ACTION=NEW_STOP_ORDER;" + 
@@ -185,11 +185,11 @@ namespace RiskMan.Providers.QuikIO
                     "OFFSET_UNITS={9};" +
                     "SPREAD={10};" +
                     "SPREAD_UNITS={11};", 
-                    len,stopprice, clientcode, op,seccode,classcode,account,lot,offset, units, spread, units),
+                    transId,stopprice, clientcode, op,seccode,classcode,account,lot,offset, units, spread, units),
                     out this.error, this.msg, this.msg.Capacity);
                 
                 if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
                 
                 }
             return 0;
@@ -199,7 +199,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
                                             string.Format(CultureInfo.InvariantCulture,
 "ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};" +
@@ -218,11 +218,11 @@ namespace RiskMan.Providers.QuikIO
 "SPREAD_UNITS      ={12};" +
 "MARKET_TAKE_PROFIT={13};" +
 "STOPPRICE2        ={14};" +
-"MARKET_STOP_LIMIT ={15};", len,classcode,seccode,account,clientcode,op,lot,price,stopprice,offset,units,spread,units,byMarket,stopprice2,byMarket),
+"MARKET_STOP_LIMIT ={15};", transId,classcode,seccode,account,clientcode,op,lot,price,stopprice,offset,units,spread,units,byMarket,stopprice2,byMarket),
                     out this.error, this.msg, this.msg.Capacity);
 
                 if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
                 
                 }
             return 0;
@@ -232,15 +232,15 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len ++;
+                transId ++;
                 Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
                     String.Format(CultureInfo.InvariantCulture,
                     "ACCOUNT={0}; CLIENT_CODE={1}; " + 
                     "TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; " +
-                    "ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",account, clientcode, len,classCode, secCode, operation, price,lot),
+                    "ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",account, clientcode, transId,classCode, secCode, operation, price,lot),
                     out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
                 
                 }
             return 0;
@@ -305,12 +305,12 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+				transId++;
+				string str = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
 				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,
 					out this.error, this.msg, this.msg.Capacity);
 				if (r == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -319,8 +319,8 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
-				string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+				transId++;
+				string str = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; " + "ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
 				Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(str,out this.error, this.msg, this.msg.Capacity);
 			}
 		}
@@ -329,7 +329,7 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
 					string.Format(CultureInfo.InvariantCulture,
 "ACTION=NEW_STOP_ORDER; " +
@@ -345,9 +345,9 @@ namespace RiskMan.Providers.QuikIO
 "PRICE={8}; " +
 "LINKED_ORDER_PRICE={9}; " +
 "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",
-	account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price), out error, msg, msg.Capacity);
+	account, transId, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price), out error, msg, msg.Capacity);
 				if (r == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -356,10 +356,10 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 
 				Trans2QuikAPI_0.Trans2Quik.Result r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
-					@"ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode
+					@"ACTION=MOVE_ORDERS;TRANS_ID=" + transId + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode
 					+ "; MODE=1; FIRST_ORDER_NUMBER=" + number
 					+ "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture)
 					+ "; FIRST_ORDER_NEW_QUANTITY=" + lot
@@ -367,7 +367,7 @@ namespace RiskMan.Providers.QuikIO
 					out this.error, this.msg, this.msg.Capacity);
 
 				if (r == Trans2QuikAPI_0.Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}
@@ -376,10 +376,10 @@ namespace RiskMan.Providers.QuikIO
 		{
 			if (IsConnected)
 			{
-				len++;
+				transId++;
 				var r = Trans2QuikAPI_0.Trans2Quik.SEND_ASYNC_TRANSACTION(
 					"ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
-"ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + len +
+"ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + transId +
 ";CLASSCODE=" + classcode +
 ";SECCODE=" + seccode +
 ";STOPPRICE_CLASSCODE=" + stoppriceclasscode +
@@ -391,7 +391,7 @@ namespace RiskMan.Providers.QuikIO
 ";PRICE=" + price.ToString(CultureInfo.InvariantCulture)
  + ";", out error, msg, msg.Capacity);
 				if (r == Trans2Quik.Result.SUCCESS)
-					return len;
+					return transId;
 			}
 			return 0;
 		}

@@ -23,7 +23,7 @@ namespace RiskMan.Providers.QuikIO
         public string Key = "";//Ключ для события.
         public string Path = "";//Путь к терминалу.
         private string acc;//Аккаунт исполнения.
-        private int len = 0;
+        private int transId = 0;
 
         private Data data;
 
@@ -51,11 +51,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                transId++;
+                string str = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
                 var res = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -65,7 +65,7 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
             var r = new Random();
-            len = r.Next(10000, 999999);
+            transId = r.Next(10000, 999999);
             if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
                 Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
             {
@@ -184,11 +184,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string s = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                transId++;
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -198,11 +198,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                transId++;
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", transId, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -212,7 +212,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 string s = string.Format(CultureInfo.InvariantCulture,
                     "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID          ={0};" +
@@ -233,7 +233,7 @@ namespace RiskMan.Providers.QuikIO
                     "STOPPRICE2        ={14};" +
                     "MARKET_STOP_LIMIT ={15};"
                     , 
-                    len,
+                    transId,
                     classcode, 
                     seccode, 
                     account, 
@@ -251,7 +251,7 @@ namespace RiskMan.Providers.QuikIO
                     byMarket);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -261,11 +261,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string s = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
+                transId++;
+                string s = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, transId, classCode, secCode, operation, price, lot);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             } 
             return 0;
         }
@@ -323,11 +323,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode, stop_price, price, linked_price);
+                transId++;
+                string s = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, transId, classcode, seccode, op, lot,clientcode, stop_price, price, linked_price);
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -337,11 +337,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string s = "ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
+                transId++;
+                string s = "ACTION=MOVE_ORDERS;TRANS_ID=" + transId + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(s, out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -351,10 +351,10 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + len + ";CLASSCODE=" + classcode + ";SECCODE=" + seccode + ";STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";STOPPRICE_SECCODE=" + stoppriceseccode + ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" + clientcode + ";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
+                transId++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + transId + ";CLASSCODE=" + classcode + ";SECCODE=" + seccode + ";STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";STOPPRICE_SECCODE=" + stoppriceseccode + ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" + clientcode + ";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }

@@ -19,7 +19,7 @@ namespace RiskMan.Providers.QuikIO
         int error;
         StringBuilder msg = new StringBuilder(256);
         string acc;
-        int len;
+        int transId;
         RiskMan.DataClass.Data data;
         public QuikTerminal_2(string key, RiskMan.DataClass.Data data)
         {
@@ -42,12 +42,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                len++;
-                string query = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                transId++;
+                string query = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
 
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(query, out error, msg, msg.Capacity);
 
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
 
             }
             return 0;
@@ -57,7 +57,7 @@ namespace RiskMan.Providers.QuikIO
         {
             this.Path = path;
             Random rng = new Random();
-            len = rng.Next(10000, 999999);
+            transId = rng.Next(10000, 999999);
             // устанавливаем функцию обратного вызова  
             if (
                     // для получения информации о соединении к Quik
@@ -72,18 +72,18 @@ namespace RiskMan.Providers.QuikIO
                 return;
             }
 
-            bool BreakFlg = false;
+            bool fail = false;
             Trans2Quik.Result result = Trans2Quik.Result.SUCCESS;
             try
             {
                 result = Trans2Quik.CONNECT(path, out error, msg, msg.Capacity);
-                OnChangedStatus((String)this.msg.ToString(), this.Key, true, result);
+                OnChangedStatus(this.msg.ToString(), this.Key, true, result);
             }
             catch (Exception ex)
             {
-                BreakFlg = true;
+                fail = true;
             }
-            if (BreakFlg) return;
+            if (fail) return;
             switch (result)
             {
                 case Trans2Quik.Result.SUCCESS:
@@ -177,14 +177,14 @@ namespace RiskMan.Providers.QuikIO
 
             if (IsConnected) 
             {
-                len++;
+                transId++;
 
                     var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                            String.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};",
-                           "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price),
+                           "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price),
                            out error, msg, msg.Capacity);
 
-                    if (result == Trans2Quik.Result.SUCCESS) return len;
+                    if (result == Trans2Quik.Result.SUCCESS) return transId;
             }
             return 0;
         }
@@ -195,7 +195,7 @@ namespace RiskMan.Providers.QuikIO
 
                 if (IsConnected)
                 {
-                    len++;
+                    transId++;
 
                     var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                            String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
@@ -210,7 +210,7 @@ namespace RiskMan.Providers.QuikIO
                                                 "QUANTITY               ={7};" +
                                                 "OFFSET                 ={8};" +
                                                 "OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};",
-                           len,
+                           transId,
                            stopprice,
                            clientcode,
                            op,
@@ -225,7 +225,7 @@ namespace RiskMan.Providers.QuikIO
                            ),
                            out error, msg, msg.Capacity);
 
-                    if (result == Trans2Quik.Result.SUCCESS) return len;
+                    if (result == Trans2Quik.Result.SUCCESS) return transId;
                 }
                 return 0;
         }
@@ -234,7 +234,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
               String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                    "TRANS_ID          ={0};" +
@@ -255,7 +255,7 @@ namespace RiskMan.Providers.QuikIO
                               "MARKET_TAKE_PROFIT={13};" +
                               "STOPPRICE2        ={14};" +
                               "MARKET_STOP_LIMIT ={15};",
-              len,
+              transId,
               classcode,
               seccode,
               account,
@@ -274,7 +274,7 @@ namespace RiskMan.Providers.QuikIO
               ),
               out error, msg, msg.Capacity);
 
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
 
             }
             return 0;
@@ -284,13 +284,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected) 
             {
-                len++;
+                transId++;
                 var result =
                         Trans2Quik.SEND_ASYNC_TRANSACTION(
                                 String.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
-                                account, clientcode, len, classCode, secCode, operation, price, lot),
+                                account, clientcode, transId, classCode, secCode, operation, price, lot),
                                 out error, msg, msg.Capacity);
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
 
             }
             return 0;
@@ -344,7 +344,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
 
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                     String.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
@@ -359,10 +359,10 @@ namespace RiskMan.Providers.QuikIO
                          "PRICE={8}; " +
                          "LINKED_ORDER_PRICE={9}; " +
                          "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",
-                      account, len, classcode, seccode, op, lot, clientcode,
+                      account, transId, classcode, seccode, op, lot, clientcode,
                       stop_price, price, linked_price), out error, msg, msg.Capacity);
 
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
 
             }
             return 0;
@@ -373,16 +373,16 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
 
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;" +
-"TRANS_ID=" + len + ";" +
+"TRANS_ID=" + transId + ";" +
 "CLASSCODE="+classcode+"; SECCODE="+seccode+"; MODE=0; " +
 "FIRST_ORDER_NUMBER=" + number + "; " +
 "FIRST_ORDER_NEW_PRICE="+price.ToString(CultureInfo.InvariantCulture)+"; " +
 "FIRST_ORDER_NEW_QUANTITY="+lot+";", out error, msg, msg.Capacity);
 
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
             }
             return 0;
         }
@@ -391,13 +391,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
               var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                           "ACTION=NEW_STOP_ORDER;" +
                           "STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
                           "ACCOUNT= " + account + ";" +
                           "QUANTITY=" + lot + ";" +
-                          "TRANS_ID=" + len + ";" +
+                          "TRANS_ID=" + transId + ";" +
                           "CLASSCODE=" + classcode + ";" +
                           "SECCODE=" + seccode + ";" +
                           "STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";" +
@@ -408,7 +408,7 @@ namespace RiskMan.Providers.QuikIO
                           "STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
                           "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
 
-                if (result == Trans2Quik.Result.SUCCESS) return len;
+                if (result == Trans2Quik.Result.SUCCESS) return transId;
             }
             return 0;
         }

@@ -19,9 +19,9 @@ namespace RiskMan.Providers.QuikIO
         public string Path = "";
         private int error;
         private string acc;
-        private int len;
+        private int transId;
         private Data data;
-        private StringBuilder msg = new StringBuilder(0x100);
+        private StringBuilder msg = new StringBuilder(256);
 
         public QuikTerminal_3(string key, Data data)
         {
@@ -34,7 +34,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                string cmd = string.Concat(new object[] { "TRANS_ID=90009; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", 0, "; QUANTITY=", lot, ";TYPE=M" });
+                string cmd = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
             }
         }
@@ -43,12 +43,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = string.Concat(new object[] { "TRANS_ID=", this.len, "; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", 0, "; QUANTITY=", lot, ";TYPE=M" });
+                ++this.transId;
+                string cmd = "TRANS_ID=" + this.transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -58,7 +58,7 @@ namespace RiskMan.Providers.QuikIO
         {
             this.Path = path;
             var random = new Random();
-            this.len = random.Next(0x2710, 0xf423f);
+            this.transId = random.Next(10000, 999999);
 
             var result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = new Trans2Quik.CONNECTION_STATUS_CALLBACK(this.StatusCallback), out this.error, this.msg, this.msg.Capacity);
 
@@ -68,21 +68,21 @@ namespace RiskMan.Providers.QuikIO
                 return;
             }
 
-            var flag = false;
-            var result3 = Trans2Quik.Result.SUCCESS;
+            var fail = false;
+            var connectResult = Trans2Quik.Result.SUCCESS;
 
             try
             {
-                result3 = Trans2Quik.CONNECT(path, out this.error, this.msg, this.msg.Capacity);
-                this.OnChangedStatus(this.msg.ToString(), this.Key, true, result3);
+                connectResult = Trans2Quik.CONNECT(path, out this.error, this.msg, this.msg.Capacity);
+                this.OnChangedStatus(this.msg.ToString(), this.Key, true, connectResult);
             }
             catch (Exception)
             {
-                flag = true;
+                fail = true;
             }
-            if (!flag)
+            if (!fail)
             {
-                switch (result3)
+                switch (connectResult)
                 {
                     case Trans2Quik.Result.SUCCESS:
                     case Trans2Quik.Result.ALREADY_CONNECTED_TO_QUIK:
@@ -139,7 +139,7 @@ namespace RiskMan.Providers.QuikIO
             }
             this.OnTransStatus(r, tid, order_id, msg);
             this.OnTransStatusAcc(r, tid, order_id, msg, this.acc);
-            Config.cfg.SetLog(msg, base.GetType(), System.Reflection.MethodBase.GetCurrentMethod());
+            Config.cfg.SetLog(msg, GetType(), System.Reflection.MethodBase.GetCurrentMethod());
             switch (r)
             {
                 case Trans2QuikAPI_3.Trans2Quik.Result.SUCCESS:
@@ -169,12 +169,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = FormattableString.Invariant($"ACTION={"NEW_STOP_ORDER"}; ACCOUNT={account}; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};");
+                ++this.transId;
+                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER; ACCOUNT={account}; TRANS_ID={this.transId}; CLASSCODE={classCode}; SECCODE={secCode}; OPERATION={operation}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stopprice}; PRICE={price};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -184,12 +184,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={this.len};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};");
+                ++this.transId;
+                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID               ={this.transId};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={stopprice};CLIENT_CODE            ={clientcode};OPERATION              ={op};SECCODE                ={seccode};CLASSCODE              ={classcode};ACCOUNT                ={account};QUANTITY               ={lot};OFFSET                 ={offset};OFFSET_UNITS={units};SPREAD={spread};SPREAD_UNITS={units};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -199,12 +199,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                var cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={this.len};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};");
+                ++this.transId;
+                var cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER;TRANS_ID          ={this.transId};CLASSCODE         ={classcode};SECCODE           ={seccode};ACCOUNT           ={account};CLIENT_CODE       ={clientcode};OPERATION         ={op};QUANTITY          ={lot};PRICE             ={price};STOPPRICE         ={stopprice};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={offset};OFFSET_UNITS      ={units};SPREAD            ={spread};SPREAD_UNITS      ={units};MARKET_TAKE_PROFIT={byMarket};STOPPRICE2        ={stopprice2};MARKET_STOP_LIMIT ={byMarket};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -214,12 +214,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={this.len}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION=NEW_ORDER; OPERATION={operation}; PRICE={price}; QUANTITY={lot};");
+                ++this.transId;
+                string cmd = FormattableString.Invariant($"ACCOUNT={account}; CLIENT_CODE={clientcode}; TYPE=L; TRANS_ID={this.transId}; CLASSCODE={classCode}; SECCODE={secCode}; ACTION=NEW_ORDER; OPERATION={operation}; PRICE={price}; QUANTITY={lot};");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -232,7 +232,7 @@ namespace RiskMan.Providers.QuikIO
                 return "No Connection";
             }
             string cmd = "ACTION=KILL_STOP_ORDER; CLASSCODE={0}; SECCODE={1}; STOP_ORDER_KEY={2}; TRANS_ID=500; ACCOUNT={3}; CLIENT_CODE={4};";
-            Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(cmd, new object[] { classCode, secCode, number, account, clientcode }), out this.error, this.msg, this.msg.Capacity);
+            Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(cmd, classCode, secCode, number, account, clientcode), out this.error, this.msg, this.msg.Capacity);
             if (r == Trans2Quik.Result.SUCCESS)
             {
                 return null;
@@ -259,7 +259,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                string cmd = string.Concat(new object[] { "TRANS_ID=90009; ACCOUNT=", account, "; CLIENT_CODE=", clientcode, "; SECCODE=", seccode, "; CLASSCODE=", classcode, "; ACTION=NEW_ORDER; OPERATION=", type, "; PRICE=", price.ToString(CultureInfo.InvariantCulture), "; QUANTITY=", lot, ";TYPE=L" });
+                string cmd = "TRANS_ID=90009; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";TYPE=L";
                 Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
             }
         }
@@ -268,12 +268,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {account}; TRANS_ID={this.len}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;");
+                ++this.transId;
+                string cmd = FormattableString.Invariant($"ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {account}; TRANS_ID={this.transId}; CLASSCODE={classcode}; SECCODE={seccode}; OPERATION={op}; QUANTITY={lot}; CLIENT_CODE={clientcode}; STOPPRICE={stop_price}; PRICE={price}; LINKED_ORDER_PRICE={linked_price}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;");
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -285,9 +285,9 @@ namespace RiskMan.Providers.QuikIO
             {
                 return 0;
             }
-            ++this.len;
+            ++this.transId;
             var cmd = "ACTION=MOVE_ORDERS;TRANS_ID="
-                + this.len
+                + this.transId
                 + ";CLASSCODE="
                 + classcode
                 + "; SECCODE="
@@ -304,19 +304,19 @@ namespace RiskMan.Providers.QuikIO
             {
                 return 0;
             }
-            return this.len;
+            return this.transId;
         }
 
         public int SendSOWithOtherEmitent(string classcode, string seccode, string stoppriceclasscode, string stoppriceseccode, string account, string clientcode, double stopprice, double price, double lot)
         {
             if (this.IsConnected)
             {
-                ++this.len;
-                string cmd = string.Concat(new object[] { "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= ", account, ";QUANTITY=", lot, ";TRANS_ID=", this.len, ";CLASSCODE=", classcode, ";SECCODE=", seccode, ";STOPPRICE_CLASSCODE=", stoppriceclasscode, ";STOPPRICE_SECCODE=", stoppriceseccode, ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=", clientcode, ";STOPPRICE=", stopprice.ToString(CultureInfo.InvariantCulture), ";PRICE=", price.ToString(CultureInfo.InvariantCulture), ";" });
+                ++this.transId;
+                string cmd = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= " + account + ";QUANTITY=" + lot + ";TRANS_ID=" + this.transId + ";CLASSCODE=" + classcode + ";SECCODE=" + seccode + ";STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";STOPPRICE_SECCODE=" + stoppriceseccode + ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" + clientcode + ";STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";";
                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(cmd, out this.error, this.msg, this.msg.Capacity);
                 if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;

@@ -18,7 +18,7 @@ namespace RiskMan.Providers.QuikIO
         string acc;
         public string Key = "";
         public bool IsConnected;
-        int len;
+        int transId;
         public string Path = "";
         RiskMan.DataClass.Data data;
         public QuikTerminal_4(string key, RiskMan.DataClass.Data data)
@@ -57,8 +57,8 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 #region tr
-                len++;
-                string tr = "TRANS_ID=" + len +
+                transId++;
+                string tr = "TRANS_ID=" + transId +
                             "; ACCOUNT=" + account +
                             "; CLIENT_CODE=" + clientcode +
                             "; SECCODE=" + seccode +
@@ -74,7 +74,7 @@ namespace RiskMan.Providers.QuikIO
                         Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(tr, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
 
                 #endregion
@@ -85,7 +85,7 @@ namespace RiskMan.Providers.QuikIO
         {
             this.Path = path;
             Random rng = new Random();
-            len = rng.Next(10000, 999999);
+            transId = rng.Next(10000, 999999);
             #region callbacks
             if (Trans2QuikAPI_4.Trans2Quik.SET_CONNECTION_STATUS_CALLBACK
                     (statusCallback = StatusCallback, out error, msg, msg.Capacity) !=
@@ -204,13 +204,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string sendStopOrder = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                transId++;
+                string sendStopOrder = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price);
 
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendStopOrder, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -219,7 +219,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 string sendTakeProfit = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID               ={0};" +
                     "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
@@ -234,12 +234,12 @@ namespace RiskMan.Providers.QuikIO
                     "OFFSET_UNITS={9};" +
                     "SPREAD={10};" +
                     "SPREAD_UNITS={11};",
-                    len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                    transId, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
 
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendTakeProfit, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -248,7 +248,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 string sendStopAndTake = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                     "TRANS_ID          ={0};" +
                     "CLASSCODE         ={1};" +
@@ -267,13 +267,13 @@ namespace RiskMan.Providers.QuikIO
                     "MARKET_TAKE_PROFIT={13};" +
                     "STOPPRICE2        ={14};" +
                     "MARKET_STOP_LIMIT ={15};",
-                    len, classcode, seccode, account, clientcode, op, lot, price, stopprice,
+                    transId, classcode, seccode, account, clientcode, op, lot, price, stopprice,
                     offset, units, spread, units, byMarket, stopprice2, byMarket);
 
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendStopAndTake, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -282,13 +282,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string sendOrder = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, len, classCode, secCode, operation, price, lot);
+                transId++;
+                string sendOrder = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, transId, classCode, secCode, operation, price, lot);
                 Trans2QuikAPI_4.Trans2Quik.Result r = Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(sendOrder, out error, msg, msg.Capacity);
 
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -378,20 +378,20 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 string linkedstoporder = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                     "ACCOUNT= {0}; TRANS_ID={1}; " +
                     "CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; " +
                     "CLIENT_CODE={6}; " +
                     "STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; " +
                     "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",
-                    account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price);
+                    account, transId, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price);
 
                 Trans2QuikAPI_4.Trans2Quik.Result r =
                     Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(linkedstoporder, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -401,10 +401,10 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2QuikAPI_4.Trans2Quik.Result r =
                          Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;" +
-                                                                  "TRANS_ID=" + len + ";" +
+                                                                  "TRANS_ID=" + transId + ";" +
                                                                   "CLASSCODE=" + classcode + "; " +
                                                                   "SECCODE=" + seccode + "; " +
                                                                   "MODE=0; " +
@@ -414,7 +414,7 @@ namespace RiskMan.Providers.QuikIO
                                                                   out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -424,12 +424,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 #region tr
-                len++;
+                transId++;
                 string tr = "ACTION=NEW_STOP_ORDER" +
                             ";STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC" +
                             ";ACCOUNT= " + account +
                             ";QUANTITY=" + lot +
-                            ";TRANS_ID=" + len +
+                            ";TRANS_ID=" + transId +
                             ";CLASSCODE=" + classcode +
                             ";SECCODE=" + seccode +
                             ";STOPPRICE_CLASSCODE=" + stoppriceclasscode +
@@ -447,7 +447,7 @@ namespace RiskMan.Providers.QuikIO
                          Trans2QuikAPI_4.Trans2Quik.SEND_ASYNC_TRANSACTION(tr, out error, msg, msg.Capacity);
                 if (r == Trans2QuikAPI_4.Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
 
                 #endregion

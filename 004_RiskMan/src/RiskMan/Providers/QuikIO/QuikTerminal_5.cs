@@ -24,7 +24,7 @@ namespace RiskMan.Providers.QuikIO
         private int error;
         readonly StringBuilder msg = new StringBuilder(256);
         private string acc;
-        private int len;
+        private int transId;
         public string Key = "";
         public string Path = "";
         private Data data;
@@ -49,12 +49,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                string transaction = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M"; ;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
-                if (f == Trans2Quik.Result.SUCCESS)
+                transId++;
+                string transaction = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M"; ;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -64,8 +64,8 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
 
-            Random L = new Random();
-            len = L.Next(10000, 999999);
+            Random rnd = new Random();
+            transId = rnd.Next(10000, 999999);
 
             Trans2Quik.Result result = Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = new Trans2Quik.CONNECTION_STATUS_CALLBACK(StatusCallback), out error, msg, msg.Capacity);
             if (result != Trans2Quik.Result.SUCCESS)
@@ -81,7 +81,7 @@ namespace RiskMan.Providers.QuikIO
                 return;
             }
 
-            bool ex = false;
+            bool fail = false;
 
             Trans2Quik.Result res = Trans2Quik.Result.SUCCESS;
 
@@ -92,10 +92,10 @@ namespace RiskMan.Providers.QuikIO
              }
             catch (Exception)
         {
-            ex = true;
+            fail = true;
         }
 
-            if (ex)
+            if (fail)
                 return;
 
             switch (res)
@@ -199,12 +199,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
+                transId++;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
 
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -214,8 +214,8 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
+                transId++;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                               "TRANS_ID               ={0};" +
                                                               "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                                                               "STOPPRICE              ={1};" +
@@ -229,11 +229,11 @@ namespace RiskMan.Providers.QuikIO
                                                               "OFFSET_UNITS={9};" +
                                                               "SPREAD={10};" +
                                                               "SPREAD_UNITS={11};",
-                                                             len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units), out error, msg, msg.Capacity);
+                                                             transId, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units), out error, msg, msg.Capacity);
 
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -243,8 +243,8 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
+                transId++;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                "TRANS_ID          ={0};" +
                                                                "CLASSCODE         ={1};" +
                                                                "SECCODE           ={2};" +
@@ -262,11 +262,11 @@ namespace RiskMan.Providers.QuikIO
                                                                "MARKET_TAKE_PROFIT={13};" +
                                                                "STOPPRICE2        ={14};" +
                                                                "MARKET_STOP_LIMIT ={15};",
-                                                               len, classcode, seccode, account, clientcode, op, lot, price, stopprice, offset, units, spread, units, byMarket, stopprice2, byMarket), out error, msg, msg.Capacity);
+                                                               transId, classcode, seccode, account, clientcode, op, lot, price, stopprice, offset, units, spread, units, byMarket, stopprice2, byMarket), out error, msg, msg.Capacity);
 
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -276,14 +276,14 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                     string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};",
-                      account, clientcode, len, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
+                      account, clientcode, transId, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
 
                 if (result == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -294,12 +294,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 const string transaction = "ACTION=KILL_STOP_ORDER; CLASSCODE={0}; SECCODE={1}; STOP_ORDER_KEY={2}; TRANS_ID=500; ACCOUNT={3}; CLIENT_CODE={4};";
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction, classCode, secCode, number, account, clientcode), out error, msg, msg.Capacity);
-                if (f == Trans2Quik.Result.SUCCESS)
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction, classCode, secCode, number, account, clientcode), out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                     return null;
                 if (msg.Length != 0)
                     return msg.ToString();
-                return f + ", " + error;
+                return r + ", " + error;
             }
             return "No Connection";
         }
@@ -308,12 +308,12 @@ namespace RiskMan.Providers.QuikIO
             if (IsConnected)
             {
                 const string transaction = "CLASSCODE={0}; SECCODE={1}; TRANS_ID=5; ACTION=KILL_ORDER; ORDER_KEY={2};";
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction, classCode, secCode, number), out error, msg, msg.Capacity);
-                if (f == Trans2Quik.Result.SUCCESS)
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(transaction, classCode, secCode, number), out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                     return null;
                 if (msg.Length != 0)
                     return msg.ToString();
-                return f + ", " + error;
+                return r + ", " + error;
             }
             return "No Connection";
         }
@@ -331,7 +331,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 string str = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; " +
                                                        "STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                                                        "ACCOUNT= {0}; " +
@@ -345,12 +345,12 @@ namespace RiskMan.Providers.QuikIO
                                                        "PRICE={8}; " +
                                                        "LINKED_ORDER_PRICE={9}; " +
                                                        "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",
-                                                       account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price);
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
+                                                       account, transId, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price);
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
 
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -361,18 +361,18 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;" +
-                 "TRANS_ID=" + len + ";" +
+                transId++;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;" +
+                 "TRANS_ID=" + transId + ";" +
                  "CLASSCODE=" + classcode + "; " +
                  "SECCODE=" + seccode + "; " +
                  "MODE=0; " +
                  "FIRST_ORDER_NUMBER=" + number + "; " +
                  "FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; " +
                  "FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -383,12 +383,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result f = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
+                transId++;
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
     "STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
     "ACCOUNT= " + account + ";" +
     "QUANTITY=" + lot + ";" +
-    "TRANS_ID=" + len + ";" +
+    "TRANS_ID=" + transId + ";" +
     "CLASSCODE=" + classcode + ";" +
     "SECCODE=" + seccode + ";" +
     "STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";" +
@@ -398,9 +398,9 @@ namespace RiskMan.Providers.QuikIO
     "CLIENT_CODE=" + clientcode + ";" +
     "STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + ";" +
     "PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";" , out error, msg, msg.Capacity);
-                if (f == Trans2Quik.Result.SUCCESS)
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;

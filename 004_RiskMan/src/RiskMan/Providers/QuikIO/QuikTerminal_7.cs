@@ -24,7 +24,7 @@ namespace RiskMan.Providers.QuikIO
 
         private string acc;
 
-        private int len;
+        private int transId;
 
         private Data data;
 
@@ -56,8 +56,8 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len= len + 1;
-                string transaction = "TRANS_ID=" + len +
+                transId= transId + 1;
+                string transaction = "TRANS_ID=" + transId +
                                         "; ACCOUNT=" + account +
                                         "; CLIENT_CODE=" + clientcode +
                                         "; SECCODE=" + seccode +
@@ -69,7 +69,7 @@ namespace RiskMan.Providers.QuikIO
 
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -78,7 +78,7 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
             var rnd = new Random();
-            len = rnd.Next(10000, 999999);
+            transId = rnd.Next(10000, 999999);
             if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) !=
                 Trans2Quik.Result.SUCCESS ||
                 Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) !=
@@ -194,7 +194,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION={0}; " +
                                                                                          "ACCOUNT={1}; " +
                                                                                          "TRANS_ID={2}; " +
@@ -204,9 +204,9 @@ namespace RiskMan.Providers.QuikIO
                                                                                          "QUANTITY={6}; " +
                                                                                          "CLIENT_CODE={7}; " +
                                                                                          "STOPPRICE={8}; " +
-                                                                                         "PRICE={9};", "NEW_STOP_ORDER", account, len, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
+                                                                                         "PRICE={9};", "NEW_STOP_ORDER", account, transId, classCode, secCode, operation, lot, clientcode, stopprice, price), out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -215,7 +215,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                                          "TRANS_ID               ={0};" +
                                                                                          "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
@@ -230,9 +230,9 @@ namespace RiskMan.Providers.QuikIO
                                                                                          "OFFSET_UNITS={9};" +
                                                                                          "SPREAD={10};" +
                                                                                          "SPREAD_UNITS={11};",
-                                                                                                 len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units), out error, msg, msg.Capacity);
+                                                                                                 transId, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units), out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -241,7 +241,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 Trans2Quik.Result result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;" +
                                                                                          "TRANS_ID          ={0};" +
                                                                                          "CLASSCODE         ={1};" +
@@ -260,9 +260,9 @@ namespace RiskMan.Providers.QuikIO
                                                                                          "MARKET_TAKE_PROFIT={13};" +
                                                                                          "STOPPRICE2        ={14};" +
                                                                                          "MARKET_STOP_LIMIT ={15};",
-                                                                                                        len, classcode, seccode, account, clientcode, op, lot, price, stopprice, offset, units, spread, units, byMarket, stopprice2, byMarket), out error, msg, msg.Capacity);
+                                                                                                        transId, classcode, seccode, account, clientcode, op, lot, price, stopprice, offset, units, spread, units, byMarket, stopprice2, byMarket), out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -271,7 +271,7 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; " +
                                                                             "CLIENT_CODE={1}; " +
                                                                             "TYPE=L; " +
@@ -282,9 +282,9 @@ namespace RiskMan.Providers.QuikIO
                                                                             "OPERATION={5}; " +
                                                                             "PRICE={6}; " +
                                                                             "QUANTITY={7};",
-                                                                             account, clientcode, len, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
+                                                                             account, clientcode, transId, classCode, secCode, operation, price, lot), out error, msg, msg.Capacity);
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -355,12 +355,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                     "ACTION=NEW_STOP_ORDER; " +
                     "STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; " +
                     "ACCOUNT= " + account + "; " +
-                    "TRANS_ID=" + len + "; " +
+                    "TRANS_ID=" + transId + "; " +
                     "CLASSCODE=" + classcode + "; " +
                     "SECCODE=" + seccode + "; " +
                     "OPERATION=" + op + "; " +
@@ -372,7 +372,7 @@ namespace RiskMan.Providers.QuikIO
                     "KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", out error, msg, msg.Capacity
                                                                                              );
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -381,8 +381,8 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
-                var result = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len +
+                transId = transId + 1;
+                var result = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + transId +
                                                               ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
                                                               "; MODE=0; FIRST_ORDER_NUMBER=" + number +
                                                               "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) +
@@ -390,7 +390,7 @@ namespace RiskMan.Providers.QuikIO
                                                                                              , out error, msg, msg.Capacity
                                                              );
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -400,12 +400,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len = len + 1;
+                transId = transId + 1;
                 var result = Trans2Quik.SEND_ASYNC_TRANSACTION(
                     "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;" +
                     "ACCOUNT= " + account + ";" +
                     "QUANTITY=" + lot + ";" +
-                    "TRANS_ID=" + len + ";" +
+                    "TRANS_ID=" + transId + ";" +
                     "CLASSCODE=" + classcode + ";" +
                     "SECCODE=" + seccode + ";" +
                     "STOPPRICE_CLASSCODE=" + stoppriceclasscode + ";" +
@@ -417,7 +417,7 @@ namespace RiskMan.Providers.QuikIO
                     "", out error, msg, msg.Capacity
                 );
                 if (result == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }

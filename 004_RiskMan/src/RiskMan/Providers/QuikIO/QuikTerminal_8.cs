@@ -37,16 +37,16 @@ namespace RiskMan.Providers.QuikIO
                 Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
             }
         }
-        int len;
+        int transId;
         public int MMMarketID(char type, string classcode, string seccode, int lot, string account, string clientcode)
         {
             if (IsConnected)
             {
-                len++;
-                string transaction_str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                transId++;
+                string transaction_str = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
                 Trans2Quik.Result res=Trans2Quik.SEND_ASYNC_TRANSACTION(transaction_str, out error, msg, msg.Capacity);
                 if(res==Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -54,7 +54,7 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
             Random r = new Random();
-            len = r.Next(10000, 999999);
+            transId = r.Next(10000, 999999);
             if ((Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
                 || (Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS))
             {
@@ -119,13 +119,13 @@ namespace RiskMan.Providers.QuikIO
             }
             if (order_id <= 0 && tid != 500)
             {
-                List<StopOrderModel> ndat = new List<StopOrderModel>();
+                List<StopOrderModel> newlist = new List<StopOrderModel>();
                 for (int i = 0; i < data.StopLossOrderList.Count; i++)
                     if (data.StopLossOrderList[i].TID != tid)
                     {
-                        ndat.Add(data.StopLossOrderList[i]);
+                        newlist.Add(data.StopLossOrderList[i]);
                     }
-                data.StopLossOrderList = ndat;
+                data.StopLossOrderList = newlist;
             }
             OnTransStatus(r, tid, order_id, msg);
             OnTransStatusAcc(r, tid, order_id, msg, acc);
@@ -162,10 +162,10 @@ namespace RiskMan.Providers.QuikIO
             //Запрос отправляется "Асинхронно" - выход из функции будет произведен без ожидания ответного сообщения об успехе/неудаче транзакции. 
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=" + "NEW_STOP_ORDER" + "; ACCOUNT=" + account + "; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; OPERATION=" + operation + "; QUANTITY=" + lot + "; CLIENT_CODE=" + clientcode + "; STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
+                transId++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=" + "NEW_STOP_ORDER" + "; ACCOUNT=" + account + "; TRANS_ID=" + transId + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; OPERATION=" + operation + "; QUANTITY=" + lot + "; CLIENT_CODE=" + clientcode + "; STOPPRICE=" + stopprice.ToString(CultureInfo.InvariantCulture) + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -173,9 +173,9 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
-                           "TRANS_ID               ="+len+";" +
+                           "TRANS_ID               ="+transId+";" +
                             "STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;" +
                            "STOPPRICE              ="+stopprice.ToString(CultureInfo.InvariantCulture)+";" +
                            "CLIENT_CODE            ="+clientcode+";" +
@@ -190,7 +190,7 @@ namespace RiskMan.Providers.QuikIO
                            "SPREAD_UNITS="+units+";"
                            , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -198,9 +198,9 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;" +
-                           "TRANS_ID          =" + len + ";" +
+                           "TRANS_ID          =" + transId + ";" +
                            "CLASSCODE         =" + classcode + ";" +
                            "SECCODE           =" + seccode + ";" +
                            "ACCOUNT           =" + account + ";" +
@@ -219,7 +219,7 @@ namespace RiskMan.Providers.QuikIO
                            "MARKET_STOP_LIMIT =" + byMarket + ";"
                            , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -227,11 +227,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; TYPE=L; TRANS_ID=" + len + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; ACTION=NEW_ORDER; OPERATION=" + operation + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";"
+                transId++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACCOUNT="+account+"; CLIENT_CODE="+clientcode+"; TYPE=L; TRANS_ID=" + transId + "; CLASSCODE=" + classCode + "; SECCODE=" + secCode + "; ACTION=NEW_ORDER; OPERATION=" + operation + "; PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; QUANTITY=" + lot + ";"
                     , out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -281,11 +281,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
+                transId++;
                 Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION(
-                    string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",account, len, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price) ,out error, msg, msg.Capacity);
+                    string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;",account, transId, classcode, seccode, op, lot, clientcode, stop_price, price, linked_price) ,out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -293,11 +293,11 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + len + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
+                transId++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=MOVE_ORDERS;TRANS_ID=" + transId + ";CLASSCODE=" + classcode + "; SECCODE=" + seccode +
                     "; MODE=0; FIRST_ORDER_NUMBER=" + number + "; FIRST_ORDER_NEW_PRICE=" + price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }
@@ -305,10 +305,10 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                len++;
-                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "+account+";QUANTITY="+lot+";TRANS_ID="+len+";CLASSCODE="+classcode+";SECCODE="+seccode+";STOPPRICE_CLASSCODE="+stoppriceclasscode+";STOPPRICE_SECCODE="+stoppriceseccode+";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE="+clientcode+";STOPPRICE="+stopprice.ToString(CultureInfo.InvariantCulture)+";PRICE="+price.ToString(CultureInfo.InvariantCulture)+";", out error, msg, msg.Capacity);
+                transId++;
+                Trans2Quik.Result res = Trans2Quik.SEND_ASYNC_TRANSACTION("ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "+account+";QUANTITY="+lot+";TRANS_ID="+transId+";CLASSCODE="+classcode+";SECCODE="+seccode+";STOPPRICE_CLASSCODE="+stoppriceclasscode+";STOPPRICE_SECCODE="+stoppriceseccode+";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE="+clientcode+";STOPPRICE="+stopprice.ToString(CultureInfo.InvariantCulture)+";PRICE="+price.ToString(CultureInfo.InvariantCulture)+";", out error, msg, msg.Capacity);
                 if (res == Trans2Quik.Result.SUCCESS)
-                    return len;
+                    return transId;
             }
             return 0;
         }

@@ -25,7 +25,7 @@ namespace RiskMan.Providers.QuikIO
         public string Key = "";
         public string Path = "";
 
-        private int len;
+        private int transId;
 
         private Data data;
 
@@ -50,12 +50,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string str = "TRANS_ID=" + len + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
-                Trans2Quik.Result EIdentity = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
-                if (EIdentity == Trans2Quik.Result.SUCCESS)
+                this.transId++;
+                string str = "TRANS_ID=" + transId + "; ACCOUNT=" + account + "; CLIENT_CODE=" + clientcode + "; SECCODE=" + seccode + "; CLASSCODE=" + classcode + "; ACTION=NEW_ORDER; OPERATION=" + type + "; PRICE=" + 0 + "; QUANTITY=" + lot + ";TYPE=M";
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(str, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -65,7 +65,7 @@ namespace RiskMan.Providers.QuikIO
         {
             Path = path;
 
-            this.len = new Random().Next(10000, 999999);
+            this.transId = new Random().Next(10000, 999999);
 
             if (Trans2Quik.SET_CONNECTION_STATUS_CALLBACK(statusCallback = StatusCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS ||
                 Trans2Quik.SET_TRANSACTIONS_REPLY_CALLBACK(replyCallback = TransactionReplyCallback, out error, msg, msg.Capacity) != Trans2Quik.Result.SUCCESS)
@@ -74,7 +74,7 @@ namespace RiskMan.Providers.QuikIO
                 return;
             }
 
-            bool flag1 = false;
+            bool fail = false;
             Trans2Quik.Result result = Trans2Quik.Result.SUCCESS;
             try
             {
@@ -83,9 +83,9 @@ namespace RiskMan.Providers.QuikIO
             }
             catch (Exception)
             {
-                flag1 = true;
+                fail = true;
             }
-            if (flag1) return;
+            if (fail) return;
 
             switch (result)
             {
@@ -125,24 +125,24 @@ namespace RiskMan.Providers.QuikIO
         private void TransactionReplyCallback(Trans2Quik.Result procedureResult, int extendedErrorCode, int replyCode, int transactionIdentifier, double orderNumber, string replyMessage)
         {
             acc = null;
-            foreach (StopOrderModel SOfMd in data.StopLossOrderList)
+            foreach (StopOrderModel item in data.StopLossOrderList)
             {
-                if (SOfMd.TID == transactionIdentifier)
+                if (item.TID == transactionIdentifier)
                 {
-                    acc = SOfMd.ClientCode.ToString();
+                    acc = item.ClientCode.ToString();
                 }
             }
             if (orderNumber <= 0.0 && transactionIdentifier != 500)
             {
-                List<StopOrderModel> neworder = new List<StopOrderModel>();
+                List<StopOrderModel> newlist = new List<StopOrderModel>();
                 for (int g = 0; g < data.StopLossOrderList.Count; g++)
                 {
                     if (data.StopLossOrderList[g].TID != transactionIdentifier)
                     {
-                        neworder.Add(data.StopLossOrderList[g]);
+                        newlist.Add(data.StopLossOrderList[g]);
                     }
                 }
-                data.StopLossOrderList = neworder;
+                data.StopLossOrderList = newlist;
             }
             OnTransStatus(procedureResult, transactionIdentifier, orderNumber, replyMessage);
             OnTransStatusAcc(procedureResult, transactionIdentifier, orderNumber, replyMessage, acc);
@@ -175,12 +175,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, this.len, classCode, secCode, operation, lot, clientcode, stopprice, price);
-                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out this.error, this.msg, this.msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                this.transId++;
+                string transaction = string.Format(CultureInfo.InvariantCulture, "ACTION={0}; ACCOUNT={1}; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; OPERATION={5}; QUANTITY={6}; CLIENT_CODE={7}; STOPPRICE={8}; PRICE={9};", "NEW_STOP_ORDER", account, this.transId, classCode, secCode, operation, lot, clientcode, stopprice, price);
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out this.error, this.msg, this.msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -190,12 +190,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", len, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
-                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                this.transId++;
+                string transaction = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID               ={0};STOP_ORDER_KIND=TAKE_PROFIT_STOP_ORDER;STOPPRICE              ={1};CLIENT_CODE            ={2};OPERATION              ={3};SECCODE                ={4};CLASSCODE              ={5};ACCOUNT                ={6};QUANTITY               ={7};OFFSET                 ={8};OFFSET_UNITS={9};SPREAD={10};SPREAD_UNITS={11};", transId, stopprice, clientcode, op, seccode, classcode, account, lot, offset, units, spread, units);
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -206,12 +206,12 @@ namespace RiskMan.Providers.QuikIO
 
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};CLASSCODE         ={1};SECCODE           ={2};ACCOUNT           ={3};CLIENT_CODE       ={4};OPERATION         ={5};QUANTITY          ={6};PRICE             ={7};STOPPRICE         ={8};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={9};OFFSET_UNITS      ={10};SPREAD            ={11};SPREAD_UNITS      ={12};MARKET_TAKE_PROFIT={13};STOPPRICE2        ={14};MARKET_STOP_LIMIT ={15};", len, classcode, seccode, account, clientcode, op,lot,price,stopprice, offset, units, spread, units, byMarket,stopprice2,byMarket);
-                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                this.transId++;
+                string transaction = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER;TRANS_ID          ={0};CLASSCODE         ={1};SECCODE           ={2};ACCOUNT           ={3};CLIENT_CODE       ={4};OPERATION         ={5};QUANTITY          ={6};PRICE             ={7};STOPPRICE         ={8};STOP_ORDER_KIND=TAKE_PROFIT_AND_STOP_LIMIT_ORDER;OFFSET            ={9};OFFSET_UNITS      ={10};SPREAD            ={11};SPREAD_UNITS      ={12};MARKET_TAKE_PROFIT={13};STOPPRICE2        ={14};MARKET_STOP_LIMIT ={15};", transId, classcode, seccode, account, clientcode, op,lot,price,stopprice, offset, units, spread, units, byMarket,stopprice2,byMarket);
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -221,23 +221,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", new object[]
-		{
-			account,
-			clientcode,
-			this.len,
-			classCode,
-			secCode,
-			operation,
-			price,
-			lot
-		});
+                this.transId++;
+                string transaction = string.Format(CultureInfo.InvariantCulture, "ACCOUNT={0}; CLIENT_CODE={1}; TYPE=L; TRANS_ID={2}; CLASSCODE={3}; SECCODE={4}; ACTION=NEW_ORDER; OPERATION={5}; PRICE={6}; QUANTITY={7};", account, clientcode, this.transId, classCode, secCode, operation, price, lot);
           
-                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out this.error, this.msg, this.msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out this.error, this.msg, this.msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return this.len;
+                    return this.transId;
                 }
             }
             return 0;
@@ -292,12 +282,12 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, len, classcode, seccode, op, lot,clientcode,stop_price,price,linked_price);
-                Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                this.transId++;
+                string transaction = string.Format(CultureInfo.InvariantCulture, "ACTION=NEW_STOP_ORDER; STOP_ORDER_KIND=WITH_LINKED_LIMIT_ORDER; ACCOUNT= {0}; TRANS_ID={1}; CLASSCODE={2}; SECCODE={3}; OPERATION={4}; QUANTITY={5}; CLIENT_CODE={6}; STOPPRICE={7}; PRICE={8}; LINKED_ORDER_PRICE={9}; KILL_IF_LINKED_ORDER_PARTLY_FILLED=NO;", account, transId, classcode, seccode, op, lot,clientcode,stop_price,price,linked_price);
+                Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -307,13 +297,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                string struct1 = "ACTION=MOVE_ORDERS;TRANS_ID=" +  len +  ";CLASSCODE="  + classcode +  "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" +number + "; FIRST_ORDER_NEW_PRICE=" +price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
+                this.transId++;
+                string transaction = "ACTION=MOVE_ORDERS;TRANS_ID=" +  transId +  ";CLASSCODE="  + classcode +  "; SECCODE=" + seccode + "; MODE=0; FIRST_ORDER_NUMBER=" +number + "; FIRST_ORDER_NEW_PRICE=" +price.ToString(CultureInfo.InvariantCulture) + "; FIRST_ORDER_NEW_QUANTITY=" + lot + ";";
 
-               Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+               Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
@@ -330,13 +320,13 @@ namespace RiskMan.Providers.QuikIO
         {
             if (IsConnected)
             {
-                this.len++;
-                 string struct1 = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "  +account +  ";QUANTITY=" + lot + ";TRANS_ID=" + len +  ";CLASSCODE=" + classcode +  ";SECCODE="+seccode  +  ";STOPPRICE_CLASSCODE="  +stoppriceclasscode +  ";STOPPRICE_SECCODE=" +stoppriceseccode +  ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" +clientcode +  ";STOPPRICE=" +stopprice.ToString(CultureInfo.InvariantCulture) +  ";PRICE=" +price.ToString(CultureInfo.InvariantCulture) +  ";";
+                this.transId++;
+                 string transaction = "ACTION=NEW_STOP_ORDER;STOP_ORDER_KIND=CONDITION_PRICE_BY_OTHER_SEC;ACCOUNT= "  +account +  ";QUANTITY=" + lot + ";TRANS_ID=" + transId +  ";CLASSCODE=" + classcode +  ";SECCODE="+seccode  +  ";STOPPRICE_CLASSCODE="  +stoppriceclasscode +  ";STOPPRICE_SECCODE=" +stoppriceseccode +  ";STOPPRICE_CONDITION=<=;OPERATION=B;CLIENT_CODE=" +clientcode +  ";STOPPRICE=" +stopprice.ToString(CultureInfo.InvariantCulture) +  ";PRICE=" +price.ToString(CultureInfo.InvariantCulture) +  ";";
 
-                 Trans2Quik.Result struct2 = Trans2Quik.SEND_ASYNC_TRANSACTION(struct1, out error, msg, msg.Capacity);
-                if (struct2 == Trans2Quik.Result.SUCCESS)
+                 Trans2Quik.Result r = Trans2Quik.SEND_ASYNC_TRANSACTION(transaction, out error, msg, msg.Capacity);
+                if (r == Trans2Quik.Result.SUCCESS)
                 {
-                    return len;
+                    return transId;
                 }
             }
             return 0;
