@@ -11,7 +11,7 @@ namespace RiskMan.DataClass.Models.Quik
        private string _company;
         private string _account;
         private string _typeLimit;
-        private double _kmolotiluas;
+        private double _liquidityCoeff;
         private double _lastLimitOpenPosition;
         private double _limitOpenPosition;
         private double _currentEmptyPosition;
@@ -26,7 +26,7 @@ namespace RiskMan.DataClass.Models.Quik
         public String Company { get { return _company; } set { if (_company != value) { _company = value; RaisePropertyChanged("Company"); } } }
         public String Account { get { return _account; } set { if (_account != value) { _account = value; RaisePropertyChanged("Account"); } } }
         public String TypeLimit { get { return _typeLimit; } set { if (_typeLimit != value) { _typeLimit = value; RaisePropertyChanged("TypeLimit"); } } }
-        public double Kmolotiluas { get { return _kmolotiluas; } set { if (_kmolotiluas != value) { _kmolotiluas = value; RaisePropertyChanged("Kmolotiluas"); } } }
+        public double LiquidityCoeff { get { return _liquidityCoeff; } set { if (_liquidityCoeff != value) { _liquidityCoeff = value; RaisePropertyChanged("LiquidityCoeff"); } } }
         public double LastLimitOpenPosition { get { return _lastLimitOpenPosition; } set { if (_lastLimitOpenPosition != value) { _lastLimitOpenPosition = value; RaisePropertyChanged("LastLimitOpenPosition"); } } }
         public double LimitOpenPosition { get { return _limitOpenPosition; } set { if (_limitOpenPosition != value) { _limitOpenPosition = value; RaisePropertyChanged("LimitOpenPosition"); } } }
         public double CurrentEmptyPosition { get { return _currentEmptyPosition; } set { if (_currentEmptyPosition != value) { _currentEmptyPosition = value; RaisePropertyChanged("CurrentEmptyPosition"); } } }

@@ -8,7 +8,7 @@ namespace RiskMan.DataClass.Models
 
         public string TypeLimit { get; set; }  //QTY - штуки, MONEY - руб
 
-        public double Kmolotiluas { get; set; }
+        public double LiquidityCoeff { get; set; }
 
 
         public double LastLimitOpenPosition { get; set; }

@@ -51,7 +51,7 @@ namespace RiskMan.Providers.Channels
                                     }
                                     if (base.Namespace[j] == "LIQUIDITY_COEFF") 
                                     {
-                                        limitByAccoountModel.Kmolotiluas = xt.FloatValue;
+                                        limitByAccoountModel.LiquidityCoeff = xt.FloatValue;
                                     }
                                     if (base.Namespace[j] == "CBP_PREV_LIMIT") 
                                     {
@@ -127,10 +127,9 @@ namespace RiskMan.Providers.Channels
                            continue;
                         }
                         bool IsAdded = false;      
-                        for (int f1 = 0; f1 < observableCollection.Count; f1++)
+                        for (int f = 0; f < observableCollection.Count; f++)
                         {
-                            var f = f1;
-                            if (observableCollection[f1].Account == limitByAccoountModel.Account && observableCollection[f1].TypeLimit == limitByAccoountModel.TypeLimit && observableCollection[f1].Company == limitByAccoountModel.Company)  
+                            if (observableCollection[f].Account == limitByAccoountModel.Account && observableCollection[f].TypeLimit == limitByAccoountModel.TypeLimit && observableCollection[f].Company == limitByAccoountModel.Company)  
                             {
                                 IsAdded = true;
                                 observableCollection[f].BirgaSbor = limitByAccoountModel.BirgaSbor;
@@ -140,7 +139,7 @@ namespace RiskMan.Providers.Channels
                                 observableCollection[f].CurrentEmptyOrder = limitByAccoountModel.CurrentEmptyOrder;
                                 observableCollection[f].CurrentEmptyPosition = limitByAccoountModel.CurrentEmptyPosition;
                                 observableCollection[f].Dohod = limitByAccoountModel.Dohod;
-                                observableCollection[f].Kmolotiluas = limitByAccoountModel.Kmolotiluas;
+                                observableCollection[f].LiquidityCoeff = limitByAccoountModel.LiquidityCoeff;
                                 observableCollection[f].LastLimitOpenPosition = limitByAccoountModel.LastLimitOpenPosition;
                                 observableCollection[f].LimitOpenPosition = limitByAccoountModel.LimitOpenPosition;
                                 observableCollection[f].PlanEmptyPosition = limitByAccoountModel.PlanEmptyPosition;

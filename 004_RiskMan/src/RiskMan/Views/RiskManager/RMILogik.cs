@@ -963,7 +963,7 @@ namespace RiskMan.Views.RiskManager
             if (item.Account == item.ClientCode)
             {
                 var limitQuery = data.LimitebyAccount.Where(a => a.Account == item.Account).ToList();
-                var clientLimit = GetB(item);
+                var clientLimit = GetEnterSredstva(item);
                 if (clientLimit == 0)
                 {
                     if (item.TypeEnterLimite == "Обычный")
@@ -1026,7 +1026,7 @@ namespace RiskMan.Views.RiskManager
             return 0;
         }
 
-        private double GetB(RmItem item)
+        private double GetEnterSredstva(RmItem item)
         {
             var x = data.Portfel.Where(a => a.SrochAccount == item.Account).ToList();
             for (int i = 0; i < x.Count; i++)
@@ -1117,9 +1117,9 @@ namespace RiskMan.Views.RiskManager
             int i = 0;
             foreach (QuikItem item in mainWindow._dataProvider.T2QItems)
             {
-                foreach (Trade item1 in item.TradeList)
+                foreach (Trade trade in item.TradeList)
                 {
-                    if (item1.Account == account && item1.ClientCode == clientcode.Substring(0, clientcode.IndexOf('/')))
+                    if (trade.Account == account && trade.ClientCode == clientcode.Substring(0, clientcode.IndexOf('/')))
                     {
                         if (i == 0)
                             mainWindow.Terminals.TransQuikItems_0.SendOrder(operation, price, lot, seccode, classcode, account, clientcode);
@@ -1153,9 +1153,9 @@ namespace RiskMan.Views.RiskManager
             int i = 0;
             foreach (QuikItem item in mainWindow._dataProvider.T2QItems)
             {
-                foreach (Trade item1 in item.TradeList)
+                foreach (Trade trade in item.TradeList)
                 {
-                    if (item1.Account == orderModel.TradeAccount && item1.ClientCode == orderModel.ClientCode)
+                    if (trade.Account == orderModel.TradeAccount && trade.ClientCode == orderModel.ClientCode)
                     {
                         if (i == 0)
                             mainWindow.Terminals.TransQuikItems_0.CancelStopOrder(orderModel.Number, seccode, classcode, orderModel.TradeAccount, orderModel.ClientCode);
@@ -1189,9 +1189,9 @@ namespace RiskMan.Views.RiskManager
             int i = 0;
             foreach (QuikItem item in mainWindow._dataProvider.T2QItems)
             {
-                foreach (Trade item1 in item.TradeList)
+                foreach (Trade trade in item.TradeList)
                 {
-                    if (item1.Account == orderModel.Account && item1.ClientCode == orderModel.ClientCode)
+                    if (trade.Account == orderModel.Account && trade.ClientCode == orderModel.ClientCode)
                     {
                         if (i == 0)
                             mainWindow.Terminals.TransQuikItems_0.CancelOrder(orderModel.Number, seccode, classcode);
@@ -1223,44 +1223,44 @@ namespace RiskMan.Views.RiskManager
         private void CloseMarket(PositionToClientAccountModel positionToClientAccountModel, AccountLimiteItem item, int lot)
         {
             char operation = 'r';
-            char operation2 = 'r';
+            char priceOperation = 'r';
             if (positionToClientAccountModel.CurrentEmptyPos > 0)
             {
                 operation = 'S';
-                operation2 = 'B';
+                priceOperation = 'B';
             }
             if (positionToClientAccountModel.CurrentEmptyPos < 0)
             {
                 operation = 'B';
-                operation2 = 'S';
+                priceOperation = 'S';
             }
             int i = 0;
-            foreach (QuikItem item2 in mainWindow._dataProvider.T2QItems)
+            foreach (QuikItem quikItem in mainWindow._dataProvider.T2QItems)
             {
-                foreach (Trade item1 in item2.TradeList)
+                foreach (Trade trade in quikItem.TradeList)
                 {
-                    if (item1.Account == item.Account && item1.ClientCode == item.ClientCode)
+                    if (trade.Account == item.Account && trade.ClientCode == item.ClientCode)
                     {
                         if (i == 0)
-                            mainWindow.Terminals.TransQuikItems_0.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_0.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 1)
-                            mainWindow.Terminals.TransQuikItems_1.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_1.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 2)
-                            mainWindow.Terminals.TransQuikItems_2.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_2.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 3)
-                            mainWindow.Terminals.TransQuikItems_3.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_3.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 4)
-                            mainWindow.Terminals.TransQuikItems_4.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_4.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 5)
-                            mainWindow.Terminals.TransQuikItems_5.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_5.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 6)
-                            mainWindow.Terminals.TransQuikItems_6.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_6.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 7)
-                            mainWindow.Terminals.TransQuikItems_7.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_7.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 8)
-                            mainWindow.Terminals.TransQuikItems_8.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_8.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                         if (i == 9)
-                            mainWindow.Terminals.TransQuikItems_9.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, operation2), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
+                            mainWindow.Terminals.TransQuikItems_9.Market(operation, data.GetMaxMinPrice(positionToClientAccountModel.Seccode, priceOperation), data.GetClasscode(positionToClientAccountModel.Seccode), positionToClientAccountModel.Seccode, Math.Abs(lot), item.Account, item.ClientCode + "//RiskMan");
                     }
 
                 }

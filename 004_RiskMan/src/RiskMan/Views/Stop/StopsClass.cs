@@ -297,12 +297,12 @@ namespace RiskMan.Views.Stop
                 }
             }
 
-            List<StopOrderModel> filteredList2 = new List<StopOrderModel>();
+            List<StopOrderModel> filteredStopLossList = new List<StopOrderModel>();
             for (int k = 0; k < mainWindow._dataProvider.StopLossOrderList.Count; k++)
             {
                 if (mainWindow._dataProvider.StopLossOrderList[k].Seccode != _pM.Seccode || mainWindow._dataProvider.StopLossOrderList[k].TradeAccount != _pM.Account || mainWindow._dataProvider.StopLossOrderList[k].ClientCode != _pM.ClientCode)
                 {
-                    filteredList2.Add(mainWindow._dataProvider.StopLossOrderList[k]);
+                    filteredStopLossList.Add(mainWindow._dataProvider.StopLossOrderList[k]);
                 }
             }
 
@@ -313,7 +313,7 @@ namespace RiskMan.Views.Stop
             }
 
             mainWindow._dataProvider.DealSOrderList = filteredList;
-            mainWindow._dataProvider.StopLossOrderList = filteredList2;
+            mainWindow._dataProvider.StopLossOrderList = filteredStopLossList;
            
         }
         #endregion
@@ -1298,10 +1298,7 @@ namespace RiskMan.Views.Stop
         #region Getstops
         private List<StopListModel> GetStops(PositionModel pm)
         {
-            List<StopListModel> result = new List<StopListModel>();
-            result = mainWindow._dataProvider.StopList.Where(a => a.Seccode == pm.Seccode).Where(a => a.Account == pm.Account).Where(a => a.ClientCode == pm.ClientCode && a.IsStart).ToList();
-
-            return result;
+            return mainWindow._dataProvider.StopList.Where(a => a.Seccode == pm.Seccode).Where(a => a.Account == pm.Account).Where(a => a.ClientCode == pm.ClientCode && a.IsStart).ToList();
         }
         private string GetTypeR(string p)
         {

@@ -14,8 +14,8 @@ namespace RiskMan.Views.Dialogs
         public DialogUpdateYesNo()
         {
             InitializeComponent();
-            CheckBox1.IsChecked = Settings.Default.CheckUpdate;
-            if (CheckBox1.IsChecked == false)
+            CheckBox_CheckUpdate.IsChecked = Settings.Default.CheckUpdate;
+            if (CheckBox_CheckUpdate.IsChecked == false)
             {
                 Result = MessageBoxResult.No;
                 return;
@@ -29,8 +29,8 @@ namespace RiskMan.Views.Dialogs
             this.Title = title;
             messageBox.Text = message.ToString();
 
-            CheckBox1.IsChecked = Settings.Default.CheckUpdate;
-            if (CheckBox1.IsChecked == false)
+            CheckBox_CheckUpdate.IsChecked = Settings.Default.CheckUpdate;
+            if (CheckBox_CheckUpdate.IsChecked == false)
             {
                 Result = MessageBoxResult.No;
                 return;
@@ -52,9 +52,9 @@ namespace RiskMan.Views.Dialogs
 
 
         
-        private void CheckBox1_Checked(object sender, RoutedEventArgs e)
+        private void CheckBox_CheckUpdate_Click(object sender, RoutedEventArgs e)
         {
-            Settings.Default.CheckUpdate = CheckBox1.IsChecked ?? (false);
+            Settings.Default.CheckUpdate = CheckBox_CheckUpdate.IsChecked ?? (false);
             Settings.Default.Save();
         }
 
