@@ -48,7 +48,7 @@ namespace QuavaBex
                     if (item.CheckLevels() == Sended.SENDING && item.IsSended() == Sended.SENDING&&item.CurOstatok==0)
                     {
 
-                        var V_Ost = _main._dataProvider.GetMoney(item.ClientCode) < item.Otstup * item.Volume * _main._dataProvider.GetLots(item.Seccode) ? 1 : (int)item.Volume;
+                        var volume = _main._dataProvider.GetMoney(item.ClientCode) < item.Otstup * item.Volume * _main._dataProvider.GetLots(item.Seccode) ? 1 : (int)item.Volume;
                         if (item.CurWorkedLevel < item.CountWorked)
                         {
                             item.CurWorkedLevel += 1; item.Order = new OrderModel
@@ -58,7 +58,7 @@ namespace QuavaBex
                                     item.ClientCode,
                                     item.Operation == Config.BUY ? 'B' : 'S',
                                     item.Otstup,
-                                    V_Ost,
+                                    volume,
                                     item.Seccode,
                                     _main._dataProvider.GetClasscode(item.Seccode))
                             };
