@@ -87,7 +87,7 @@ namespace RiskMan.Views.Stop
             }
             else
             {
-                var fm = new DialogOkCancel("Выберите Код Бумаги!", "Ошибка применения параметров");
+                new DialogOkCancel("Выберите Код Бумаги!", "Ошибка применения параметров");
                     return;
             }
             if (ComboBox_TypeStop.SelectedIndex >= 1)
@@ -96,7 +96,7 @@ namespace RiskMan.Views.Stop
             }
             else
             {
-                var fm = new DialogOkCancel("Выберите тип стоп заявки!", "Ошибка применения параметров");
+                new DialogOkCancel("Выберите тип стоп заявки!", "Ошибка применения параметров");
                 return;
             }
             if (ComboBox_TypeRasch.SelectedIndex >= 1)
@@ -105,7 +105,7 @@ namespace RiskMan.Views.Stop
             }
             else
             {
-                var fm = new DialogOkCancel("Выберите тип расчета цен для стоп заявок!", "Ошибка применения параметров");
+                new DialogOkCancel("Выберите тип расчета цен для стоп заявок!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -114,7 +114,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите Стоп-Лимит отступ корректно!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите Стоп-Лимит отступ корректно!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -123,7 +123,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите Стоп-Лимит спред корректно!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите Стоп-Лимит спред корректно!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -132,7 +132,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите Тейк-профит отступ корректно!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите Тейк-профит отступ корректно!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -141,7 +141,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите значение переноса в безубыток корректно!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите значение переноса в безубыток корректно!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -150,7 +150,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите Тейк-профит спред корректно!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите Тейк-профит спред корректно!", "Ошибка применения параметров");
                 return;
             }
             try
@@ -159,7 +159,7 @@ namespace RiskMan.Views.Stop
             }
             catch (Exception)
             {
-                var fm = new DialogOkCancel("Введите цену активации!", "Ошибка применения параметров");
+                new DialogOkCancel("Введите цену активации!", "Ошибка применения параметров");
                 return;
             }
             this.Close();
