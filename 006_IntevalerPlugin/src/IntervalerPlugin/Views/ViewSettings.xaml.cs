@@ -121,25 +121,8 @@ namespace IntervalerPlugin
                 return;
             }
 
-            if (TextBox_sHH.Text.Trim() != "" && TextBox_sMM.Text.Trim() != "")
-            {
-                tableItem.StartTime = start;
-            }
-            else
-            {
-                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите дату корректно", "Ошибка ввода данных");
-                return;
-            }
-
-            if (TextBox_eHH.Text.Trim() != "" && TextBox_eMM.Text.Trim() != "")
-            {
-                tableItem.EndTime = end;
-            }
-            else
-            {
-                new RiskMan.Views.Dialogs.DialogOkCancel("Выберите дату корректно", "Ошибка ввода данных");
-                return;
-            }
+            tableItem.StartTime = start;
+            tableItem.EndTime = end;
 
             tableItem.Interval = interval;
 
